@@ -1,0 +1,216 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using WebAPI;
+using WebAPI.Gen;
+using UniRx;
+
+/// <summary>
+/// Shop screen for buying stones: checks the pause setting, then fetches the server price list and
+/// store product details and builds one banner per offer.
+/// </summary>
+public class StonePurchaseScene : MonoBehaviour
+{
+	[SerializeField]
+	private QuestScrollView ScrollView;
+	[SerializeField]
+	private GameObject BannerPrefab;
+	[SerializeField]
+	private int ScrollNumber = 7;
+	[SerializeField]
+	private UILabel messageLabel;
+
+	private static Action mOnOpen;
+	private static Action mOnClose;
+
+	private static StonePurchaseScene mScene;
+
+	private bool mIsInit;
+	private bool mIsOpen;
+
+	public static void Open(Action onOpen, Action onClose)
+	{
+		mOnOpen = onOpen;
+		mOnClose = onClose;
+		IDisposable backButton = CommonUI.BackButton.AddCallback(() => { FindObjectOfType<StonePurchaseScene>().OnClose(); }, true);
+
+		// The back-button registration is released together with the caller's close callback, so
+		// it does not outlive the screen.
+		mOnClose += backButton.Dispose;
+
+		ShopMenuBase.Init<StonePurchaseScene>(mOnOpen, mScene, "StonePurchaseScene");
+	}
+
+	public void OnClose()
+	{
+		if (!mIsOpen) return;
+
+		SoundManager.Play(SoundID.SE_0003, false, 2);
+
+		ShopMenuBase.Close<StonePurchaseScene>(ref mScene, this.gameObject, mOnClose);
+	}
+
+	private void Awake()
+	{
+		this.mIsOpen = false;
+
+		ShopMenuBase.Open(mOnOpen);
+	}
+
+	private void OnEnable ()
+	{
+		var settingParams = MasterData.Get <Data.Gen.MstSettingParams> ("PAY_BTN");
+
+		// Purchases are enabled only when PAY_BTN is exactly "0"; any other value shows the pause
+		// notice instead of the offers.
+		var isCanPay = settingParams.sp_value == "0"; // 課金一時停止メンテ
+
+		messageLabel.gameObject.SetActive(!isCanPay);
+
+		if (!isCanPay)
+		{
+			var settingParams2 = MasterData.Get<Data.Gen.MstSettingParams>("PAY_CLOSE_MSG");
+			// "[[N]]" in the notice text marks a line break for the label.
+			var alertMessage = settingParams2.sp_value.Replace("[[N]]", "\n");
+
+			messageLabel.text = alertMessage;
+			// The screen counts as open so it can still be closed, but no offers are loaded while
+			// purchases are paused.
+			mIsOpen = true;
+			return;
+		}
+		
+		// Offers are built only once; later enables reuse the existing banners, and Reload
+		// rebuilds them.
+		if (this.mIsInit)
+		{
+			return;
+		}
+
+		StartCoroutine(this.GetProductsAndBuildBanners());
+	}
+
+	private IEnumerator GetProductsAndBuildBanners()
+	{
+		using (new MessageFilter())
+		{
+			var req = new GetChargesStoneList();
+			// Platform code sent to the server: 0 for App Store builds, 1 otherwise.
+			req.Param.platform = (Utility.IsAppStoreBuild()) ? 0 : 1;
+			yield return req.RunOn(Server.PaymentStone);
+
+			if (req.Error != null)
+			{
+				// An error that still comes with a result is shown to the player as a message; one
+				// without a result goes to the shared error handler, which may resend.
+				if (req.Result != null)
+				{
+					yield return MessageWindow.Show(req.Error.message);
+
+					// The root is hidden for a frame before checking whether to leave the shop or
+					// show it again.
+					gameObject.transform.root.gameObject.SetActive(false);
+
+					yield return null;
+
+					if (AgeConfirmationScene.GetIsReturn())
+					{
+						ShopMenuBase.Close<StonePurchaseScene>(ref mScene, this.gameObject, mOnClose);
+					}
+					else
+					{
+						gameObject.transform.root.gameObject.SetActive(true);
+					}
+
+					yield break;
+				}
+				else
+				{
+					Server.HandleWebAPIError(req.Error, isResend: true);
+					yield break;
+				}
+			}
+
+			WebAPIException storeEror = null;
+			// Store product details are requested for every product id in the server list.
+			string[] iapIDs = req.Result.Select(x => x.Value.product_id).ToArray();
+
+			var query = new BatchLoadings();
+			LazyTask<List<IAPProduct>> productRequest = query.Add(IAPManager.Instance.GetProducts(iapIDs));
+
+			yield return StartCoroutine(query.RunOn(errorFeedback: e => {
+				storeEror = e;
+			}));
+
+			gameObject.transform.root.gameObject.SetActive(false);
+
+			yield return null;
+
+			if (AgeConfirmationScene.GetIsReturn())
+			{
+				ShopMenuBase.Close<StonePurchaseScene>(ref mScene, this.gameObject, mOnClose);
+			}
+			else
+			{
+				gameObject.transform.root.gameObject.SetActive(true);
+			}
+
+			if (storeEror != null)
+			{
+				// Store errors are reported without resend, and no banners are built.
+				Server.HandleWebAPIError(storeEror, isResend: false);
+				yield break;
+			}
+
+			Debug.Log("商品数： " + productRequest.Result.Count);
+
+			// The array holds ScrollNumber entries, and the banner index writes into it, so the
+			// server list must not have more offers than ScrollNumber.
+			GameObject[] spawnedObjects = new GameObject[ScrollNumber];
+
+			var scrollView = this.ScrollView;
+			var uiGrid = scrollView.GetComponentInChildren<UIGrid>();
+
+			// Offers are ordered by their numeric key, so a key that is not an integer makes
+			// int.Parse throw.
+			foreach (var item in req.Result.OrderBy(x => int.Parse(x.Key)).Select((data, index) => new { data, index }))
+			{
+				var banner = Instantiate(this.BannerPrefab) as GameObject;
+				banner.transform.parent = uiGrid.transform;
+
+				banner.transform.localPosition = Vector3.zero;
+				banner.transform.localRotation = Quaternion.identity;
+				banner.transform.localScale = Vector3.one;
+
+				var stonePurchaseBanner = banner.GetComponent<StonePurchaseBanner>();
+				stonePurchaseBanner.webAPICharge = item.data;
+				// Stays null when the store returned no product with this id.
+				stonePurchaseBanner.product = productRequest.Result.Find(_ => _.Id == item.data.Value.product_id);
+
+				spawnedObjects[item.index] = banner;
+			}
+
+			uiGrid.enabled = true;
+
+			UIScrollView uiScrollView = scrollView.GetComponentInChildren<UIScrollView>();
+			yield return scrollView.Build(spawnedObjects, uiGrid, uiScrollView);
+			this.mIsInit = true;
+
+			if (storeEror == null)
+			{
+				mIsOpen = true;
+			}
+		}
+	}
+
+	public void Reload()
+	{
+		Debug.Log("Reload()");
+
+		this.ScrollView.Delete();
+
+		StartCoroutine(this.GetProductsAndBuildBanners());
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Widgets the navi dialog prefab needs; Lock blocks taps for the first 0.3 s.
+/// </summary>
+public class TutorialNaviDialog : MonoBehaviour {
+    public UIWidget Shinoa;
+    public UIWidget Guren;
+    public UILabel Text;
+    public UIWidget Lock;
+}
