@@ -238,7 +238,7 @@ public class AssetLoader : IDisposable , IAsyncTask
 		
 		// create operations
 
-		var operations = new List<IObservable<Unit>>();
+		var operations = new List<UniRx.IObservable<Unit>>();
 		
 		operations.AddRange(profilesFromWeb.Select(profile => Observable.ToObservable(
 			LoadFromWeb(
@@ -271,7 +271,7 @@ public class AssetLoader : IDisposable , IAsyncTask
 		
 		// launch operations
 		
-		var queue = new Queue<IObservable<Unit>>(operations);
+		var queue = new Queue<UniRx.IObservable<Unit>>(operations);
 		
 		// Up to four workers pull operations from one shared queue, so at most four loads run at a
 		// time; each worker starts its next operation only when the previous one completes.
@@ -587,13 +587,13 @@ public class AssetProfile
 	}
 
 
-	static IObservable<Dictionary<string, uint>> crcTable;
+	static UniRx.IObservable<Dictionary<string, uint>> crcTable;
 	public static void ClearCRCTable()
 	{
 		crcTable = null;
 	}
  
-	public IObservable<uint> GetCRC()
+	public UniRx.IObservable<uint> GetCRC()
 	{
 		if (crcTable == null)
 		{

@@ -5,7 +5,7 @@ using UnityEngine;
 using UniLinq;
 using Battle.Main;
 using WebAPI.Gen;
-using WebAPI.Gen.BeginBattle;
+using static WebAPI.Gen.BeginBattle;
 using Data.Gen;
 using Data.Player;
 using UniRx;

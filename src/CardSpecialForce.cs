@@ -30,7 +30,7 @@ public class CardSpecialForce
 	/// Nothing is requested until the returned observable is subscribed, because Defer delays
 	/// creating and calling the request until then.
 	/// </summary>
-	public static IObservable<global::UniRx.Unit> Init()
+	public static UniRx.IObservable<global::UniRx.Unit> Init()
 	{
 		return Observable.Select(Observable.Do(Observable.Defer(() =>
 		{

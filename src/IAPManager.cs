@@ -24,7 +24,7 @@ public static class IAPManager
         /// <summary>
         /// GoogleIABの課金が有効な端末かの通知
         /// </summary>
-        public static IObservable<Unit> OnBillingSupportedAsObservable
+        public static UniRx.IObservable<Unit> OnBillingSupportedAsObservable
         {
             get
             {
@@ -47,7 +47,7 @@ public static class IAPManager
         /// <summary>
         /// アイテム情報の取得の通知
         /// </summary>
-        public static IObservable<List<GooglePurchase>> OnQueryInventoryPurchasesAsObservable
+        public static UniRx.IObservable<List<GooglePurchase>> OnQueryInventoryPurchasesAsObservable
         {
             get
             {
@@ -72,7 +72,7 @@ public static class IAPManager
         /// <summary>
         /// プロダクト情報の取得の通知
         /// </summary>
-        public static IObservable<List<GoogleSkuInfo>> OnQueryInventorySkusAsObservable
+        public static UniRx.IObservable<List<GoogleSkuInfo>> OnQueryInventorySkusAsObservable
         {
             get
             {
@@ -94,7 +94,7 @@ public static class IAPManager
         /// <summary>
         /// 課金処理の通知
         /// </summary>
-        public static IObservable<GooglePurchase> OnPurchaseAsObservable
+        public static UniRx.IObservable<GooglePurchase> OnPurchaseAsObservable
         {
             get
             {
@@ -115,7 +115,7 @@ public static class IAPManager
         /// <summary>
         /// 消費処理の通知
         /// </summary>
-        public static IObservable<GooglePurchase> OnConsumeAsObservable
+        public static UniRx.IObservable<GooglePurchase> OnConsumeAsObservable
         {
             get
             {
@@ -237,7 +237,7 @@ public static class IAPManager
     /// <summary>
     /// 初期化と購入処理の再開
     /// </summary>
-    public static IObservable<IAPTransaction> InitAndResumeTransaction()
+    public static UniRx.IObservable<IAPTransaction> InitAndResumeTransaction()
     {
         Debug.Log("IAPManager.InitAndResumeTransaction");
 
@@ -279,7 +279,7 @@ public static class IAPManager
     /// <summary>
     /// プロダクト情報の要求
     /// </summary>
-    public static IObservable<List<IAPProduct>> RequestProductData(string[] productIDs)
+    public static UniRx.IObservable<List<IAPProduct>> RequestProductData(string[] productIDs)
     {
         Debug.Log("IAPManager.RequestProductData(" + string.Join(",", productIDs) + ")");
 
@@ -301,7 +301,7 @@ public static class IAPManager
     /// <summary>
     /// 購入処理
     /// </summary>
-    public static IObservable<IAPTransaction> Purchase(string productID, string title, int price)
+    public static UniRx.IObservable<IAPTransaction> Purchase(string productID, string title, int price)
     {
         Debug.Log(string.Format("IAPManager.Purchase(productID={0}, title={1}, price={2})", productID, title, price));
 
@@ -340,7 +340,7 @@ public static class IAPManager
     /// <summary>
     /// 購入処理の修復
     /// </summary>
-    public static IObservable<BuyChargesStone.BuyChargesStoneResponse> FixTransaction(IAPTransaction transaction)
+    public static UniRx.IObservable<BuyChargesStone.BuyChargesStoneResponse> FixTransaction(IAPTransaction transaction)
     {
         Debug.Log("IAPManager.FixTransaction");
 
@@ -385,11 +385,11 @@ public static class IAPManager
                 Debug.Log(string.Format("Partytrack.sendPayment({0}, {1}, {2}, {3})", transaction.Title, 1, "JPY", transaction.Price));
                 // The count is always 1 and the currency always "JPY", whatever the store price
                 // string says.
-                Partytrack.sendPayment(transaction.Title, 1, "JPY", transaction.Price);
+                Partytrack.Partytrack.sendPayment(transaction.Title, 1, "JPY", transaction.Price);
             }
             else
             {
-                var query = default(IObservable<IAPProduct>);
+                var query = default(UniRx.IObservable<IAPProduct>);
 
                 GoogleIAB.queryInventory(new string[] { transaction.ProductID });
                 // The query-succeeded event is shared by every inventory query, so results that
@@ -410,7 +410,7 @@ public static class IAPManager
                         // the result cannot be parsed, price stays 0 and is still sent.
                         int.TryParse(Regex.Replace(x.Price, @"[^\d]", string.Empty), out price);
                         Debug.Log(string.Format("Partytrack.sendPayment({0}, {1}, {2}, {3})", title, 1, "JPY", price));
-                        Partytrack.sendPayment(title, 1, "JPY", price);
+                        Partytrack.Partytrack.sendPayment(title, 1, "JPY", price);
                     });
                 }
             }

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using MsgPack;
-using DataStorage;
-using WebAPI.Gen.GetUserAreaList;
+using static DataStorage;
+using static WebAPI.Gen.GetUserAreaList;
 
 /// <summary>
 /// Drives the quest screen's story/event switch: builds per-category area banners and map parts

@@ -12,7 +12,7 @@ public static partial class SceneManager
 {
     private static Subject<string> mChangeSceneEventDispatcher = new Subject<string>();
     /// <summary>シーン遷移時にイベントを発行する</summary>
-    public static IObservable<string> ChangeSceneEventDispatcher
+    public static UniRx.IObservable<string> ChangeSceneEventDispatcher
     {
         get { return mChangeSceneEventDispatcher; }
     }
@@ -80,7 +80,7 @@ public static partial class SceneManager
 
     static UIWidget TransitionFadeCover;
 
-    static IObservable<Unit> FadeScreen(float from, float to, int frame = 6)
+    static UniRx.IObservable<Unit> FadeScreen(float from, float to, int frame = 6)
     {
         // The black cover is created once under the overlay on first use and reused by every later
         // fade.

@@ -88,7 +88,7 @@ public class SoundManager : MonoBehaviour
 	List<SESource> NotOverlapSEList = new List<SESource>();
     AudioSource currentBgmSource;
 
-    public static IObservable<Unit> Ready()
+    public static UniRx.IObservable<Unit> Ready()
     {
         return GetInstance()
             .Select(_ => Unit.Default);
@@ -232,7 +232,7 @@ public class SoundManager : MonoBehaviour
     /// The first call starts an additive load of the scene holding the manager; until its Awake
     /// runs, all callers wait on the same subject.
     /// </summary>
-    private static IObservable<SoundManager> GetInstance()
+    private static UniRx.IObservable<SoundManager> GetInstance()
     {
         if (mSubject == null)
         {

@@ -118,7 +118,7 @@ public class TutorialNavi {
 	/// ナビを表示する
 	/// ナビが消えるまでWaitする
 	/// </summary>
-	public IObservable<Unit> Show()
+	public UniRx.IObservable<Unit> Show()
 	{
 		return ShowRoutine().ToObservable();
 	}

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UniLinq;
 using UniRx;
 using UnityEngine;
-using WebAPI.Gen.EndBattle;
+using static WebAPI.Gen.EndBattle;
 
 namespace Battle.Main
 {

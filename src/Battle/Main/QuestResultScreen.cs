@@ -4,7 +4,7 @@ using UniLinq;
 using UnityEngine;
 using System;
 using UniRx;
-using WebAPI.Gen.EndBattle;
+using static WebAPI.Gen.EndBattle;
 
 namespace Battle.Main
 {

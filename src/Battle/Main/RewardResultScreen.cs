@@ -3,7 +3,7 @@ using UniRx;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using WebAPI.Gen.EndBattle;
+using static WebAPI.Gen.EndBattle;
 using UniLinq;
 using Data.Gen;
 using System.Text.RegularExpressions;

@@ -1,0 +1,151 @@
+// The host example: plays Unity's part for the game. It starts the server stand-in, creates the boot object and runs frames.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace Host
+{
+	public class Player : IDisposable
+	{
+		// Frames in which nothing changes on screen and nothing is loading before the game counts as settled.
+		const int QuietFrames = 90;
+
+		public readonly GameServer.Server Server;
+		public readonly string DataPath;
+
+		public Player()
+		{
+			Engine.Reset();
+			Server = GameServer.Server.Start(0);
+			DataPath = Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(DataPath);
+			Application.persistentDataPath = Path.Combine(DataPath, "persistent");
+			Application.temporaryCachePath = Path.Combine(DataPath, "cache");
+			Directory.CreateDirectory(Application.persistentDataPath);
+			Directory.CreateDirectory(Application.temporaryCachePath);
+			// Scenes whose component is not named like the scene.
+			Engine.Scenes["StartupNotesScene"] = typeof(StartupNoteScene);
+			Engine.Scenes["SmartBeat"] = typeof(SmartBeat.SmartBeatBehaviour);
+		}
+
+		// The first scene of the build: the boot object with the AppInfo asset pointed at the server stand-in.
+		public void Boot()
+		{
+			var info = ScriptableObject.CreateInstance<AppInfo>();
+			info.APIServer = Server.Url;
+			info.S3Server = Server.Url;
+			var boot = new GameObject("BootScene");
+			boot.SetActive(false);
+			boot.AddComponent<BootScene>().appInfo = info;
+			boot.SetActive(true);
+		}
+
+		// Runs frames until the screen and the loads stay still, or the frame limit.
+		public bool Settle(int maxFrames = 3000)
+		{
+			var last = Screen();
+			int quiet = 0;
+			return Engine.RunFrames(maxFrames, () =>
+			{
+				var now = Screen();
+				quiet = (now == last && Engine.PendingRequests == 0) ? quiet + 1 : 0;
+				last = now;
+				return quiet >= QuietFrames;
+			});
+		}
+
+		// A tap as UICamera gives it, on the active object NAME, or a prefab's EventDelegate call Type.Method.
+		public void Tap(string target)
+		{
+			var target_ = Find(target);
+			if (target_ != null)
+			{
+				target_.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				target_.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				target_.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				return;
+			}
+			int dot = target.LastIndexOf('.');
+			if (dot > 0)
+			{
+				foreach (var component in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)))
+				{
+					if (component.GetType().Name == target.Substring(0, dot))
+					{
+						component.GetType().GetMethod(target.Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+							.Invoke(component, null);
+						return;
+					}
+				}
+			}
+			throw new ArgumentException("nothing active to tap: " + target);
+		}
+
+		static GameObject Find(string name)
+		{
+			foreach (var root in Engine.RootObjects)
+			{
+				var found = Find(root.transform, name);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		static GameObject Find(Transform t, string name)
+		{
+			if (!t.gameObject.activeInHierarchy)
+				return null;
+			if (t.gameObject.name == name)
+				return t.gameObject;
+			foreach (Transform child in t)
+			{
+				var found = Find(child, name);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		// The loaded scenes and other root objects, in load order.
+		public string Scenes()
+		{
+			var names = new List<string>();
+			foreach (var root in Engine.RootObjects)
+				names.Add(root.name);
+			return string.Join(", ", names);
+		}
+
+		// The screen as text: every active label's text and each active button, in hierarchy order.
+		public string Screen()
+		{
+			var text = new StringBuilder();
+			foreach (var root in Engine.RootObjects)
+				Print(root.transform, text);
+			return text.ToString();
+		}
+
+		static void Print(Transform t, StringBuilder text)
+		{
+			if (!t.gameObject.activeInHierarchy)
+				return;
+			var label = t.GetComponent<UILabel>();
+			if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
+				text.AppendLine(label.text);
+			if (t.GetComponent<UIButton>() != null)
+				text.AppendLine("[" + t.gameObject.name + "]");
+			foreach (Transform child in t)
+				Print(child, text);
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			Server.Stop();
+			Directory.Delete(DataPath, true);
+		}
+	}
+}

@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using UniRx;
+using UnityEngine;
+
+/// <summary>
+/// 共通UI
+/// ダイアログ、ローディング表示、入力ロックを全シーンに提供する
+/// </summary>
+public class CommonUI : MonoBehaviour
+{
+	/// <summary>
+	/// ダイアログとフェードを載せるレイヤー
+	/// </summary>
+	public class OverlayLayer : MonoBehaviour
+	{
+		/// <summary>
+		/// プレハブを子として生成する
+		/// </summary>
+		public GameObject AddChild(GameObject prefab, bool active)
+		{
+			var child = NGUITools.AddChild(gameObject, prefab);
+			child.SetActive(active);
+			return child;
+		}
+
+		public IEnumerable<GameObject> Children
+		{
+			get
+			{
+				foreach (Transform child in transform)
+				{
+					yield return child.gameObject;
+				}
+			}
+		}
+	}
+
+	public static CommonUI Instance { get; private set; }
+
+	public OverlayLayer Overlay;
+	public UIWidget BlackCoverPrefab;
+	[SerializeField]
+	MessageDialog ErrorDialogPrefab;
+	[SerializeField]
+	GameObject LoadingIndicator;
+	[SerializeField]
+	GameObject InputBlocker;
+
+	int mLoadingCount;
+	int mLockCount;
+
+	void Awake()
+	{
+		Instance = this;
+		DontDestroyOnLoad(gameObject);
+		LoadingIndicator.SetActive(false);
+		InputBlocker.SetActive(false);
+	}
+
+	/// <summary>
+	/// Disposeまでローディング表示を出す
+	/// </summary>
+	public static IDisposable ShowLoadingIndicator(bool hideNavigation = true)
+	{
+		Instance.mLoadingCount++;
+		Instance.LoadingIndicator.SetActive(true);
+		return Disposable.Create(() =>
+		{
+			if (--Instance.mLoadingCount == 0)
+			{
+				Instance.LoadingIndicator.SetActive(false);
+			}
+		});
+	}
+
+	/// <summary>
+	/// Disposeまで入力を受け付けない
+	/// </summary>
+	public static IDisposable UILock()
+	{
+		Instance.mLockCount++;
+		Instance.InputBlocker.SetActive(true);
+		return Disposable.Create(() =>
+		{
+			if (--Instance.mLockCount == 0)
+			{
+				Instance.InputBlocker.SetActive(false);
+			}
+		});
+	}
+
+	/// <summary>
+	/// ダイアログを開く、破棄されたらonCloseを呼ぶ
+	/// </summary>
+	public static GameObject OpenDialog(GameObject prefab, Action onClose = null, bool isBlockInput = false)
+	{
+		var dialog = Instance.Overlay.AddChild(prefab, true);
+		var lockToken = isBlockInput ? UILock() : null;
+		Observable.EveryUpdate()
+			.SkipWhile(_ => dialog != null)
+			.First()
+			.Subscribe(_ =>
+			{
+				if (lockToken != null)
+				{
+					lockToken.Dispose();
+				}
+				if (onClose != null)
+				{
+					onClose();
+				}
+			});
+		return dialog;
+	}
+
+	/// <summary>
+	/// ボタンひとつのエラーダイアログを開く
+	/// </summary>
+	public static void OpenErrorDialog(string title, string ok_button, Action onok)
+	{
+		var dialog = OpenDialog(Instance.ErrorDialogPrefab.gameObject, null, true).GetComponent<MessageDialog>();
+		dialog.SetMessage(title, string.Empty);
+		dialog.AddButton(ok_button, onok, "bule");
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// マスターデータの定数
+/// </summary>
+namespace Data.Gen.Constants
+{
+}

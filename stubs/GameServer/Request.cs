@@ -1,0 +1,93 @@
+// The stand-in of the game's API server: one form post, its fields, the user of its session, and the errors a handler answers with.
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+	class Request
+	{
+		// key -> values in order; an array field key[]=v is kept under "key[]"
+		readonly Dictionary<string, List<string>> mForm = new Dictionary<string, List<string>>();
+		readonly Store mStore;
+
+		// Set when the call used or started a session; its answer then carries session and a new token.
+		public User SessionUser;
+
+		public Request(Store store, string body)
+		{
+			mStore = store;
+			foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
+			{
+				int eq = pair.IndexOf('=');
+				string key = Decode(eq < 0 ? pair : pair.Substring(0, eq));
+				string value = eq < 0 ? "" : Decode(pair.Substring(eq + 1));
+				List<string> values;
+				if (!mForm.TryGetValue(key, out values)) mForm[key] = values = new List<string>();
+				values.Add(value);
+			}
+		}
+
+		static string Decode(string s)
+		{
+			return Uri.UnescapeDataString(s.Replace('+', ' '));
+		}
+
+		// A field the call must carry; missing gives error BadRequest.
+		public string Get(string key)
+		{
+			List<string> values;
+			if (!mForm.TryGetValue(key, out values)) throw new ApiError(ErrorCodes.BadRequest, "missing field " + key);
+			return values[0];
+		}
+
+		public int GetInt(string key)
+		{
+			int value;
+			if (!int.TryParse(Get(key), out value)) throw new ApiError(ErrorCodes.BadRequest, "field " + key + " is not a number");
+			return value;
+		}
+
+		// An array field (key[]=a&key[]=b); an empty array is not sent at all, so none gives an empty list.
+		public List<string> GetList(string key)
+		{
+			List<string> values;
+			return mForm.TryGetValue(key + "[]", out values) ? values : new List<string>();
+		}
+
+		// The user of the posted session; an unknown or missing session gives error SessionTimeout.
+		public User User
+		{
+			get
+			{
+				List<string> values;
+				User user;
+				if (!mForm.TryGetValue("session", out values) || !mStore.Sessions.TryGetValue(values[0], out user))
+				{
+					throw new ApiError(ErrorCodes.SessionTimeout, "session timeout");
+				}
+				SessionUser = user;
+				return user;
+			}
+		}
+	}
+
+	// Answered as result_code 1 with this error_code and message.
+	class ApiError : Exception
+	{
+		public readonly int Code;
+
+		public ApiError(int code, string message) : base(message)
+		{
+			Code = code;
+		}
+	}
+
+	static class ErrorCodes
+	{
+		public const int BadRequest = 90001;
+		public const int SessionTimeout = 90004;	// the client's SceneManager shows its session-timeout title for this one
+		public const int LoginFailed = 90101;
+		public const int BadNonce = 90102;
+		public const int BadTransferCode = 90103;
+	}
+}

@@ -1,0 +1,30 @@
+// The stand-in of the game's API server: the url -> handler table. To add an endpoint, add its line here and its handler in the file of its url's folder.
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		// A handler reads the form (Request), changes the state (mStore) and returns the answer's own fields;
+		// the common fields, and session/token when the call used req.User, are added by Answer.
+		Dictionary<string, Func<Request, Dictionary<string, object>>> Routes()
+		{
+			return new Dictionary<string, Func<Request, Dictionary<string, object>>>
+			{
+				{ "/game/check_game_version.php", CheckGameVersion },
+				{ "/game/get_game_status.php", GetGameStatus },
+				{ "/game/create_transfer_code.php", CreateTransferCode },
+				{ "/game/exec_transfer.php", ExecTransfer },
+				{ "/game/get_master_last_modified.php", GetMasterLastModified },
+				{ "/game/get_master_data.php", GetMasterData },
+				{ "/game/get_mypage_info.php", GetMypageInfo },
+				{ "/player/get_nonce.php", GetNonce },
+				{ "/player/create_user.php", CreateUser },
+				{ "/player/login.php", Login },
+				{ "/quest/get_todays_defense_schedule.php", GetTodaysDefenseSchedule },
+				{ "/card/get_special_card_list.php", GetSpecialCardList },
+			};
+		}
+	}
+}

@@ -1,0 +1,216 @@
+// The stand-in of the game's API server: an HttpListener on 127.0.0.1 that answers the client's form posts with JSON and serves asset files.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using System.Threading;
+
+namespace GameServer
+{
+	public partial class Server : IDisposable
+	{
+		// The form of every date in an answer (cur_time, last_modified, recovery_time ...).
+		public const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
+		const string Version = "1.0.0";
+
+		static readonly JsonSerializerOptions mJsonOptions = new JsonSerializerOptions
+		{
+			Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
+			Converters = { new TimeConverter() },
+		};
+
+		HttpListener mListener;
+		Thread mThread;
+		string mAssetRoot;
+		Store mStore = new Store();
+		Dictionary<string, Func<Request, Dictionary<string, object>>> mRoutes;
+
+		public int Port { get; private set; }
+		public string Url { get { return "http://127.0.0.1:" + Port; } }
+
+		// While true, every request is answered 503 Service Unavailable with no body.
+		public bool Down { get; set; }
+
+		// The game_status every answer carries: 0 running, otherwise under maintenance.
+		public int GameStatus { get; set; }
+
+		// port 0 picks a free port; assetRoot (may be null) is the folder served for non-.php GETs.
+		public static Server Start(int port, string assetRoot = null)
+		{
+			var server = new Server();
+			server.mAssetRoot = assetRoot != null && Directory.Exists(assetRoot) ? Path.GetFullPath(assetRoot) : null;
+			server.mRoutes = server.Routes();
+			for (int tries = 0; ; tries++)
+			{
+				int p = port != 0 ? port : FreePort();
+				var listener = new HttpListener();
+				listener.Prefixes.Add("http://127.0.0.1:" + p + "/");
+				try
+				{
+					listener.Start();
+					server.mListener = listener;
+					server.Port = p;
+					break;
+				}
+				catch (HttpListenerException)
+				{
+					// a free port can be taken between FreePort and Start: try another
+					if (port != 0 || tries >= 5) throw;
+				}
+			}
+			server.mThread = new Thread(server.Loop) { IsBackground = true, Name = "GameServer" };
+			server.mThread.Start();
+			return server;
+		}
+
+		public void Stop()
+		{
+			if (mListener == null) return;
+			mListener.Close();
+			mListener = null;
+			mThread.Join();
+		}
+
+		public void Dispose()
+		{
+			Stop();
+		}
+
+		static int FreePort()
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		// One request at a time, so the state needs no locks.
+		void Loop()
+		{
+			var listener = mListener;
+			while (true)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = listener.GetContext();
+				}
+				catch (Exception)
+				{
+					return; // Stop closed the listener
+				}
+				try
+				{
+					Answer(context);
+				}
+				catch (Exception e)
+				{
+					Console.Error.WriteLine("GameServer: " + e);
+					try { Send(context.Response, 500, null, null); } catch (Exception) { }
+				}
+			}
+		}
+
+		void Answer(HttpListenerContext context)
+		{
+			string path = context.Request.Url.AbsolutePath;
+			if (Down)
+			{
+				Send(context.Response, 503, null, null);
+				return;
+			}
+			if (!path.EndsWith(".php"))
+			{
+				SendFile(context.Response, Uri.UnescapeDataString(path));
+				return;
+			}
+			Func<Request, Dictionary<string, object>> handler;
+			if (!mRoutes.TryGetValue(path, out handler))
+			{
+				Send(context.Response, 404, null, null);
+				return;
+			}
+			string body;
+			using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+			{
+				body = reader.ReadToEnd();
+			}
+			var request = new Request(mStore, body);
+			Dictionary<string, object> json;
+			try
+			{
+				json = Common(0, "");
+				foreach (var pair in handler(request)) json[pair.Key] = pair.Value;
+			}
+			catch (ApiError e)
+			{
+				json = Common(e.Code, e.Message);
+			}
+			// A call that used or started a session gets a fresh token back (and the session id).
+			User user = request.SessionUser;
+			if (user != null)
+			{
+				user.Token = Store.NewId();
+				json["session"] = user.Session;
+				json["token"] = user.Token;
+			}
+			Send(context.Response, 200, "application/json; charset=utf-8", JsonSerializer.SerializeToUtf8Bytes(json, mJsonOptions));
+		}
+
+		Dictionary<string, object> Common(int errorCode, string message)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "result_code", errorCode == 0 ? 0 : 1 },
+				{ "result_msg", message },
+				{ "error_code", errorCode },
+				{ "game_status", GameStatus },
+				{ "cur_time", DateTime.Now },
+				{ "server_version", Version },
+				{ "app_version_ios", Version },
+				{ "app_version_android", Version },
+			};
+		}
+
+		// Asset storage: a file under the asset root, else 404.
+		void SendFile(HttpListenerResponse response, string path)
+		{
+			string file = mAssetRoot == null ? null : Path.GetFullPath(Path.Combine(mAssetRoot, path.TrimStart('/')));
+			if (file == null || !file.StartsWith(mAssetRoot) || !File.Exists(file))
+			{
+				Send(response, 404, null, null);
+				return;
+			}
+			Send(response, 200, "application/octet-stream", File.ReadAllBytes(file));
+		}
+
+		static void Send(HttpListenerResponse response, int status, string contentType, byte[] body)
+		{
+			response.StatusCode = status;
+			if (contentType != null) response.ContentType = contentType;
+			response.ContentLength64 = body == null ? 0 : body.Length;
+			if (body != null) response.OutputStream.Write(body, 0, body.Length);
+			response.Close();
+		}
+
+		class TimeConverter : JsonConverter<DateTime>
+		{
+			public override DateTime Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+			{
+				return DateTime.ParseExact(reader.GetString(), TimeFormat, CultureInfo.InvariantCulture);
+			}
+
+			public override void Write(Utf8JsonWriter writer, DateTime value, JsonSerializerOptions options)
+			{
+				writer.WriteStringValue(value.ToString(TimeFormat, CultureInfo.InvariantCulture));
+			}
+		}
+	}
+}

@@ -1,0 +1,144 @@
+// The stand-in of the game's API server: its in-memory state (users, sessions, nonces) and the master data of master.json.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace GameServer
+{
+	class Store
+	{
+		public readonly Dictionary<string, User> Users = new Dictionary<string, User>();		// by player id
+		public readonly Dictionary<string, User> Sessions = new Dictionary<string, User>();	// by session id
+		public readonly HashSet<string> Nonces = new HashSet<string>();						// issued, not yet used
+		// table name -> { "last_modified": "...", "rows": { id: row } or deeper for the nested tables }
+		public readonly JsonElement Master;
+		long mLastPlayerId = 10000000000;
+
+		public Store()
+		{
+			using (Stream stream = typeof(Store).Assembly.GetManifestResourceStream("GameServer.master.json"))
+			{
+				var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip };
+				Master = JsonDocument.Parse(stream, options).RootElement;
+			}
+		}
+
+		public static string NewId()
+		{
+			return Guid.NewGuid().ToString("N");
+		}
+
+		// A new account: level 1, full AP, tutorial not begun, the starter cards in party 1.
+		public User CreateUser(string platformId, int platformType)
+		{
+			var user = new User
+			{
+				PlayerId = (++mLastPlayerId).ToString("D11"),
+				PlatformId = platformId,
+				PlatformType = platformType,
+			};
+			PlayerInfo p = user.Player;
+			p.level = 1;
+			p.grade = 1;
+			p.stones = 10;
+			p.gold = 1000;
+			p.ap = p.max_ap = MasterInt("MstPlayerLevel", "1", "mpl_ap");
+			p.recovery_time = DateTime.Now;
+			p.party_cost = MasterInt("MstPlayerLevel", "1", "mpl_cost");
+			p.card_capacity = 100;
+			p.friend_capacity = 20;
+			p.tutorial_status = new string('0', 22);
+			int leader = user.AddCard(1011, MasterInt("MstCardStatus", "1011", "mcs_maxlevel"));
+			int member = user.AddCard(2001, MasterInt("MstCardStatus", "2001", "mcs_maxlevel"));
+			for (int id = 1; id <= 3; id++)
+			{
+				user.Parties[id] = new PartyRow { party_name = "Party " + id, select_flag = id == 1 ? 1 : 0, leader_id = leader, member_id1 = id == 1 ? member : 0 };
+			}
+			user.Items[1] = 3;
+			Users[user.PlayerId] = user;
+			return user;
+		}
+
+		// Gives the user a new session (the old one ends).
+		public void StartSession(User user)
+		{
+			if (user.Session != null) Sessions.Remove(user.Session);
+			user.Session = NewId();
+			Sessions[user.Session] = user;
+		}
+
+		public int MasterInt(string table, string id, string field)
+		{
+			return Master.GetProperty(table).GetProperty("rows").GetProperty(id).GetProperty(field).GetInt32();
+		}
+	}
+
+	class User
+	{
+		public string PlayerId;
+		public string PlatformId;
+		public int PlatformType;
+		public string Session;
+		public string Token;
+		public string TransferCode;
+		public DateTime TransferLimit;
+		public PlayerInfo Player = new PlayerInfo();
+		public Dictionary<int, CardRow> Cards = new Dictionary<int, CardRow>();		// by the user's card id
+		public Dictionary<int, PartyRow> Parties = new Dictionary<int, PartyRow>();
+		public Dictionary<int, int> Items = new Dictionary<int, int>();				// item id -> count
+		int mLastCardId;
+
+		// Returns the user's id of the new card.
+		public int AddCard(int cardId, int maxLevel)
+		{
+			Cards[++mLastCardId] = new CardRow { mt_card_id = cardId, level = 1, max_level = maxLevel, special_skill_level = 1, new_flg = 1 };
+			return mLastCardId;
+		}
+	}
+
+	// The rows below are written to JSON as they are, so their names are the client's (GetMypageInfo).
+	class PlayerInfo
+	{
+		public string name { get; set; }
+		public int level { get; set; }
+		public int exp { get; set; }
+		public int card_exp { get; set; }
+		public int grade { get; set; }
+		public int grade_point { get; set; }
+		public int stones { get; set; }
+		public int gold { get; set; }
+		public int medal { get; set; }
+		public int ap { get; set; }
+		public int max_ap { get; set; }
+		public DateTime recovery_time { get; set; }
+		public int party_cost { get; set; }
+		public int card_capacity { get; set; }
+		public int friend_capacity { get; set; }
+		public int birthday_regist_flag { get; set; }
+		public string tutorial_status { get; set; }
+		public int invite_count { get; set; }
+	}
+
+	class CardRow
+	{
+		public int mt_card_id { get; set; }
+		public int exp { get; set; }
+		public int level { get; set; }
+		public int max_level { get; set; }
+		public int special_skill_level { get; set; }
+		public int protect_flag { get; set; }
+		public int new_flg { get; set; }
+	}
+
+	class PartyRow
+	{
+		public string party_name { get; set; }
+		public int select_flag { get; set; }
+		public int leader_id { get; set; }
+		public int member_id1 { get; set; }
+		public int member_id2 { get; set; }
+		public int member_id3 { get; set; }
+		public int member_id4 { get; set; }
+	}
+}

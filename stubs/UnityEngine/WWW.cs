@@ -1,0 +1,144 @@
+// Stand-in for UnityEngine's WWW and WWWForm: real HTTP through HttpClient; answers come in between frames (engine stand-in).
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public sealed class WWWForm
+	{
+		readonly StringBuilder mBody = new StringBuilder();
+
+		public void AddField(string fieldName, string value)
+		{
+			if (mBody.Length > 0) mBody.Append('&');
+			mBody.Append(WebUtility.UrlEncode(fieldName)).Append('=').Append(WebUtility.UrlEncode(value ?? ""));
+		}
+
+		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+
+		internal byte[] Data { get { return Encoding.UTF8.GetBytes(mBody.ToString()); } }
+	}
+
+	// isDone turns true in Engine.Step, which waits (up to 10 s) for the requests in flight.
+	public sealed class WWW : IDisposable
+	{
+		class Answer { public byte[] Bytes; public string Error; public Dictionary<string, string> Headers; }
+
+		static readonly HttpClient sClient = new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = Timeout.InfiniteTimeSpan };
+		internal static readonly List<WWW> sInFlight = new List<WWW>();
+		const int WaitMilliseconds = 10000;
+
+		readonly CancellationTokenSource mCancel = new CancellationTokenSource();
+		readonly Task<Answer> mTask;
+		readonly string mCacheKey;
+		Answer mAnswer;
+		AssetBundle mBundle;
+
+		public WWW(string url) : this(url, null, null) { }
+		public WWW(string url, WWWForm form) : this(url, form.Data, null) { }
+
+		WWW(string url, byte[] postData, string cacheKey)
+		{
+			this.url = url;
+			mCacheKey = cacheKey;
+			var token = mCancel.Token;
+			mTask = Task.Run(() => Fetch(url, postData, token));
+			sInFlight.Add(this);
+		}
+
+		static async Task<Answer> Fetch(string url, byte[] postData, CancellationToken token)
+		{
+			var answer = new Answer { Bytes = new byte[0], Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) };
+			try
+			{
+				var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+				if (postData != null)
+				{
+					request.Content = new ByteArrayContent(postData);
+					request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+				}
+				using (var response = await sClient.SendAsync(request, token))
+				{
+					answer.Bytes = await response.Content.ReadAsByteArrayAsync(token);
+					foreach (var h in response.Headers) answer.Headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+					foreach (var h in response.Content.Headers) answer.Headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+					if (!response.IsSuccessStatusCode) answer.Error = (int)response.StatusCode + " " + response.ReasonPhrase;
+				}
+			}
+			catch (Exception e)
+			{
+				answer.Error = e.Message;
+			}
+			return answer;
+		}
+
+		internal static void WaitInFlight()
+		{
+			foreach (var w in sInFlight.ToArray()) w.Complete();
+		}
+
+		internal static void AbortAll()
+		{
+			foreach (var w in sInFlight.ToArray()) w.Dispose();
+		}
+
+		void Complete()
+		{
+			if (mAnswer != null) return;
+			if (mTask.Wait(WaitMilliseconds)) mAnswer = mTask.Result;
+			else
+			{
+				mCancel.Cancel();
+				mAnswer = new Answer { Bytes = new byte[0], Error = "Request timeout", Headers = new Dictionary<string, string>() };
+			}
+			sInFlight.Remove(this);
+			if (mCacheKey != null && mAnswer.Error == null) Caching.sCached.Add(mCacheKey);
+		}
+
+		public string url { get; private set; }
+		public bool isDone { get { return mAnswer != null; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public string error { get { return mAnswer == null ? null : mAnswer.Error; } }
+		public byte[] bytes { get { return mAnswer == null ? new byte[0] : mAnswer.Bytes; } }
+		public Dictionary<string, string> responseHeaders { get { return mAnswer == null ? new Dictionary<string, string>() : mAnswer.Headers; } }
+
+		public string text
+		{
+			get
+			{
+				var b = bytes;
+				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
+			}
+		}
+
+		public Texture2D texture { get { return new Texture2D(2, 2); } }
+
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				if (!isDone || error != null) return null;
+				if (mBundle == null) mBundle = new AssetBundle(bytes);
+				return mBundle;
+			}
+		}
+
+		public void Dispose()
+		{
+			if (mAnswer != null) return;
+			mCancel.Cancel();
+			sInFlight.Remove(this);
+		}
+
+		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, null, url + "#" + version); }
+		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return LoadFromCacheOrDownload(url, version); }
+	}
+}
