@@ -63,6 +63,10 @@ namespace Host
 			var target_ = Find(target);
 			if (target_ != null)
 			{
+				// A disabled button has no collider in NGUI: the tap does not reach it.
+				var button = target_.GetComponent<UIButton>();
+				if (button != null && !button.isEnabled)
+					return;
 				target_.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 				target_.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 				target_.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);

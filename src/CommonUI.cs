@@ -38,6 +38,8 @@ public class CommonUI : MonoBehaviour
 
 	public static CommonUI Instance { get; private set; }
 
+	public Header Header;
+	public Footer Footer;
 	public OverlayLayer Overlay;
 	public UIWidget BlackCoverPrefab;
 	[SerializeField]
@@ -46,6 +48,14 @@ public class CommonUI : MonoBehaviour
 	GameObject LoadingIndicator;
 	[SerializeField]
 	GameObject InputBlocker;
+
+	/// <summary>
+	/// 戻るボタン、ヘッダーにある
+	/// </summary>
+	public static BackButton BackButton
+	{
+		get { return Instance.Header.BackButton; }
+	}
 
 	int mLoadingCount;
 	int mLockCount;
@@ -56,20 +66,36 @@ public class CommonUI : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 		LoadingIndicator.SetActive(false);
 		InputBlocker.SetActive(false);
+		// ヘッダーとフッターは表示するシーンが出す
+		Header.gameObject.SetActive(false);
+		Footer.gameObject.SetActive(false);
 	}
 
 	/// <summary>
-	/// Disposeまでローディング表示を出す
+	/// Disposeまでローディング表示を出す、hideNavigationならその間ヘッダーとフッターを隠す
 	/// </summary>
 	public static IDisposable ShowLoadingIndicator(bool hideNavigation = true)
 	{
-		Instance.mLoadingCount++;
-		Instance.LoadingIndicator.SetActive(true);
+		var ui = Instance;
+		ui.mLoadingCount++;
+		ui.LoadingIndicator.SetActive(true);
+		bool headerShown = ui.Header.gameObject.activeSelf;
+		bool footerShown = ui.Footer.gameObject.activeSelf;
+		if (hideNavigation)
+		{
+			ui.Header.gameObject.SetActive(false);
+			ui.Footer.gameObject.SetActive(false);
+		}
 		return Disposable.Create(() =>
 		{
-			if (--Instance.mLoadingCount == 0)
+			if (--ui.mLoadingCount == 0)
 			{
-				Instance.LoadingIndicator.SetActive(false);
+				ui.LoadingIndicator.SetActive(false);
+			}
+			if (hideNavigation)
+			{
+				ui.Header.gameObject.SetActive(headerShown);
+				ui.Footer.gameObject.SetActive(footerShown);
 			}
 		});
 	}

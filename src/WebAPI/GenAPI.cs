@@ -56,6 +56,11 @@ namespace WebAPI
 		/// </summary>
 		public bool disableRetry;
 
+		/// <summary>
+		/// 応答を圧縮して受け取る
+		/// </summary>
+		public bool compressResult;
+
 		public bool isDone { get; private set; }
 		public Exception error { get; private set; }
 		public TResponse result { get; private set; }

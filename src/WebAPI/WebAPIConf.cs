@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace WebAPI
 {
 	/// <summary>
@@ -15,5 +17,26 @@ namespace WebAPI
 		/// アセット置き場のURL
 		/// </summary>
 		public static string StorageServerPath;
+
+		/// <summary>
+		/// ログインの認証ハッシュに混ぜる鍵、サーバーと共有する
+		/// </summary>
+		public static string LoginHashKey = "login-hash-key";
+
+		/// <summary>
+		/// アセットバンドルのプラットフォーム別フォルダ
+		/// </summary>
+		public static string Platform
+		{
+			get { return Application.platform == RuntimePlatform.IPhonePlayer ? "iOS" : "Android"; }
+		}
+
+		/// <summary>
+		/// アセットバンドルのCRC一覧
+		/// </summary>
+		public static string CRCTableURL
+		{
+			get { return string.Format("{0}/AssetBundle/{1}/crc.txt", StorageServerPath, Platform); }
+		}
 	}
 }

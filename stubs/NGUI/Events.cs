@@ -119,7 +119,7 @@ public class UIEventTrigger : MonoBehaviour
 
 	void OnClick()
 	{
-		if (enabled) EventDelegate.Execute(onClick);
+		EventDelegate.Execute(onClick);
 	}
 }
 
