@@ -119,7 +119,8 @@ namespace Host
 		{
 			var names = new List<string>();
 			foreach (var root in Engine.RootObjects)
-				names.Add(root.name);
+				if (root.hideFlags != HideFlags.HideInHierarchy)
+					names.Add(root.name);
 			return string.Join(", ", names);
 		}
 
