@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using UniLinq;
 using UnityEngine;
 
 /// <summary>
@@ -42,8 +43,38 @@ public class GashaSceneContext : ISceneContext
 	/// </summary>
 	public IEnumerator PreLoad()
 	{
-		// Yielding null once makes this a valid coroutine that resumes one frame later, so the
-		// next scene waits only a single frame before opening.
-		yield return null;
+		api = new WebAPI.Gen.GetGashaList();
+		api.Call();
+		while (!api.isDone)
+		{
+			yield return null;
+		}
+		if (api.error != null)
+		{
+			throw api.error;
+		}
+
+		// BOXをリセットできるガシャ
+		resetKeys = api.result.gasha_list
+			.Where(x => x.Value.box_reset_flg == 1)
+			.Select(x => x.Key)
+			.ToList();
+
+		// タイトルと背景画像
+		assets = new AssetLoader();
+		foreach (var gasha in api.result.gasha_list.Values)
+		{
+			assets.Add(string.Format("Gasha/{0}", gasha.title_img));
+			assets.Add(gasha.background_images.Values.Select(x => string.Format("Gasha/{0}", x)).ToArray());
+		}
+		assets.Load();
+		while (!assets.isDone)
+		{
+			yield return null;
+		}
+		if (assets.error != null)
+		{
+			throw assets.error;
+		}
 	}
 }

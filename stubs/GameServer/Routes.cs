@@ -24,6 +24,10 @@ namespace GameServer
 				{ "/player/login.php", Login },
 				{ "/quest/get_todays_defense_schedule.php", GetTodaysDefenseSchedule },
 				{ "/card/get_special_card_list.php", GetSpecialCardList },
+				{ "/gasha/get_gasha_list.php", GetGashaList },
+				{ "/gasha/get_gasha_prize_list.php", GetGashaPrizeList },
+				{ "/gasha/exec_gasha.php", ExecGasha },
+				{ "/gasha/reset_box_gasha.php", ResetBoxGasha },
 			};
 		}
 	}
