@@ -156,7 +156,11 @@ public class MasterDataManager
 			api.query_update.MstBattleCharaStrengthen = update_ary.Contains( MasterKey.MstBattleCharaStrengthen );
 		    api.query_update.MstItem = update_ary.Contains( MasterKey.MstItem );
 		    api.query_update.MstPlayerLevel = update_ary.Contains( MasterKey.MstPlayerLevel );
+			api.query_update.MstGrade = update_ary.Contains( MasterKey.MstGrade );
+			api.query_update.MstTips = update_ary.Contains( MasterKey.MstTips );
 			api.Call();
+			// 取得完了を待つ、エラーはここで投げる.
+			yield return ( (IAsyncTask<WebAPI.Gen.GetMasterData.GetMasterDataResponse>)api ).ToObservable().ToYieldInstruction();
 
 			// Tables are applied and cached in the order of update_ary, which follows the enum
 			// order.
@@ -177,400 +181,400 @@ public class MasterDataManager
 					// Ids come from ItemManager.ItemClass casts for the first entries and from
 					// literal numbers for the exchange tickets. Priority rises by 100 per entry,
 					// from 1 to 1401.
-					id = (int)ItemManager.ItemClass.MINT,
-					name = "mint",
+					mi_id = (int)ItemManager.ItemClass.MINT,
+					mi_name = "mint",
 					priority = 1,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = (int)ItemManager.ItemClass.LEVEL_UP_ITEM_NORMAL,
-					name = "十字剣の精髄",
+					mi_id = (int)ItemManager.ItemClass.LEVEL_UP_ITEM_NORMAL,
+					mi_name = "十字剣の精髄",
 					priority = 101,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = (int)ItemManager.ItemClass.LEVEL_UP_ITEM_HIGH,
-					name = "世界樹の脈動",
+					mi_id = (int)ItemManager.ItemClass.LEVEL_UP_ITEM_HIGH,
+					mi_name = "世界樹の脈動",
 					priority = 201,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = (int)ItemManager.ItemClass.LEVEL_UP_ITEM_RARE,
-					name = "境界線上の魂",
+					mi_id = (int)ItemManager.ItemClass.LEVEL_UP_ITEM_RARE,
+					mi_name = "境界線上の魂",
 					priority = 301,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = (int)ItemManager.ItemClass.ROUND_POT,
-					name = "カード再配置ポット",
+					mi_id = (int)ItemManager.ItemClass.ROUND_POT,
+					mi_name = "カード再配置ポット",
 					priority = 401,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = (int)ItemManager.ItemClass.LB_ITEM_01,
-					name = "十字剣の功績",
+					mi_id = (int)ItemManager.ItemClass.LB_ITEM_01,
+					mi_name = "十字剣の功績",
 					priority = 501,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = (int)ItemManager.ItemClass.LB_ITEM_02,
-					name = "世界樹の記憶",
+					mi_id = (int)ItemManager.ItemClass.LB_ITEM_02,
+					mi_name = "世界樹の記憶",
 					priority = 601,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = (int)ItemManager.ItemClass.LB_ITEM_03,
-					name = "境界線上の願望",
+					mi_id = (int)ItemManager.ItemClass.LB_ITEM_03,
+					mi_name = "境界線上の願望",
 					priority = 701,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = (int)ItemManager.ItemClass.EVOLUTION_ITEM_01,
-					name = "十字剣の誇り",
+					mi_id = (int)ItemManager.ItemClass.EVOLUTION_ITEM_01,
+					mi_name = "十字剣の誇り",
 					priority = 801,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = (int)ItemManager.ItemClass.EVOLUTION_ITEM_02,
-					name = "世界樹の理想",
+					mi_id = (int)ItemManager.ItemClass.EVOLUTION_ITEM_02,
+					mi_name = "世界樹の理想",
 					priority = 901,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = (int)ItemManager.ItemClass.EVOLUTION_ITEM_03,
-					name = "境界線上の理想",
+					mi_id = (int)ItemManager.ItemClass.EVOLUTION_ITEM_03,
+					mi_name = "境界線上の理想",
 					priority = 1001,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = 1011,
-					name = "十字名剣オークレール-赤 レアリティ2のプロフ交換券",
+					mi_id = 1011,
+					mi_name = "十字名剣オークレール-赤 レアリティ2のプロフ交換券",
 					priority = 1101,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = 1021,
-					name = "灼炎の魔神フレスベルク-赤 レアリティ1のプロフ交換券",
+					mi_id = 1021,
+					mi_name = "灼炎の魔神フレスベルク-赤 レアリティ1のプロフ交換券",
 					priority = 1201,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = 2001,
-					name = "氷嵐の大精霊シルフ-青 レアリティ1のプロフ交換券",
+					mi_id = 2001,
+					mi_name = "氷嵐の大精霊シルフ-青 レアリティ1のプロフ交換券",
 					priority = 1301,
 				},
 				new Data.Gen.MstItem()
 				{
-					id = 3001,
-					name = "華黙の王女フレシア-黄 レアリティ1のプロフ交換券",
+					mi_id = 3001,
+					mi_name = "華黙の王女フレシア-黄 レアリティ1のプロフ交換券",
 					priority = 1401,
 				},
 			} );
 
-			// total_exp is cumulative: the experience needed from level 1 to reach this level.
-			// ap_max is always level + 18, e.g. level 10 gives 28.
+			// mpl_exp is cumulative: the experience needed from level 1 to reach this level.
+			// mpl_ap is always level + 18, e.g. level 10 gives 28.
 			byte[] dataBufferMstPlayerLevel = mObjectPacker.Pack( new Data.Gen.MstPlayerLevel[]{
 				new Data.Gen.MstPlayerLevel()
 				{
 					// Steps between levels are 200, 400, 600, 4000, 4000, then 2800 each from
 					// level 7 on. For example, level 50 is 12000 + 43 × 2800 = 132400.
-					level = 1,
-					total_exp = 0,
-					ap_max = 19,
+					mpl_level = 1,
+					mpl_exp = 0,
+					mpl_ap = 19,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 2,
-					total_exp = 200,
-					ap_max = 20,
+					mpl_level = 2,
+					mpl_exp = 200,
+					mpl_ap = 20,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 3,
-					total_exp = 600,
-					ap_max = 21,
+					mpl_level = 3,
+					mpl_exp = 600,
+					mpl_ap = 21,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 4,
-					total_exp = 1200,
-					ap_max = 22,
+					mpl_level = 4,
+					mpl_exp = 1200,
+					mpl_ap = 22,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 5,
-					total_exp = 5200,
-					ap_max = 23,
+					mpl_level = 5,
+					mpl_exp = 5200,
+					mpl_ap = 23,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 6,
-					total_exp = 9200,
-					ap_max = 24,
+					mpl_level = 6,
+					mpl_exp = 9200,
+					mpl_ap = 24,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 7,
-					total_exp = 12000,
-					ap_max = 25,
+					mpl_level = 7,
+					mpl_exp = 12000,
+					mpl_ap = 25,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 8,
-					total_exp = 14800,
-					ap_max = 26,
+					mpl_level = 8,
+					mpl_exp = 14800,
+					mpl_ap = 26,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 9,
-					total_exp = 17600,
-					ap_max = 27,
+					mpl_level = 9,
+					mpl_exp = 17600,
+					mpl_ap = 27,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 10,
-					total_exp = 20400,
-					ap_max = 28,
+					mpl_level = 10,
+					mpl_exp = 20400,
+					mpl_ap = 28,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 11,
-					total_exp = 23200,
-					ap_max = 29,
+					mpl_level = 11,
+					mpl_exp = 23200,
+					mpl_ap = 29,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 12,
-					total_exp = 26000,
-					ap_max = 30,
+					mpl_level = 12,
+					mpl_exp = 26000,
+					mpl_ap = 30,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 13,
-					total_exp = 28800,
-					ap_max = 31,
+					mpl_level = 13,
+					mpl_exp = 28800,
+					mpl_ap = 31,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 14,
-					total_exp = 31600,
-					ap_max = 32,
+					mpl_level = 14,
+					mpl_exp = 31600,
+					mpl_ap = 32,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 15,
-					total_exp = 34400,
-					ap_max = 33,
+					mpl_level = 15,
+					mpl_exp = 34400,
+					mpl_ap = 33,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 16,
-					total_exp = 37200,
-					ap_max = 34,
+					mpl_level = 16,
+					mpl_exp = 37200,
+					mpl_ap = 34,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 17,
-					total_exp = 40000,
-					ap_max = 35,
+					mpl_level = 17,
+					mpl_exp = 40000,
+					mpl_ap = 35,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 18,
-					total_exp = 42800,
-					ap_max = 36,
+					mpl_level = 18,
+					mpl_exp = 42800,
+					mpl_ap = 36,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 19,
-					total_exp = 45600,
-					ap_max = 37,
+					mpl_level = 19,
+					mpl_exp = 45600,
+					mpl_ap = 37,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 20,
-					total_exp = 48400,
-					ap_max = 38,
+					mpl_level = 20,
+					mpl_exp = 48400,
+					mpl_ap = 38,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 21,
-					total_exp = 51200,
-					ap_max = 39,
+					mpl_level = 21,
+					mpl_exp = 51200,
+					mpl_ap = 39,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 22,
-					total_exp = 54000,
-					ap_max = 40,
+					mpl_level = 22,
+					mpl_exp = 54000,
+					mpl_ap = 40,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 23,
-					total_exp = 56800,
-					ap_max = 41,
+					mpl_level = 23,
+					mpl_exp = 56800,
+					mpl_ap = 41,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 24,
-					total_exp = 59600,
-					ap_max = 42,
+					mpl_level = 24,
+					mpl_exp = 59600,
+					mpl_ap = 42,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 25,
-					total_exp = 62400,
-					ap_max = 43,
+					mpl_level = 25,
+					mpl_exp = 62400,
+					mpl_ap = 43,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 26,
-					total_exp = 65200,
-					ap_max = 44,
+					mpl_level = 26,
+					mpl_exp = 65200,
+					mpl_ap = 44,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 27,
-					total_exp = 68000,
-					ap_max = 45,
+					mpl_level = 27,
+					mpl_exp = 68000,
+					mpl_ap = 45,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 28,
-					total_exp = 70800,
-					ap_max = 46,
+					mpl_level = 28,
+					mpl_exp = 70800,
+					mpl_ap = 46,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 29,
-					total_exp = 73600,
-					ap_max = 47,
+					mpl_level = 29,
+					mpl_exp = 73600,
+					mpl_ap = 47,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 30,
-					total_exp = 76400,
-					ap_max = 48,
+					mpl_level = 30,
+					mpl_exp = 76400,
+					mpl_ap = 48,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 31,
-					total_exp = 79200,
-					ap_max = 49,
+					mpl_level = 31,
+					mpl_exp = 79200,
+					mpl_ap = 49,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 32,
-					total_exp = 82000,
-					ap_max = 50,
+					mpl_level = 32,
+					mpl_exp = 82000,
+					mpl_ap = 50,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 33,
-					total_exp = 84800,
-					ap_max = 51,
+					mpl_level = 33,
+					mpl_exp = 84800,
+					mpl_ap = 51,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 34,
-					total_exp = 87600,
-					ap_max = 52,
+					mpl_level = 34,
+					mpl_exp = 87600,
+					mpl_ap = 52,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 35,
-					total_exp = 90400,
-					ap_max = 53,
+					mpl_level = 35,
+					mpl_exp = 90400,
+					mpl_ap = 53,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 36,
-					total_exp = 93200,
-					ap_max = 54,
+					mpl_level = 36,
+					mpl_exp = 93200,
+					mpl_ap = 54,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 37,
-					total_exp = 96000,
-					ap_max = 55,
+					mpl_level = 37,
+					mpl_exp = 96000,
+					mpl_ap = 55,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 38,
-					total_exp = 98800,
-					ap_max = 56,
+					mpl_level = 38,
+					mpl_exp = 98800,
+					mpl_ap = 56,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 39,
-					total_exp = 101600,
-					ap_max = 57,
+					mpl_level = 39,
+					mpl_exp = 101600,
+					mpl_ap = 57,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 40,
-					total_exp = 104400,
-					ap_max = 58,
+					mpl_level = 40,
+					mpl_exp = 104400,
+					mpl_ap = 58,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 41,
-					total_exp = 107200,
-					ap_max = 59,
+					mpl_level = 41,
+					mpl_exp = 107200,
+					mpl_ap = 59,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 42,
-					total_exp = 110000,
-					ap_max = 60,
+					mpl_level = 42,
+					mpl_exp = 110000,
+					mpl_ap = 60,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 43,
-					total_exp = 112800,
-					ap_max = 61,
+					mpl_level = 43,
+					mpl_exp = 112800,
+					mpl_ap = 61,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 44,
-					total_exp = 115600,
-					ap_max = 62,
+					mpl_level = 44,
+					mpl_exp = 115600,
+					mpl_ap = 62,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 45,
-					total_exp = 118400,
-					ap_max = 63,
+					mpl_level = 45,
+					mpl_exp = 118400,
+					mpl_ap = 63,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 46,
-					total_exp = 121200,
-					ap_max = 64,
+					mpl_level = 46,
+					mpl_exp = 121200,
+					mpl_ap = 64,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 47,
-					total_exp = 124000,
-					ap_max = 65,
+					mpl_level = 47,
+					mpl_exp = 124000,
+					mpl_ap = 65,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 48,
-					total_exp = 126800,
-					ap_max = 66,
+					mpl_level = 48,
+					mpl_exp = 126800,
+					mpl_ap = 66,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 49,
-					total_exp = 129600,
-					ap_max = 67,
+					mpl_level = 49,
+					mpl_exp = 129600,
+					mpl_ap = 67,
 				},
 				new Data.Gen.MstPlayerLevel()
 				{
-					level = 50,
-					total_exp = 132400,
-					ap_max = 68,
+					mpl_level = 50,
+					mpl_exp = 132400,
+					mpl_ap = 68,
 				},
 			} );
 

@@ -32,5 +32,9 @@ namespace Data.Gen
 		public string mi_text { get; set; }
 		public string mi_startdate { get; set; }
 		public string mi_enddate { get; set; }
+		/// <summary>
+		///  並び順
+		/// </summary>
+		public uint priority { get; set; }
 	}
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Data.Gen;
 
 namespace WebAPI.Gen
@@ -15,6 +16,52 @@ namespace WebAPI.Gen
 			// The whole string array goes as one form field; how it is encoded depends on
 			// AddFormField.
 			AddFormField("master_key_list", master_key_list);
+		}
+
+		public GetMasterData(): base()
+		{
+			useSession = true;
+        url = "/game/get_master_data.php";
+		}
+
+		/// <summary>
+		/// trueの表だけを取得する、Callの時にmaster_key_listにする
+		/// </summary>
+		public QueryUpdate query_update { get; set; }
+
+		public class QueryUpdate
+		{
+			public bool MstSettingParams;
+			public bool MstCardStatus;
+			public bool MstCardInfo;
+			public bool MstCardExpPattern;
+			public bool MstCardMotion;
+			public bool MstCardVoice;
+			public bool MstSpecialSkill;
+			public bool MstLeaderSkill;
+			public bool MstCardSellPrice;
+			public bool MstCardCollection;
+			public bool MstCardLimitBreakRate;
+			public bool MstCardLimitBreakCost;
+			public bool MstBattleSettingParams;
+			public bool MstBattleBondsLevel;
+			public bool MstBattleRecoveryRank;
+			public bool MstBattleUnisonRank;
+			public bool MstCharaType;
+			public bool MstBattleCharaStrengthen;
+			public bool MstItem;
+			public bool MstPlayerLevel;
+			public bool MstGrade;
+			public bool MstTips;
+		}
+
+		public new void Call()
+		{
+			if (query_update != null)
+			{
+				AddFormField("master_key_list", typeof(QueryUpdate).GetFields().Where(x => (bool)x.GetValue(query_update)).Select(x => x.Name).ToArray());
+			}
+			base.Call();
 		}
 
         public class GetMasterDataResponse : SessionResponse
