@@ -15,17 +15,26 @@ namespace Host
 
 		public readonly GameServer.Server Server;
 		public readonly string DataPath;
+		readonly bool mKeepData;
 
-		public Player()
+		// dataPath: a folder kept from an earlier run (the device's data and the server's players), else a new one.
+		public Player(string dataPath = null)
 		{
 			Engine.Reset();
 			Server = GameServer.Server.Start(0);
-			DataPath = Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
+			mKeepData = dataPath != null;
+			DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataPath);
+			Server.Keep(Path.Combine(DataPath, "server.json"));
 			Application.persistentDataPath = Path.Combine(DataPath, "persistent");
 			Application.temporaryCachePath = Path.Combine(DataPath, "cache");
 			Directory.CreateDirectory(Application.persistentDataPath);
 			Directory.CreateDirectory(Application.temporaryCachePath);
+			// A new start of the app: the game's storage takes this run's folders and reads the options again.
+			var basePath = typeof(DataStorage.DataAccessor).GetField("basePath", BindingFlags.NonPublic | BindingFlags.Instance);
+			basePath.SetValue(DataStorage.Prefs, Application.persistentDataPath);
+			basePath.SetValue(DataStorage.Temp, Application.temporaryCachePath);
+			typeof(PlayerOption).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			// Scenes whose component is not named like the scene.
 			Engine.Scenes["StartupNotesScene"] = typeof(StartupNoteScene);
 			Engine.Scenes["SmartBeat"] = typeof(SmartBeat.SmartBeatBehaviour);
@@ -150,7 +159,8 @@ namespace Host
 		{
 			Engine.Reset();
 			Server.Stop();
-			Directory.Delete(DataPath, true);
+			if (!mKeepData)
+				Directory.Delete(DataPath, true);
 		}
 	}
 }

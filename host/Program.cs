@@ -1,4 +1,4 @@
-// The host example's start: `dotnet run --project host -- [SceneName] [--tap NAME]...`
+// The host example's start: `dotnet run --project host -- [SceneName] [--tap NAME]... [--data DIR]`
 using System;
 using System.Collections.Generic;
 
@@ -9,16 +9,19 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			string scene = null;
+			string data = null;
 			var taps = new List<string>();
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--tap")
 					taps.Add(args[++i]);
+				else if (args[i] == "--data")
+					data = args[++i];
 				else
 					scene = args[i];
 			}
 
-			using (var player = new Player())
+			using (var player = new Player(data))
 			{
 				player.Boot();
 				player.Settle();

@@ -51,13 +51,21 @@ namespace GameServer
 			return new Dictionary<string, object>();
 		}
 
+		// For tests: a new version of a table, as when the master data is updated on the server.
+		public void UpdateMaster(string table)
+		{
+			mStore.MasterModified[table] = DateTime.Now;
+		}
+
 		Dictionary<string, object> GetMasterLastModified(Request req)
 		{
 			User user = req.User;
 			var info = new Dictionary<string, object>();
 			foreach (JsonProperty table in mStore.Master.EnumerateObject())
 			{
-				info[table.Name] = new Dictionary<string, object> { { "last_modified", table.Value.GetProperty("last_modified") } };
+				DateTime modified;
+				object lastModified = mStore.MasterModified.TryGetValue(table.Name, out modified) ? modified : table.Value.GetProperty("last_modified");
+				info[table.Name] = new Dictionary<string, object> { { "last_modified", lastModified } };
 			}
 			return new Dictionary<string, object> { { "master_info", info } };
 		}

@@ -1,7 +1,8 @@
 // The stand-in of the game's API server: the /player/ endpoints (nonce, account creation, login).
 using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace GameServer
 {
@@ -24,13 +25,18 @@ namespace GameServer
 			return new Dictionary<string, object> { { "player_id", user.PlayerId } };
 		}
 
-		// The player must exist on this device (platform id); auth_hash must look like the client's MD5 hex
-		// (the hash key is the client's own, so the hash itself is not recomputed here).
+		// The key the client keeps in WebAPIConf.LoginHashKey.
+		const string LoginHashKey = "login-hash-key";
+
+		// The player must exist on this device (platform id); auth_hash is the MD5 of "player_id,platform_id,key"
+		// in lowercase hex, as PlayerDataManager.Login builds it.
 		Dictionary<string, object> Login(Request req)
 		{
 			User user;
-			string hash = req.Get("auth_hash");
-			if (!mStore.Users.TryGetValue(req.Get("player_id"), out user) || user.PlatformId != req.Get("platform_id") || hash.Length != 32 || !hash.All(Uri.IsHexDigit))
+			string playerId = req.Get("player_id");
+			string platformId = req.Get("platform_id");
+			string hash = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(string.Join(",", playerId, platformId, LoginHashKey)))).ToLowerInvariant();
+			if (!mStore.Users.TryGetValue(playerId, out user) || user.PlatformId != platformId || req.Get("auth_hash") != hash)
 			{
 				throw new ApiError(ErrorCodes.LoginFailed, "login failed");
 			}

@@ -40,6 +40,12 @@ namespace GameServer
 		// The game_status every answer carries: 0 running, otherwise under maintenance.
 		public int GameStatus { get; set; }
 
+		// Keeps the users in this file between runs (as the game's server keeps its players).
+		public void Keep(string path)
+		{
+			mStore.Keep(path);
+		}
+
 		// port 0 picks a free port; assetRoot (may be null) is the folder served for non-.php GETs.
 		public static Server Start(int port, string assetRoot = null)
 		{
@@ -148,6 +154,7 @@ namespace GameServer
 			{
 				json = Common(0, "");
 				foreach (var pair in handler(request)) json[pair.Key] = pair.Value;
+				mStore.Save();
 			}
 			catch (ApiError e)
 			{

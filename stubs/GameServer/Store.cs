@@ -1,8 +1,9 @@
-// The stand-in of the game's API server: its in-memory state (users, sessions, nonces) and the master data of master.json.
+// The stand-in of the game's API server: its in-memory state (users, sessions, nonces), kept in a file when asked, and the master data of master.json.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace GameServer
 {
@@ -13,7 +14,10 @@ namespace GameServer
 		public readonly HashSet<string> Nonces = new HashSet<string>();						// issued, not yet used
 		// table name -> { "last_modified": "...", "rows": { id: row } or deeper for the nested tables }
 		public readonly JsonElement Master;
+		public readonly Dictionary<string, DateTime> MasterModified = new Dictionary<string, DateTime>();	// tables updated since master.json
 		long mLastPlayerId = 10000000000;
+		string mSavePath;
+		static readonly JsonSerializerOptions mSaveOptions = new JsonSerializerOptions { IncludeFields = true };
 
 		public Store()
 		{
@@ -22,6 +26,23 @@ namespace GameServer
 				var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip };
 				Master = JsonDocument.Parse(stream, options).RootElement;
 			}
+		}
+
+		// Keeps the users in this file from now on: the ones saved there by an earlier run come back.
+		public void Keep(string path)
+		{
+			mSavePath = path;
+			if (!File.Exists(path)) return;
+			foreach (User user in JsonSerializer.Deserialize<List<User>>(File.ReadAllText(path), mSaveOptions))
+			{
+				Users[user.PlayerId] = user;
+				mLastPlayerId = Math.Max(mLastPlayerId, long.Parse(user.PlayerId));
+			}
+		}
+
+		public void Save()
+		{
+			if (mSavePath != null) File.WriteAllText(mSavePath, JsonSerializer.Serialize(Users.Values, mSaveOptions));
 		}
 
 		public static string NewId()
@@ -39,6 +60,7 @@ namespace GameServer
 				PlatformType = platformType,
 			};
 			PlayerInfo p = user.Player;
+			p.name = "Player" + (mLastPlayerId - 10000000000);
 			p.level = 1;
 			p.grade = 1;
 			p.stones = 10;
@@ -87,7 +109,7 @@ namespace GameServer
 		public Dictionary<int, CardRow> Cards = new Dictionary<int, CardRow>();		// by the user's card id
 		public Dictionary<int, PartyRow> Parties = new Dictionary<int, PartyRow>();
 		public Dictionary<int, int> Items = new Dictionary<int, int>();				// item id -> count
-		int mLastCardId;
+		[JsonInclude] int mLastCardId;
 
 		// Returns the user's id of the new card.
 		public int AddCard(int cardId, int maxLevel)

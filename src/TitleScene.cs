@@ -1,0 +1,57 @@
+using System.Collections;
+using UniRx;
+using UnityEngine;
+
+/// <summary>
+/// タイトルシーン
+/// タップでログイン(初回はユーザー作成、引き継ぎコードがあれば引き継ぎ)、マスターデータとプレイヤーデータを取得してゲームを始める
+/// </summary>
+public class TitleScene : MonoBehaviour
+{
+	public UIButton StartButton;
+
+	/// <summary>
+	/// 引き継ぎ
+	/// </summary>
+	public UIInput TransferPlayerID;
+	public UIInput TransferCode;
+	public UIButton TransferButton;
+
+	void Awake()
+	{
+		EventDelegate.Add(StartButton.onClick, OnTapStart);
+		EventDelegate.Add(TransferButton.onClick, OnTapTransfer);
+	}
+
+	void OnTapStart()
+	{
+		// 初回はユーザー作成、以降はログイン
+		GameStart(PlayerDataManager.DataExists() ? PlayerDataManager.Login() : PlayerDataManager.CreateUser());
+	}
+
+	void OnTapTransfer()
+	{
+		GameStart(PlayerDataManager.ExecTransfer(TransferPlayerID.value, TransferCode.value));
+	}
+
+	void GameStart(UniRx.IObservable<Unit> account)
+	{
+		Observable.FromCoroutine(() => GameStartRoutine(account))
+			.Subscribe(_ => SceneManager.ChangeScene("MypageScene", new MypageSceneContext()), SceneManager.ErrorHandler);
+	}
+
+	IEnumerator GameStartRoutine(UniRx.IObservable<Unit> account)
+	{
+		using (CommonUI.ShowLoadingIndicator())
+		{
+			PlayerData.Reset();
+			yield return account.ToYieldInstruction();
+			yield return MasterDataManager.Init().ToYieldInstruction();
+			yield return PlayerDataManager.GetInfo(PlayerDataManager.InfoKey.Player, PlayerDataManager.InfoKey.Card, PlayerDataManager.InfoKey.Party, PlayerDataManager.InfoKey.Item).ToYieldInstruction();
+			yield return PlayerDataManager.GetDefenseSchedule().ToYieldInstruction();
+			yield return CardSpecialForce.Init().ToYieldInstruction();
+			// 購入処理の再開
+			yield return IAPManager.InitAndResumeTransaction().SelectMany(x => IAPManager.FixTransaction(x)).ToYieldInstruction();
+		}
+	}
+}
