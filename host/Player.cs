@@ -38,6 +38,7 @@ namespace Host
 			// Scenes whose component is not named like the scene.
 			Engine.Scenes["StartupNotesScene"] = typeof(StartupNoteScene);
 			Engine.Scenes["SmartBeat"] = typeof(SmartBeat.SmartBeatBehaviour);
+			Engine.Scenes["__DebugMenuScene"] = typeof(DebugMenuScene);
 		}
 
 		// The first scene of the build: the boot object with the AppInfo asset pointed at the server stand-in.

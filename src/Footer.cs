@@ -27,7 +27,7 @@ public class Footer : MonoBehaviour
 
 	void Awake()
 	{
-		EventDelegate.Add(MypageButton.onClick, () => SceneManager.ChangeScene("MypageScene"));
+		EventDelegate.Add(MypageButton.onClick, () => SceneManager.ChangeScene("MypageScene", new MypageSceneContext()));
 		EventDelegate.Add(CharacterButton.onClick, () => SceneManager.ChangeScene("CharacterMenuScene"));
 		EventDelegate.Add(QuestButton.onClick, () => SceneManager.ChangeScene("QuestScene"));
 		EventDelegate.Add(GashaButton.onClick, () => SceneManager.ChangeScene("GashaScene"));

@@ -220,25 +220,37 @@ namespace UnityEngine
 
 		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
-		// What the editor would have set: a child object for each null Component/GameObject field, empty arrays and lists.
+		// What the editor would have set: a child object for each null Component/GameObject field, empty arrays and lists,
+		// and a new instance of each [Serializable] class of its own, whose fields are wired the same way.
 		static void Wire(Component c, int depth)
 		{
-			foreach (var f in OwnFields(c.GetType()))
+			Wire(c, c, depth);
+		}
+
+		static void Wire(object target, Component c, int depth)
+		{
+			foreach (var f in OwnFields(target.GetType()))
 			{
-				if (!IsSerialized(f) || f.GetValue(c) != null) continue;
+				if (!IsSerialized(f) || f.GetValue(target) != null) continue;
 				var ft = f.FieldType;
-				if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-				else if (IsList(ft)) f.SetValue(c, Activator.CreateInstance(ft));
+				if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (IsList(ft)) f.SetValue(target, Activator.CreateInstance(ft));
+				else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft))
+				{
+					var value = Activator.CreateInstance(ft, true);
+					f.SetValue(target, value);
+					Wire(value, c, depth);
+				}
 				else if (depth < 3 && (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)))
 				{
 					// A field named ...Prefab refers to a prefab asset, not to a scene object; MessageDialogPrefab carries a MessageDialog.
 					int prefab = f.Name.IndexOf("Prefab");
 					var child = new GameObject(f.Name, prefab >= 0 || c.gameObject.mIsAsset);
 					if (prefab < 0 || c.gameObject.mIsAsset) child.transform.SetParent(c.transform, false);
-					if (ft != typeof(GameObject)) f.SetValue(c, AddComponent(child, ft, depth + 1));
+					if (ft != typeof(GameObject)) f.SetValue(target, AddComponent(child, ft, depth + 1));
 					else
 					{
-						f.SetValue(c, child);
+						f.SetValue(target, child);
 						var carried = prefab > 0 ? ComponentType(f.Name.Substring(0, prefab)) : null;
 						if (carried != null) AddComponent(child, carried, depth + 1);
 					}

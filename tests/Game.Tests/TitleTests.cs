@@ -51,6 +51,7 @@ namespace Game.Tests
 				Start(player);
 
 				Assert.Contains(Engine.RootObjects, o => o.name == "MypageScene");
+				Assert.Contains("Player1\nLv.1\n10\n", player.Screen());
 				Assert.Equal("10000000001", PlayerOption.Load().PlayerID);
 				Assert.NotNull(DataStorage.Temp.Load("MasterCache_MstCardInfo"));
 				Assert.Equal("十字名剣オークレール", MasterData.Get<Data.Gen.MstCardInfo>("1011").mci_name);
@@ -61,7 +62,7 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData("login-hash-key", "", 2)]
+		[InlineData("login-hash-key", "Player1", 2)]
 		[InlineData("another-key", "エラーが発生しました\ncode=90101", 0)]
 		public void TheNextRunLogsTheSamePlayerInWithTheHashOfTheSharedKey(string key, string shown, int schedules)
 		{
@@ -82,7 +83,7 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		[InlineData(true, "")]
+		[InlineData(true, "Player1")]
 		[InlineData(false, "エラーが発生しました\ncode=90103")]
 		public void ATransferCodeMovesThePlayerToANewDeviceAndAWrongOneGetsTheServersError(bool right, string shown)
 		{
