@@ -87,10 +87,10 @@ namespace Host
 			{
 				foreach (var component in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)))
 				{
-					if (component.GetType().Name == target.Substring(0, dot))
+					var method = component.GetType().GetMethod(target.Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+					if (component.GetType().Name == target.Substring(0, dot) && method != null)
 					{
-						component.GetType().GetMethod(target.Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-							.Invoke(component, null);
+						method.Invoke(component, null);
 						return;
 					}
 				}
