@@ -32,7 +32,7 @@ public class Footer : MonoBehaviour
 		EventDelegate.Add(QuestButton.onClick, () => SceneManager.ChangeScene("QuestScene"));
 		EventDelegate.Add(GashaButton.onClick, () => SceneManager.ChangeScene("GashaScene"));
 		EventDelegate.Add(ShopButton.onClick, () => SceneManager.ChangeScene("ShopScene"));
-		EventDelegate.Add(FriendButton.onClick, () => SceneManager.ChangeScene("FriendScene"));
+		EventDelegate.Add(FriendButton.onClick, () => SceneManager.ChangeScene("FriendScene", new FriendSceneContext()));
 		UpdateFriendApprovingCount(0);
 		SetDefenseAlert(false);
 	}

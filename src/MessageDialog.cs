@@ -28,7 +28,7 @@ public class MessageDialog : MonoBehaviour
 	/// <summary>
 	/// ボタンを追加する、colorはボタンのスプライト名
 	/// </summary>
-	public void AddButton(string label, Action onClick, string color)
+	public void AddButton(string label, Action onClick, string color = "bule")
 	{
 		var button = NGUITools.AddChild(Buttons.gameObject);
 		button.name = label;

@@ -24,6 +24,8 @@ namespace GameServer
 				{ "/player/login.php", Login },
 				{ "/quest/get_todays_defense_schedule.php", GetTodaysDefenseSchedule },
 				{ "/card/get_special_card_list.php", GetSpecialCardList },
+				{ "/friend/get_friend_list.php", GetFriendList },
+				{ "/friend/friend_manager.php", FriendManager },
 			};
 		}
 	}

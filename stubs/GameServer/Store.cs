@@ -13,7 +13,7 @@ namespace GameServer
 		public readonly HashSet<string> Nonces = new HashSet<string>();						// issued, not yet used
 		// table name -> { "last_modified": "...", "rows": { id: row } or deeper for the nested tables }
 		public readonly JsonElement Master;
-		long mLastPlayerId = 10000000000;
+		long mLastPlayerId;	// ids are 11 digits with leading zeros, within an int (friend_player_id)
 
 		public Store()
 		{

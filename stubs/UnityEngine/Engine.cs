@@ -233,6 +233,8 @@ namespace UnityEngine
 				{
 					// A field named ...Prefab refers to a prefab asset, not to a scene object; MessageDialogPrefab carries a MessageDialog.
 					int prefab = f.Name.IndexOf("Prefab");
+					// So does a GameObject field named after the component its prefab carries (FriendReleaseDialog).
+					if (prefab < 0 && ft == typeof(GameObject) && ComponentType(f.Name) != null) prefab = f.Name.Length;
 					var child = new GameObject(f.Name, prefab >= 0 || c.gameObject.mIsAsset);
 					if (prefab < 0 || c.gameObject.mIsAsset) child.transform.SetParent(c.transform, false);
 					if (ft != typeof(GameObject)) f.SetValue(c, AddComponent(child, ft, depth + 1));

@@ -37,23 +37,13 @@ namespace WebAPI.Gen
 			public int card_special_skill_level { get; set; }
 			}
 
-			public class Result
+			/// <summary>
+			/// Entries are stored by key; the getter throws KeyNotFoundException for a key that
+			/// was never set, and setting an existing key replaces its entry. A dictionary, so the
+			/// reply's keyed entries are read into it.
+			/// </summary>
+			public class Result : HashResponse<ResultNode>
 			{
-				/// <summary>
-				/// Entries are stored by key; the getter throws KeyNotFoundException for a key that
-				/// was never set, and setting an existing key replaces its entry.
-				/// </summary>
-				private Dictionary<string, ResultNode> _result_node = new Dictionary<string, ResultNode>();
-				public ResultNode this[string key]
-				{
-					set { _result_node[key] = value; }
-					get { return _result_node[key]; }
-				}
-				public IEnumerable<string> Keys
-				{
-					get { return _result_node.Keys; }
-				}
-
 				/// <summary>
 				/// Friends and approvalWait sit beside the keyed entries, so they are not reached
 				/// through the indexer or Keys.
