@@ -14,21 +14,10 @@ namespace GameServer
 		const int FriendOpponentLimit = 91208;
 		const int FriendListEmpty = 91211;		// done, and the list it acted on is empty now (deny, withdraw, release)
 
-		// player id -> the ids of its friends, and of the players it has sent a request to
-		readonly Dictionary<string, HashSet<string>> mFriends = new Dictionary<string, HashSet<string>>();
-		readonly Dictionary<string, HashSet<string>> mApplying = new Dictionary<string, HashSet<string>>();
-
-		static HashSet<string> Of(Dictionary<string, HashSet<string>> table, User user)
-		{
-			HashSet<string> ids;
-			if (!table.TryGetValue(user.PlayerId, out ids)) table[user.PlayerId] = ids = new HashSet<string>();
-			return ids;
-		}
-
 		// The requests waiting for the user's approval.
 		IEnumerable<string> ApprovalWait(User user)
 		{
-			return mStore.Users.Keys.Where(id => Of(mApplying, mStore.Users[id]).Contains(user.PlayerId));
+			return mStore.Users.Values.Where(u => u.Applying.Contains(user.PlayerId)).Select(u => u.PlayerId);
 		}
 
 		// id -> the player and the leader of its selected party, as the client's lists read them
@@ -54,10 +43,10 @@ namespace GameServer
 			User user = req.User;
 			return new Dictionary<string, object>
 			{
-				{ "friend_count", Of(mFriends, user).Count },
+				{ "friend_count", user.Friends.Count },
 				{ "friend_limit", user.Player.friend_capacity },
-				{ "friend_list", Rows(Of(mFriends, user)) },
-				{ "applying_list", Rows(Of(mApplying, user)) },
+				{ "friend_list", Rows(user.Friends) },
+				{ "applying_list", Rows(user.Applying) },
 				{ "approval_wait_list", Rows(ApprovalWait(user)) },
 			};
 		}
@@ -74,7 +63,7 @@ namespace GameServer
 			{
 				throw new ApiError(FriendStatusError, "no such player");
 			}
-			HashSet<string> friends = Of(mFriends, user), applying = Of(mApplying, user), othersApplying = Of(mApplying, other);
+			HashSet<string> friends = user.Friends, applying = user.Applying, othersApplying = other.Applying;
 			IEnumerable<string> actedOn = null;
 			switch (option)
 			{
@@ -85,10 +74,10 @@ namespace GameServer
 				case 2:
 					if (!othersApplying.Contains(user.PlayerId)) throw new ApiError(FriendStatusError, "no such request");
 					if (friends.Count >= user.Player.friend_capacity) throw new ApiError(FriendMyLimit, "friend limit");
-					if (Of(mFriends, other).Count >= other.Player.friend_capacity) throw new ApiError(FriendOpponentLimit, "opponent's friend limit");
+					if (other.Friends.Count >= other.Player.friend_capacity) throw new ApiError(FriendOpponentLimit, "opponent's friend limit");
 					othersApplying.Remove(user.PlayerId);
 					friends.Add(other.PlayerId);
-					Of(mFriends, other).Add(user.PlayerId);
+					other.Friends.Add(user.PlayerId);
 					break;
 				case 3:
 					if (!othersApplying.Remove(user.PlayerId)) throw new ApiError(FriendStatusError, "no such request");
@@ -100,13 +89,17 @@ namespace GameServer
 					break;
 				case 5:
 					if (!friends.Remove(other.PlayerId)) throw new ApiError(FriendStatusError, "not friends");
-					Of(mFriends, other).Remove(user.PlayerId);
+					other.Friends.Remove(user.PlayerId);
 					actedOn = friends;
 					break;
 				default:
 					throw new ApiError(ErrorCodes.BadRequest, "unknown option");
 			}
-			if (actedOn != null && !actedOn.Any()) throw new ApiError(FriendListEmpty, "the list is empty");
+			if (actedOn != null && !actedOn.Any())
+			{
+				mStore.Save();
+				throw new ApiError(FriendListEmpty, "the list is empty");
+			}
 			var result = Rows(applying);
 			result["friends"] = Rows(friends);
 			result["approvalWait"] = ApprovalWait(user).Any() ? Rows(ApprovalWait(user)) : null;

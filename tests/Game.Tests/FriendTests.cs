@@ -47,19 +47,11 @@ namespace Game.Tests
 			return Post(player, "/friend/get_friend_list.php", "session=" + session);
 		}
 
-		// TODO until the title flow is on main: the user made with the client's own API, the footer shown.
+		// Home, after the title.
 		static string Login(Player player)
 		{
-			player.Boot();
-			player.Settle();
-			var nonce = new GetNonce();
-			nonce.Call();
-			Engine.RunFrames(100, () => nonce.isDone);
-			var user = new CreateUser("me", 1, nonce.result.nonce_data);
-			user.Call();
-			Engine.RunFrames(100, () => user.isDone);
-			CommonUI.Instance.Footer.gameObject.SetActive(true);
-			return user.result.player_id;
+			TitleTests.Start(player);
+			return PlayerData.PlayerId;
 		}
 
 		static void Tap(Player player, params string[] targets)
@@ -205,7 +197,7 @@ namespace Game.Tests
 				Assert.NotNull(Object.FindObjectOfType<MessageDialog>());
 
 				Tap(player, "MessageDialog.Close");
-				Assert.Equal("MainThreadDispatcher, NotificationManager, CommonUI, SoundManager, FriendScene", player.Scenes());
+				Assert.EndsWith(", FriendScene", player.Scenes());
 				Tap(player, tab);
 				Assert.Empty(Banners());
 			}
