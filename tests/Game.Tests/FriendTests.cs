@@ -5,7 +5,6 @@ using System.Text.Json;
 using Host;
 using UnityEngine;
 using WebAPI;
-using WebAPI.Gen;
 using Xunit;
 
 namespace Game.Tests
