@@ -33,6 +33,15 @@ public class BackButton : MonoBehaviour
 		});
 	}
 
+	/// <summary>
+	/// シーンを破棄したら、そのシーンの登録を外す
+	/// </summary>
+	public void Clear()
+	{
+		mEntries.Clear();
+		Refresh();
+	}
+
 	void Refresh()
 	{
 		gameObject.SetActive(mEntries.Count > 0 && mEntries[mEntries.Count - 1].showButton);

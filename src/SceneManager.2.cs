@@ -29,6 +29,7 @@ public static partial class SceneManager
                 yield return scene.Unload();
                 yield return scene.Dispose();
             }
+            CommonUI.BackButton.Clear();
 
             yield return LoadLevel(nextScene);
 

@@ -32,6 +32,24 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AChangeDropsTheBackButtonCallbacksOfTheScenesItUnloads()
+		{
+			using (var player = new Player())
+			{
+				player.Boot();
+				player.Settle();
+				bool called = false;
+				CommonUI.BackButton.AddCallback(() => called = true);
+				SceneManager.ChangeScene("SceneA");
+				player.Settle();
+
+				Assert.False(CommonUI.BackButton.gameObject.activeSelf);
+				CommonUI.BackButton.SendMessage("OnClick");
+				Assert.False(called);
+			}
+		}
+
 		public static IEnumerable<object[]> Errors()
 		{
 			yield return new object[] { new WebAPIException("", 0, 0, true), "更新データがあります。\nタイトル画面へ戻ります。" };
