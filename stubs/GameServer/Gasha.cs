@@ -30,9 +30,6 @@ namespace GameServer
 			{ 2, new Gasha { Id = 2, Title = "Box draw 1", Cost = 3, CostType = 1, Box = true, Order = 2 } },
 		};
 
-		// The cards each user still has in each box gasha, by player id and gasha id.
-		readonly Dictionary<string, Dictionary<int, List<int>>> mBoxes = new Dictionary<string, Dictionary<int, List<int>>>();
-
 		// Ends the gasha's period now: it leaves the list and its draws get error 91302.
 		public void EndGasha(int id)
 		{
@@ -46,10 +43,8 @@ namespace GameServer
 
 		List<int> BoxOf(User user, Gasha gasha)
 		{
-			Dictionary<int, List<int>> boxes;
-			if (!mBoxes.TryGetValue(user.PlayerId, out boxes)) mBoxes[user.PlayerId] = boxes = new Dictionary<int, List<int>>();
 			List<int> box;
-			if (!boxes.TryGetValue(gasha.Id, out box)) boxes[gasha.Id] = box = MasterCardIds();
+			if (!user.Boxes.TryGetValue(gasha.Id, out box)) user.Boxes[gasha.Id] = box = MasterCardIds();
 			return box;
 		}
 

@@ -111,6 +111,7 @@ namespace GameServer
 		public Dictionary<int, int> Items = new Dictionary<int, int>();				// item id -> count
 		public HashSet<string> Friends = new HashSet<string>();						// player ids
 		public HashSet<string> Applying = new HashSet<string>();					// player ids it sent a friend request to
+		public Dictionary<int, List<int>> Boxes = new Dictionary<int, List<int>>();	// box gasha id -> the card ids still in the box
 		[JsonInclude] int mLastCardId;
 
 		// Returns the user's id of the new card.
