@@ -31,7 +31,7 @@ public class Footer : MonoBehaviour
 		EventDelegate.Add(CharacterButton.onClick, () => SceneManager.ChangeScene("CharacterMenuScene"));
 		EventDelegate.Add(QuestButton.onClick, () => SceneManager.ChangeScene("QuestScene"));
 		EventDelegate.Add(GashaButton.onClick, () => SceneManager.ChangeScene("GashaScene"));
-		EventDelegate.Add(ShopButton.onClick, () => SceneManager.ChangeScene("ShopScene"));
+		EventDelegate.Add(ShopButton.onClick, () => SceneManager.ChangeScene("ShopScene", new ShopSceneContext()));
 		EventDelegate.Add(FriendButton.onClick, () => SceneManager.ChangeScene("FriendScene"));
 		UpdateFriendApprovingCount(0);
 		SetDefenseAlert(false);

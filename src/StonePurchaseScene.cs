@@ -94,73 +94,43 @@ public class StonePurchaseScene : MonoBehaviour
 
 	private IEnumerator GetProductsAndBuildBanners()
 	{
-		using (new MessageFilter())
+		using (CommonUI.UILock())
 		{
 			var req = new GetChargesStoneList();
-			// Platform code sent to the server: 0 for App Store builds, 1 otherwise.
-			req.Param.platform = (Utility.IsAppStoreBuild()) ? 0 : 1;
-			yield return req.RunOn(Server.PaymentStone);
+			req.Call();
+			while (!req.isDone) yield return null;
 
-			if (req.Error != null)
+			if (req.error != null)
 			{
 				// An error that still comes with a result is shown to the player as a message; one
-				// without a result goes to the shared error handler, which may resend.
-				if (req.Result != null)
+				// without a result goes to the shared error handler.
+				if (req.result != null)
 				{
-					yield return MessageWindow.Show(req.Error.message);
-
-					// The root is hidden for a frame before checking whether to leave the shop or
-					// show it again.
-					gameObject.transform.root.gameObject.SetActive(false);
-
-					yield return null;
-
-					if (AgeConfirmationScene.GetIsReturn())
-					{
-						ShopMenuBase.Close<StonePurchaseScene>(ref mScene, this.gameObject, mOnClose);
-					}
-					else
-					{
-						gameObject.transform.root.gameObject.SetActive(true);
-					}
+					bool isClosed = false;
+					CommonUI.OpenErrorDialog(req.error.Message, "OK", () => isClosed = true);
+					while (!isClosed) yield return null;
 
 					yield break;
 				}
 				else
 				{
-					Server.HandleWebAPIError(req.Error, isResend: true);
+					SceneManager.ErrorHandler(req.error);
 					yield break;
 				}
 			}
 
-			WebAPIException storeEror = null;
 			// Store product details are requested for every product id in the server list.
-			string[] iapIDs = req.Result.Select(x => x.Value.product_id).ToArray();
+			string[] iapIDs = req.result.disp_list.Select(x => x.Value.product_id).ToArray();
 
-			var query = new BatchLoadings();
-			LazyTask<List<IAPProduct>> productRequest = query.Add(IAPManager.Instance.GetProducts(iapIDs));
+			LazyTask<List<IAPProduct>> productRequest = IAPManager.RequestProductData(iapIDs).ToLazyTask();
 
-			yield return StartCoroutine(query.RunOn(errorFeedback: e => {
-				storeEror = e;
-			}));
-
-			gameObject.transform.root.gameObject.SetActive(false);
-
-			yield return null;
-
-			if (AgeConfirmationScene.GetIsReturn())
-			{
-				ShopMenuBase.Close<StonePurchaseScene>(ref mScene, this.gameObject, mOnClose);
-			}
-			else
-			{
-				gameObject.transform.root.gameObject.SetActive(true);
-			}
+			yield return productRequest.Start();
+			Exception storeEror = productRequest.Exception;
 
 			if (storeEror != null)
 			{
-				// Store errors are reported without resend, and no banners are built.
-				Server.HandleWebAPIError(storeEror, isResend: false);
+				// Store errors go to the shared error handler, and no banners are built.
+				SceneManager.ErrorHandler(storeEror);
 				yield break;
 			}
 
@@ -175,7 +145,7 @@ public class StonePurchaseScene : MonoBehaviour
 
 			// Offers are ordered by their numeric key, so a key that is not an integer makes
 			// int.Parse throw.
-			foreach (var item in req.Result.OrderBy(x => int.Parse(x.Key)).Select((data, index) => new { data, index }))
+			foreach (var item in req.result.disp_list.OrderBy(x => int.Parse(x.Key)).Select((data, index) => new { data, index }))
 			{
 				var banner = Instantiate(this.BannerPrefab) as GameObject;
 				banner.transform.parent = uiGrid.transform;
@@ -187,7 +157,7 @@ public class StonePurchaseScene : MonoBehaviour
 				var stonePurchaseBanner = banner.GetComponent<StonePurchaseBanner>();
 				stonePurchaseBanner.webAPICharge = item.data;
 				// Stays null when the store returned no product with this id.
-				stonePurchaseBanner.product = productRequest.Result.Find(_ => _.Id == item.data.Value.product_id);
+				stonePurchaseBanner.product = productRequest.Result.Find(_ => _.ProductID == item.data.Value.product_id);
 
 				spawnedObjects[item.index] = banner;
 			}
@@ -195,7 +165,8 @@ public class StonePurchaseScene : MonoBehaviour
 			uiGrid.enabled = true;
 
 			UIScrollView uiScrollView = scrollView.GetComponentInChildren<UIScrollView>();
-			yield return scrollView.Build(spawnedObjects, uiGrid, uiScrollView);
+			uiGrid.Reposition();
+			uiScrollView.ResetPosition();
 			this.mIsInit = true;
 
 			if (storeEror == null)

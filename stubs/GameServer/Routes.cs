@@ -24,6 +24,9 @@ namespace GameServer
 				{ "/player/login.php", Login },
 				{ "/quest/get_todays_defense_schedule.php", GetTodaysDefenseSchedule },
 				{ "/card/get_special_card_list.php", GetSpecialCardList },
+				{ "/shop/get_charges_stone_list.php", GetChargesStoneList },
+				{ "/shop/buy_charges_stone.php", BuyChargesStone },
+				{ "/exchange/exchange_stone.php", ExchangeStone },
 			};
 		}
 	}

@@ -11,6 +11,7 @@ namespace GameServer
 		public readonly Dictionary<string, User> Users = new Dictionary<string, User>();		// by player id
 		public readonly Dictionary<string, User> Sessions = new Dictionary<string, User>();	// by session id
 		public readonly HashSet<string> Nonces = new HashSet<string>();						// issued, not yet used
+		public readonly HashSet<string> Orders = new HashSet<string>();						// store orders already credited
 		// table name -> { "last_modified": "...", "rows": { id: row } or deeper for the nested tables }
 		public readonly JsonElement Master;
 		long mLastPlayerId = 10000000000;

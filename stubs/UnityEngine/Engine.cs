@@ -231,7 +231,8 @@ namespace UnityEngine
 				else if (IsList(ft)) f.SetValue(c, Activator.CreateInstance(ft));
 				else if (depth < 3 && (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)))
 				{
-					// A field named ...Prefab refers to a prefab asset, not to a scene object; MessageDialogPrefab carries a MessageDialog.
+					// A field named ...Prefab refers to a prefab asset, not to a scene object; MessageDialogPrefab carries a MessageDialog,
+					// and StonePurchaseScene's BannerPrefab, with no Banner class, a StonePurchaseBanner.
 					int prefab = f.Name.IndexOf("Prefab");
 					var child = new GameObject(f.Name, prefab >= 0 || c.gameObject.mIsAsset);
 					if (prefab < 0 || c.gameObject.mIsAsset) child.transform.SetParent(c.transform, false);
@@ -239,7 +240,7 @@ namespace UnityEngine
 					else
 					{
 						f.SetValue(c, child);
-						var carried = prefab > 0 ? ComponentType(f.Name.Substring(0, prefab)) : null;
+						var carried = prefab > 0 ? ComponentType(f.Name.Substring(0, prefab)) ?? ComponentType(c.GetType().Name.Replace("Scene", "") + f.Name.Substring(0, prefab)) : null;
 						if (carried != null) AddComponent(child, carried, depth + 1);
 					}
 				}
