@@ -16,6 +16,8 @@ public class ShopScene : MonoBehaviour, IScene<ShopSceneContext>
 
 	public IEnumerator Init()
 	{
+		CommonUI.Instance.Header.gameObject.SetActive(true);
+		CommonUI.Instance.Footer.gameObject.SetActive(true);
 		yield break;
 	}
 

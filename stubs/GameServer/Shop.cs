@@ -44,7 +44,8 @@ namespace GameServer
 				throw new ApiError(ErrorCodes.ReceiptMismatch, "unreadable receipt");
 			}
 			if (receiptProduct != productId) throw new ApiError(ErrorCodes.ReceiptMismatch, "the receipt is for another product");
-			if (!mStore.Orders.Add(order)) throw new ApiError(ErrorCodes.UsedReceipt, "the order is already credited");
+			if (mStore.Users.Values.Any(x => x.Orders.Contains(order))) throw new ApiError(ErrorCodes.UsedReceipt, "the order is already credited");
+			user.Orders.Add(order);
 			user.Player.stones += pack.num;
 			return new Dictionary<string, object> { { "stones", user.Player.stones } };
 		}

@@ -12,7 +12,6 @@ namespace GameServer
 		public readonly Dictionary<string, User> Users = new Dictionary<string, User>();		// by player id
 		public readonly Dictionary<string, User> Sessions = new Dictionary<string, User>();	// by session id
 		public readonly HashSet<string> Nonces = new HashSet<string>();						// issued, not yet used
-		public readonly HashSet<string> Orders = new HashSet<string>();						// store orders already credited
 		// table name -> { "last_modified": "...", "rows": { id: row } or deeper for the nested tables }
 		public readonly JsonElement Master;
 		public readonly Dictionary<string, DateTime> MasterModified = new Dictionary<string, DateTime>();	// tables updated since master.json
@@ -110,6 +109,7 @@ namespace GameServer
 		public Dictionary<int, CardRow> Cards = new Dictionary<int, CardRow>();		// by the user's card id
 		public Dictionary<int, PartyRow> Parties = new Dictionary<int, PartyRow>();
 		public Dictionary<int, int> Items = new Dictionary<int, int>();				// item id -> count
+		public HashSet<string> Orders = new HashSet<string>();						// store orders credited to this user
 		[JsonInclude] int mLastCardId;
 
 		// Returns the user's id of the new card.
