@@ -102,21 +102,9 @@ public class StonePurchaseScene : MonoBehaviour
 
 			if (req.error != null)
 			{
-				// An error that still comes with a result is shown to the player as a message; one
-				// without a result goes to the shared error handler.
-				if (req.result != null)
-				{
-					bool isClosed = false;
-					CommonUI.OpenErrorDialog(req.error.Message, "OK", () => isClosed = true);
-					while (!isClosed) yield return null;
-
-					yield break;
-				}
-				else
-				{
-					SceneManager.ErrorHandler(req.error);
-					yield break;
-				}
+				// Errors go to the shared error handler, as with every GenAPI call.
+				SceneManager.ErrorHandler(req.error);
+				yield break;
 			}
 
 			// Store product details are requested for every product id in the server list.

@@ -69,6 +69,19 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AListTheServerCannotGiveEndsInTheErrorDialog()
+		{
+			using (var player = new Player())
+			{
+				OpenShop(player);
+				player.Server.Down = true;
+				Step(player, "ShopScene.OnClickStonePurchase");
+				Assert.Contains("エラーが発生しました\ncode=503\n[タイトルに戻る]", player.Screen());
+				Assert.Empty(Object.FindObjectsOfType<StonePurchaseBanner>());
+			}
+		}
+
 		// Paid at the store but not consumed (the stand-in answers the buy unpaid): the next start resumes it,
 		// and the server credits the receipt only if it is for the product bought.
 		[Theory]
