@@ -52,7 +52,7 @@ namespace Game.Tests
 
 				Assert.Contains(Engine.RootObjects, o => o.name == "MypageScene");
 				Assert.Contains("Player1\nLv.1\n10\n", player.Screen());
-				Assert.Equal("10000000001", PlayerOption.Load().PlayerID);
+				Assert.Equal("00000000001", PlayerOption.Load().PlayerID);
 				Assert.NotNull(DataStorage.Temp.Load("MasterCache_MstCardInfo"));
 				Assert.Equal("十字名剣オークレール", MasterData.Get<Data.Gen.MstCardInfo>("1011").mci_name);
 				Assert.Equal(2, PlayerData.Card.Count);
@@ -72,7 +72,7 @@ namespace Game.Tests
 				{
 					Start(second);
 					Assert.Contains(shown, second.Screen());
-					Assert.Equal("10000000001", PlayerOption.Load().PlayerID);
+					Assert.Equal("00000000001", PlayerOption.Load().PlayerID);
 					Assert.Equal(schedules, PlayerData.DefenseSchedule.Count);
 				});
 			}
@@ -98,13 +98,13 @@ namespace Game.Tests
 				player.Settle();
 
 				var title = UnityEngine.Object.FindObjectOfType<TitleScene>();
-				title.TransferPlayerID.value = "10000000001";
+				title.TransferPlayerID.value = "00000000001";
 				title.TransferCode.value = right ? api.result.transfer_code : "00000000000";
 				player.Tap("TransferButton");
 				player.Settle();
 
 				Assert.Contains(shown, player.Screen());
-				Assert.Equal(right ? "10000000001" : "", PlayerOption.Load().PlayerID);
+				Assert.Equal(right ? "00000000001" : "", PlayerOption.Load().PlayerID);
 			}
 		}
 	}
