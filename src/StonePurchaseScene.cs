@@ -115,6 +115,11 @@ public class StonePurchaseScene : MonoBehaviour
 			yield return productRequest.Start();
 			Exception storeEror = productRequest.Exception;
 
+			if (AgeConfirmationScene.GetIsReturn())
+			{
+				ShopMenuBase.Close<StonePurchaseScene>(ref mScene, this.gameObject, mOnClose);
+			}
+
 			if (storeEror != null)
 			{
 				// Store errors go to the shared error handler, and no banners are built.
