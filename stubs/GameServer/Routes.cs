@@ -26,16 +26,13 @@ namespace GameServer
 				{ "/card/get_special_card_list.php", GetSpecialCardList },
 				{ "/friend/get_friend_list.php", GetFriendList },
 				{ "/friend/friend_manager.php", FriendManager },
-<<<<<<< HEAD
+				{ "/shop/get_charges_stone_list.php", GetChargesStoneList },
+				{ "/shop/buy_charges_stone.php", BuyChargesStone },
+				{ "/exchange/exchange_stone.php", ExchangeStone },
 				{ "/gasha/get_gasha_list.php", GetGashaList },
 				{ "/gasha/get_gasha_prize_list.php", GetGashaPrizeList },
 				{ "/gasha/exec_gasha.php", ExecGasha },
 				{ "/gasha/reset_box_gasha.php", ResetBoxGasha },
-=======
-				{ "/shop/get_charges_stone_list.php", GetChargesStoneList },
-				{ "/shop/buy_charges_stone.php", BuyChargesStone },
-				{ "/exchange/exchange_stone.php", ExchangeStone },
->>>>>>> main
 			};
 		}
 	}
