@@ -8,7 +8,7 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		const int NotEnoughCost = 91301;
+		const int MedalShortage = 91301;
 		const int GashaClosed = 91302;
 		const int BoxEmpty = 91303;
 
@@ -126,7 +126,8 @@ namespace GameServer
 			User user = req.User;
 			Gasha gasha = OpenGasha(req);
 			PlayerInfo p = user.Player;
-			if ((gasha.CostType == 1 ? p.stones : p.medal) < gasha.Cost) throw new ApiError(NotEnoughCost, "not enough " + (gasha.CostType == 1 ? "stones" : "medals"));
+			if (gasha.CostType == 1 && p.stones < gasha.Cost) throw new ApiError(ErrorCodes.StoneShortage, "not enough stones");
+			if (gasha.CostType == 2 && p.medal < gasha.Cost) throw new ApiError(MedalShortage, "not enough medals");
 			List<int> pool = gasha.Box ? BoxOf(user, gasha) : MasterCardIds();
 			if (pool.Count == 0) throw new ApiError(BoxEmpty, "the box is empty");
 			if (gasha.CostType == 1) p.stones -= gasha.Cost;
