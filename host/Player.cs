@@ -38,6 +38,8 @@ namespace Host
 			// Scenes whose component is not named like the scene.
 			Engine.Scenes["StartupNotesScene"] = typeof(StartupNoteScene);
 			Engine.Scenes["SmartBeat"] = typeof(SmartBeat.SmartBeatBehaviour);
+			Engine.Scenes["__DebugBootMenuScene"] = typeof(DebugBootMenuScene);
+			Engine.Scenes["__DebugUIScene"] = typeof(DebugUIScene);
 			Engine.Scenes["__DebugMenuScene"] = typeof(DebugMenuScene);
 		}
 

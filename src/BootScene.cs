@@ -22,6 +22,14 @@ public class BootScene : MonoBehaviour
 		AppInfo.info = appInfo;
 		WebAPI.WebAPIConf.ServerPath = appInfo.APIServer;
 		WebAPI.WebAPIConf.StorageServerPath = appInfo.S3Server;
+#if UNITY_EDITOR || UNITY_DEBUG || BUILD_TYPE_DEBUG || BUILD_TYPE_DEVELOPMENT
+		// 開発ビルドはデバッグ起動メニューで接続先などを選んでから起動する
+		if (Debug.isDebugBuild)
+		{
+			DebugBootMenuScene.Open(Boot);
+			return;
+		}
+#endif
 		Boot();
 	}
 

@@ -19,6 +19,31 @@ namespace WebAPI
 		public static string StorageServerPath;
 
 		/// <summary>
+		/// アセットをアセットバンドルでなくリソースから読み込む(デバッグ起動メニューで選ぶ)
+		/// </summary>
+		public static bool UseResources;
+
+		/// <summary>
+		/// リクエストの形式(デバッグ起動メニューで選ぶ)
+		/// </summary>
+		public enum ContentType
+		{
+			Form,
+			Msgpack
+		}
+		public static ContentType contentType;
+
+		/// <summary>
+		/// レスポンスの形式(デバッグ起動メニューで選ぶ)
+		/// </summary>
+		public enum ViewType
+		{
+			Json,
+			Msgpack
+		}
+		public static ViewType viewType;
+
+		/// <summary>
 		/// ログインの認証ハッシュに混ぜる鍵、サーバーと共有する
 		/// </summary>
 		public static string LoginHashKey = "login-hash-key";

@@ -63,6 +63,9 @@ namespace UnityEngine
 	// Goes to Engine.Log and to the callback of Application.RegisterLogCallback.
 	public static class Debug
 	{
+		// A development build: the host plays a release build unless a test says otherwise.
+		public static bool isDebugBuild { get; set; }
+
 		public static void Log(object message) { Emit(message, LogType.Log, ""); }
 		public static void LogWarning(object message) { Emit(message, LogType.Warning, "Warning: "); }
 		public static void LogError(object message) { Emit(message, LogType.Error, "Error: "); }
