@@ -47,11 +47,11 @@ public class TitleScene : MonoBehaviour
 			PlayerData.Reset();
 			yield return account.ToYieldInstruction();
 			yield return MasterDataManager.Init().ToYieldInstruction();
+			// 購入処理の再開、付与されたストーンは次のプレイヤー情報に入る
+			yield return IAPManager.InitAndResumeTransaction().SelectMany(x => IAPManager.FixTransaction(x)).ToYieldInstruction();
 			yield return PlayerDataManager.GetInfo(PlayerDataManager.InfoKey.Player, PlayerDataManager.InfoKey.Card, PlayerDataManager.InfoKey.Party, PlayerDataManager.InfoKey.Item).ToYieldInstruction();
 			yield return PlayerDataManager.GetDefenseSchedule().ToYieldInstruction();
 			yield return CardSpecialForce.Init().ToYieldInstruction();
-			// 購入処理の再開
-			yield return IAPManager.InitAndResumeTransaction().SelectMany(x => IAPManager.FixTransaction(x)).ToYieldInstruction();
 		}
 	}
 }
