@@ -243,15 +243,18 @@ namespace UnityEngine
 				}
 				else if (depth < 3 && (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)))
 				{
-					// A field named ...Prefab refers to a prefab asset, not to a scene object; MessageDialogPrefab carries a MessageDialog.
+					// A field named ...Prefab refers to a prefab asset, not to a scene object; MessageDialogPrefab carries a MessageDialog,
+					// and StonePurchaseScene's BannerPrefab, with no Banner class, a StonePurchaseBanner.
 					int prefab = f.Name.IndexOf("Prefab");
+					// So does a GameObject field named after the component its prefab carries (FriendReleaseDialog).
+					if (prefab < 0 && ft == typeof(GameObject) && ComponentType(f.Name) != null) prefab = f.Name.Length;
 					var child = new GameObject(f.Name, prefab >= 0 || c.gameObject.mIsAsset);
 					if (prefab < 0 || c.gameObject.mIsAsset) child.transform.SetParent(c.transform, false);
 					if (ft != typeof(GameObject)) f.SetValue(target, AddComponent(child, ft, depth + 1));
 					else
 					{
 						f.SetValue(target, child);
-						var carried = prefab > 0 ? ComponentType(f.Name.Substring(0, prefab)) : null;
+						var carried = prefab > 0 ? ComponentType(f.Name.Substring(0, prefab)) ?? ComponentType(c.GetType().Name.Replace("Scene", "") + f.Name.Substring(0, prefab)) : null;
 						if (carried != null) AddComponent(child, carried, depth + 1);
 					}
 				}
