@@ -11,6 +11,8 @@ public class MypageScene : MonoBehaviour, IScene<MypageSceneContext>
 	public UILabel PlayerLevel;
 	public UILabel Stones;
 
+	public UIButton FriendMenuButton;
+	public UIButton ShopMenuButton;
 	public UIButton CharacterMenuButton;
 	public UIButton DebugMenuButton;
 
@@ -28,6 +30,8 @@ public class MypageScene : MonoBehaviour, IScene<MypageSceneContext>
 		PlayerLevel.text = string.Format("Lv.{0}", status.Level);
 		Stones.text = status.Stones.ToString();
 
+		EventDelegate.Add(FriendMenuButton.onClick, () => SceneManager.ChangeScene("FriendScene", new FriendSceneContext()));
+		EventDelegate.Add(ShopMenuButton.onClick, () => SceneManager.ChangeScene("ShopScene", new ShopSceneContext()));
 		EventDelegate.Add(CharacterMenuButton.onClick, () => SceneManager.ChangeScene("CharacterMenuScene"));
 #if UNITY_EDITOR || UNITY_DEBUG || BUILD_TYPE_DEBUG || BUILD_TYPE_DEVELOPMENT
 		EventDelegate.Add(DebugMenuButton.onClick, DebugMenuScene.Open);

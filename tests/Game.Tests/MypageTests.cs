@@ -13,11 +13,11 @@ namespace Game.Tests
 			{
 				TitleTests.Start(player);
 				Assert.Contains("[MypageButton]", player.Screen());
-				Assert.Contains("Player1\nLv.1\n10\n[CharacterMenuButton]\n[DebugMenuButton]\n", player.Screen());
+				Assert.Contains("Player1\nLv.1\n10\n[FriendMenuButton]\n[ShopMenuButton]\n[CharacterMenuButton]\n[DebugMenuButton]\n", player.Screen());
 
-				player.Tap("CharacterMenuButton");
+				player.Tap("ShopMenuButton");
 				player.Settle();
-				Assert.Contains(Engine.RootObjects, o => o.name == "CharacterMenuScene");
+				Assert.Contains(Engine.RootObjects, o => o.name == "ShopScene");
 
 				PlayerData.Status.Stones = 25;
 				player.Tap("MypageButton");
