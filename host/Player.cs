@@ -19,7 +19,7 @@ namespace Host
 		public Player()
 		{
 			Engine.Reset();
-			Server = GameServer.Server.Start(0);
+			Server = GameServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "assets"));
 			DataPath = Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataPath);
 			Application.persistentDataPath = Path.Combine(DataPath, "persistent");

@@ -75,9 +75,10 @@ public static class BinUtil
 			var decryptor = GetFilter().CreateDecryptor(key, iv);
 			using( var mem = new MemoryStream(data) ){
 				using( var stream = new CryptoStream( mem, decryptor, CryptoStreamMode.Read ) ){
-					var decrypt = new byte[data.Length];
-					stream.Read(decrypt,0, decrypt.Length);
-					return decrypt;
+					// Readは一度に全部を返すとは限らない
+					var decrypt = new MemoryStream();
+					stream.CopyTo(decrypt);
+					return decrypt.ToArray();
 				}
 			}
 		}

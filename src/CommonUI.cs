@@ -48,6 +48,8 @@ public class CommonUI : MonoBehaviour
 	GameObject LoadingIndicator;
 	[SerializeField]
 	GameObject InputBlocker;
+	[SerializeField]
+	UILabel LoadingProgress;
 
 	/// <summary>
 	/// 戻るボタン、ヘッダーにある
@@ -59,6 +61,7 @@ public class CommonUI : MonoBehaviour
 
 	int mLoadingCount;
 	int mLockCount;
+	AssetLoader mAssetLoader;
 
 	void Awake()
 	{
@@ -98,6 +101,25 @@ public class CommonUI : MonoBehaviour
 				ui.Footer.gameObject.SetActive(footerShown);
 			}
 		});
+	}
+
+	/// <summary>
+	/// ローディング表示にアセットの読み込みの進み具合を出す
+	/// </summary>
+	public static void SetAssetLoaderToLoading(AssetLoader loader)
+	{
+		Instance.mAssetLoader = loader;
+	}
+
+	void Update()
+	{
+		// ローディング表示中で読み込み中の間だけ出す
+		var loading = LoadingIndicator.activeSelf && mAssetLoader != null && !mAssetLoader.isDone;
+		LoadingProgress.gameObject.SetActive(loading);
+		if (loading)
+		{
+			LoadingProgress.text = string.Format("{0}%", (int)(mAssetLoader.progress * 100));
+		}
 	}
 
 	/// <summary>

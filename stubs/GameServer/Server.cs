@@ -46,6 +46,7 @@ namespace GameServer
 			var server = new Server();
 			server.mAssetRoot = assetRoot != null && Directory.Exists(assetRoot) ? Path.GetFullPath(assetRoot) : null;
 			server.mRoutes = server.Routes();
+			server.MakeBundles();
 			for (int tries = 0; ; tries++)
 			{
 				int p = port != 0 ? port : FreePort();
@@ -128,7 +129,7 @@ namespace GameServer
 			}
 			if (!path.EndsWith(".php"))
 			{
-				SendFile(context.Response, Uri.UnescapeDataString(path));
+				if (!SendStorage(context.Response, Uri.UnescapeDataString(path))) SendFile(context.Response, Uri.UnescapeDataString(path));
 				return;
 			}
 			Func<Request, Dictionary<string, object>> handler;

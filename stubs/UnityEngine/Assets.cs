@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's assets (Texture, Texture2D, TextAsset, AudioClip, Font, Material), Resources, AssetBundle and Caching: blank placeholders (engine stand-in).
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -87,11 +88,15 @@ namespace UnityEngine
 		}
 	}
 
-	// Versions downloaded by WWW.LoadFromCacheOrDownload in this run.
+	// Files downloaded by WWW.LoadFromCacheOrDownload, kept under the cache path; as in Unity, a file is known by its name and version only.
 	public static class Caching
 	{
-		internal static readonly HashSet<string> sCached = new HashSet<string>();
+		internal static string PathOf(string url, int version)
+		{
+			string path = new Uri(url).AbsolutePath;
+			return Path.Combine(Application.temporaryCachePath, "Caching", Uri.UnescapeDataString(path.Substring(path.LastIndexOf('/') + 1)) + "." + version);
+		}
 
-		public static bool IsVersionCached(string url, int version) { return sCached.Contains(url + "#" + version); }
+		public static bool IsVersionCached(string url, int version) { return File.Exists(PathOf(url, version)); }
 	}
 }

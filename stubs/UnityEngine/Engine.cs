@@ -71,7 +71,6 @@ namespace UnityEngine
 			Coroutines.sRunning.Clear();
 			WWW.AbortAll();
 			Scenes.Clear();
-			Caching.sCached.Clear();
 			FrameCount = 0;
 			Time.Reset();
 			Random.Reseed();

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's WWW and WWWForm: real HTTP through HttpClient; answers come in between frames (engine stand-in).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -35,19 +36,24 @@ namespace UnityEngine
 
 		readonly CancellationTokenSource mCancel = new CancellationTokenSource();
 		readonly Task<Answer> mTask;
-		readonly string mCacheKey;
+		readonly string mCachePath;
+		readonly uint mCrc;
 		Answer mAnswer;
 		AssetBundle mBundle;
 
-		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.Data, null) { }
+		public WWW(string url) : this(url, null, null, 0) { }
+		public WWW(string url, WWWForm form) : this(url, form.Data, null, 0) { }
 
-		WWW(string url, byte[] postData, string cacheKey)
+		WWW(string url, byte[] postData, string cachePath, uint crc)
 		{
 			this.url = url;
-			mCacheKey = cacheKey;
+			mCachePath = cachePath;
+			mCrc = crc;
 			var token = mCancel.Token;
-			mTask = Task.Run(() => Fetch(url, postData, token));
+			if (cachePath != null && File.Exists(cachePath))
+				mTask = Task.FromResult(new Answer { Bytes = File.ReadAllBytes(cachePath), Headers = new Dictionary<string, string>() });
+			else
+				mTask = Task.Run(() => Fetch(url, postData, token));
 			sInFlight.Add(this);
 		}
 
@@ -97,7 +103,21 @@ namespace UnityEngine
 				mAnswer = new Answer { Bytes = new byte[0], Error = "Request timeout", Headers = new Dictionary<string, string>() };
 			}
 			sInFlight.Remove(this);
-			if (mCacheKey != null && mAnswer.Error == null) Caching.sCached.Add(mCacheKey);
+			if (mCachePath != null && mAnswer.Error == null && !File.Exists(mCachePath)) Cache();
+		}
+
+		// A download is checked against the crc given (0: none), as Unity does, and then kept in the cache.
+		void Cache()
+		{
+			var crc = new Ionic.Crc.CRC32();
+			crc.SlurpBlock(mAnswer.Bytes, 0, mAnswer.Bytes.Length);
+			if (mCrc != 0 && (uint)crc.Crc32Result != mCrc)
+			{
+				mAnswer.Error = string.Format("CRC Mismatch. Provided {0}, calculated {1} from data. Will not load AssetBundle", mCrc, (uint)crc.Crc32Result);
+				return;
+			}
+			Directory.CreateDirectory(Path.GetDirectoryName(mCachePath));
+			File.WriteAllBytes(mCachePath, mAnswer.Bytes);
 		}
 
 		public string url { get; private set; }
@@ -138,7 +158,7 @@ namespace UnityEngine
 
 		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, null, url + "#" + version); }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return LoadFromCacheOrDownload(url, version); }
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return LoadFromCacheOrDownload(url, version, 0); }
+		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url, null, Caching.PathOf(url, version), crc); }
 	}
 }
