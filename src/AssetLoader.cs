@@ -43,6 +43,10 @@ public class AssetLoader : IDisposable , IAsyncTask
 	/// (0f,1f)
 	/// </summary>
 	public float progress { get; private set; }
+	/// <summary>
+	/// Bundles of this loader only that are read from another bundle: bundle key -> bundle key.
+	/// </summary>
+	public IDictionary<string, string> preferenceChangeAB { get; set; }
 	#endregion
 
 
@@ -360,7 +364,7 @@ public class AssetLoader : IDisposable , IAsyncTask
 	
 	IEnumerator LoadFromAssetBundle(string groupKey ,AssetProfile[] profiles, IDictionary<AssetProfile, Type> types, Action<float> progress)
 	{
-		var groupProfile = new AssetProfile(groupKey);
+		var groupProfile = new AssetProfile(preferenceChangeAB != null && preferenceChangeAB.ContainsKey(groupKey) ? preferenceChangeAB[groupKey] : groupKey);
 
 		byte[] bundleSource = null;
 		

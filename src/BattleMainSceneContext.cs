@@ -436,7 +436,7 @@ public class BattleMainSceneContext : ISceneContext
 	// アセットバンドルを読み込み
 	protected IEnumerator LoadAssetBundle()
 	{
-		// The using block disposes the loader only after StartLoad has finished, because the yield
+		// The using block disposes the loader only after the load has finished, because the yield
 		// is inside it.
 		using (var AssetLoader = new AssetLoader())
 		{
@@ -470,7 +470,9 @@ public class BattleMainSceneContext : ISceneContext
 			foreach(var path in mEnemyVoicePathList) if (!string.IsNullOrEmpty(path)) AssetLoader.Add(path);
 
 			// 読み込み
-			yield return AssetLoader.StartLoad();
+			AssetLoader.Load();
+			while (!AssetLoader.isDone) yield return null;
+			if (AssetLoader.error != null) throw AssetLoader.error;
 		}
 	}
 

@@ -142,10 +142,6 @@ public class QuestSceneContext : ISceneContext
 
 	public IEnumerator PreLoad()
 	{
-		// Running counter shared by every Prepare call below, so the loader sees one continuous
-		// progress sequence across icons, other assets and motions.
-		int index = 0;
-
 		var getUserAreaList = new WebAPI.Gen.GetUserAreaList(true);
 
 		var resources = new List<string>();
@@ -231,11 +227,11 @@ public class QuestSceneContext : ISceneContext
 		var otherResources = allResources.Where(item =>  !item.Contains("_icon_"));
 
 		foreach (var item in iconResources) {
-			yield return mAssets.Prepare(item, index++, allResources.Count);
+			mAssets.Add(item);
 		}
 
 		foreach (var item in otherResources) {
-			yield return mAssets.Prepare(item, index++, allResources.Count);
+			mAssets.Add(item);
 		}
 
 		// キャラクタモーションをロードする
@@ -256,9 +252,7 @@ public class QuestSceneContext : ISceneContext
 				// Bit n of check marks that motion_index n was loaded, e.g. indices 0 and 1 give
 				// check = 0b11.
 				check |= (int)1 << itemidx.motion_index;
-				// Motion loads use ++index while the asset loop used index++, so progress
-				// continues from the current count plus one and can exceed allResources.Count.
-				yield return mAssets.Prepare(string.Format("Motion/{0}", itemidx.filename), ++index, allResources.Count, null, true);
+				mAssets.Add(string.Format("Motion/{0}", itemidx.filename));
 			}
 
 			mCharacterMotion = new Data.Gen.MstCardMotion();
@@ -273,7 +267,7 @@ public class QuestSceneContext : ISceneContext
 			var resource = mCharacterMotion.GetCharacter();
 			if(resource != null)
 			{
-				yield return mAssets.Prepare(resource, ++index, allResources.Count, null, true);
+				mAssets.Add(resource);
 			}
 		}
 
@@ -283,8 +277,13 @@ public class QuestSceneContext : ISceneContext
 			item.filename = "ch024_10100_1";
 			item.motion_index = i;
 			var resource = item.GetCharacter();
-			yield return mAssets.Prepare(resource, ++index, allResources.Count, null, true);
+			mAssets.Add(resource);
 		}
+		mAssets.Load();
+		while (!mAssets.isDone) {
+			yield return null;
+		}
+		if (mAssets.error != null) throw mAssets.error;
 		mUserAreaListResponse = getUserAreaList.Response;
 	}
 
