@@ -22,5 +22,5 @@ static class AssetConf
 	/// <summary>
 	/// バンドルに入っているアセットのパスの先頭、それ以外はResourcesから読む
 	/// </summary>
-	public static string[] BundleCategories = { "Tutorial/Text", "Story", "Voice" };
+	public static string[] BundleCategories = { "Tutorial/Text", "Story" };
 }
