@@ -27,12 +27,12 @@ public class Footer : MonoBehaviour
 
 	void Awake()
 	{
-		EventDelegate.Add(MypageButton.onClick, () => SceneManager.ChangeScene("MypageScene"));
+		EventDelegate.Add(MypageButton.onClick, () => SceneManager.ChangeScene("MypageScene", new MypageSceneContext()));
 		EventDelegate.Add(CharacterButton.onClick, () => SceneManager.ChangeScene("CharacterMenuScene"));
 		EventDelegate.Add(QuestButton.onClick, () => SceneManager.ChangeScene("QuestScene"));
 		EventDelegate.Add(GashaButton.onClick, () => SceneManager.ChangeScene("GashaScene"));
-		EventDelegate.Add(ShopButton.onClick, () => SceneManager.ChangeScene("ShopScene"));
-		EventDelegate.Add(FriendButton.onClick, () => SceneManager.ChangeScene("FriendScene"));
+		EventDelegate.Add(ShopButton.onClick, () => SceneManager.ChangeScene("ShopScene", new ShopSceneContext()));
+		EventDelegate.Add(FriendButton.onClick, () => SceneManager.ChangeScene("FriendScene", new FriendSceneContext()));
 		UpdateFriendApprovingCount(0);
 		SetDefenseAlert(false);
 	}
