@@ -21,7 +21,7 @@ namespace Host
 		public Player(string dataPath = null)
 		{
 			Engine.Reset();
-			Server = GameServer.Server.Start(0);
+			Server = GameServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "assets"));
 			mKeepData = dataPath != null;
 			DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataPath);
