@@ -30,7 +30,7 @@ public class Footer : MonoBehaviour
 		EventDelegate.Add(MypageButton.onClick, () => SceneManager.ChangeScene("MypageScene", new MypageSceneContext()));
 		EventDelegate.Add(CharacterButton.onClick, () => SceneManager.ChangeScene("CharacterMenuScene"));
 		EventDelegate.Add(QuestButton.onClick, () => SceneManager.ChangeScene("QuestScene"));
-		EventDelegate.Add(GashaButton.onClick, () => SceneManager.ChangeScene("GashaScene"));
+		EventDelegate.Add(GashaButton.onClick, () => SceneManager.ChangeScene("GashaScene", new GashaSceneContext()));
 		EventDelegate.Add(ShopButton.onClick, () => SceneManager.ChangeScene("ShopScene", new ShopSceneContext()));
 		EventDelegate.Add(FriendButton.onClick, () => SceneManager.ChangeScene("FriendScene", new FriendSceneContext()));
 		UpdateFriendApprovingCount(0);
