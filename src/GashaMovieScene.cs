@@ -138,6 +138,8 @@ public class GashaMovieSceneContext : ISceneContext
 	}
 }
 
+// ムービーのカメラのAudioListener、Initで切る
+[RequireComponent(typeof(AudioListener))]
 public class GashaMovieScene : MonoBehaviour, IScene, IScene<GashaMovieSceneContext>
 {
 	/// <summary>

@@ -99,9 +99,10 @@ namespace UnityEngine
 		public int childCount { get { return mChildren.Count; } }
 		public Transform GetChild(int index) { return mChildren[index]; }
 
-		// Direct children by name, "a/b" walks down; inactive children are found too.
+		// Direct children by name, "a/b" walks down; inactive children are found too. No child is named null.
 		public Transform Find(string name)
 		{
+			if (name == null) return null;
 			var t = this;
 			foreach (var part in name.Split('/'))
 			{
