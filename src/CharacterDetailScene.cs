@@ -699,7 +699,7 @@ public class CharacterDetailScene : MonoBehaviour {
     if (!string.IsNullOrEmpty(voicePath)) {
       var clip = mAssets.Get(voicePath) as AudioClip;
       if (clip != null) {
-        currentVoiceHandle = SoundManager.Play(clip, isVoice: true);
+        currentVoiceHandle = SoundManager.Play(clip, true, 1);
       }
     }
 

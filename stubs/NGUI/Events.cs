@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
@@ -18,9 +19,16 @@ public class EventDelegate
 	MethodInfo mMethod;
 	Parameter[] mParameters;
 
+	// A behaviour's method is kept as target and method, as NGUI serializes it, so a copy of the object calls its own.
 	public EventDelegate(Callback call)
 	{
-		mCallback = call;
+		mTarget = call.Target as MonoBehaviour;
+		if (mTarget != null)
+		{
+			mMethod = call.Method;
+			mParameters = new Parameter[0];
+		}
+		else mCallback = call;
 	}
 
 	public EventDelegate(MonoBehaviour target, string methodName)

@@ -99,6 +99,13 @@ namespace UnityEngine
 		public int childCount { get { return mChildren.Count; } }
 		public Transform GetChild(int index) { return mChildren[index]; }
 
+		public void SetAsLastSibling()
+		{
+			if (mParent == null) return;
+			mParent.mChildren.Remove(this);
+			mParent.mChildren.Add(this);
+		}
+
 		// Direct children by name, "a/b" walks down; inactive children are found too.
 		public Transform Find(string name)
 		{

@@ -220,25 +220,38 @@ namespace UnityEngine
 
 		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
-		// What the editor would have set: a child object for each null Component/GameObject field, empty arrays and lists.
-		static void Wire(Component c, int depth)
+		// A [Serializable] class of the game's own, which the editor stores inside the component that holds it.
+		static bool IsSerializableClass(Type t)
 		{
-			foreach (var f in OwnFields(c.GetType()))
+			return t.IsClass && t.Assembly == typeof(Engine).Assembly && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t);
+		}
+
+		// What the editor would have set: a child object for each null Component/GameObject field, empty arrays and lists,
+		// and [Serializable] class fields filled the same way (target is c or such a class in it).
+		static void Wire(Component c, int depth, object target = null)
+		{
+			target = target ?? c;
+			foreach (var f in target == c ? OwnFields(c.GetType()) : target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
-				if (!IsSerialized(f) || f.GetValue(c) != null) continue;
+				if (!IsSerialized(f) || f.GetValue(target) != null) continue;
 				var ft = f.FieldType;
-				if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-				else if (IsList(ft)) f.SetValue(c, Activator.CreateInstance(ft));
+				if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (IsList(ft)) f.SetValue(target, Activator.CreateInstance(ft));
+				else if (depth < 3 && IsSerializableClass(ft))
+				{
+					f.SetValue(target, Activator.CreateInstance(ft, true));
+					Wire(c, depth, f.GetValue(target));
+				}
 				else if (depth < 3 && (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)))
 				{
 					// A field named ...Prefab refers to a prefab asset, not to a scene object; MessageDialogPrefab carries a MessageDialog.
 					int prefab = f.Name.IndexOf("Prefab");
 					var child = new GameObject(f.Name, prefab >= 0 || c.gameObject.mIsAsset);
 					if (prefab < 0 || c.gameObject.mIsAsset) child.transform.SetParent(c.transform, false);
-					if (ft != typeof(GameObject)) f.SetValue(c, AddComponent(child, ft, depth + 1));
+					if (ft != typeof(GameObject)) f.SetValue(target, AddComponent(child, ft, depth + 1));
 					else
 					{
-						f.SetValue(c, child);
+						f.SetValue(target, child);
 						var carried = prefab > 0 ? ComponentType(f.Name.Substring(0, prefab)) : null;
 						if (carried != null) AddComponent(child, carried, depth + 1);
 					}
@@ -427,6 +440,14 @@ namespace UnityEngine
 			{
 				var copy = (IList)Activator.CreateInstance(value.GetType());
 				foreach (var x in (IList)value) copy.Add(Remap(x, map));
+				return copy;
+			}
+			if (IsSerializableClass(value.GetType()))
+			{
+				var copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(value.GetType());
+				for (var t = value.GetType(); t != null; t = t.BaseType)
+					foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						f.SetValue(copy, Remap(f.GetValue(value), map));
 				return copy;
 			}
 			return value;
