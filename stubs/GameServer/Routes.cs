@@ -24,6 +24,8 @@ namespace GameServer
 				{ "/player/login.php", Login },
 				{ "/quest/get_todays_defense_schedule.php", GetTodaysDefenseSchedule },
 				{ "/card/get_special_card_list.php", GetSpecialCardList },
+				{ "/card/set_card_protect_flag.php", SetCardProtectFlag },
+				{ "/card/get_card_collection_list.php", GetCardCollectionList },
 			};
 		}
 	}
