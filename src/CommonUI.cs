@@ -117,14 +117,14 @@ public class CommonUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// ダイアログを開く、破棄されたらonCloseを呼ぶ
+	/// ダイアログを開く、破棄か非表示で閉じたらonCloseを呼ぶ
 	/// </summary>
 	public static GameObject OpenDialog(GameObject prefab, Action onClose = null, bool isBlockInput = false)
 	{
 		var dialog = Instance.Overlay.AddChild(prefab, true);
 		var lockToken = isBlockInput ? UILock() : null;
 		Observable.EveryUpdate()
-			.SkipWhile(_ => dialog != null)
+			.SkipWhile(_ => dialog != null && dialog.activeSelf)
 			.First()
 			.Subscribe(_ =>
 			{
