@@ -220,27 +220,32 @@ namespace UnityEngine
 
 		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
-		// A [Serializable] class of the game's own, which the editor stores inside the component that holds it.
+		// A [Serializable] class of the game's own (or a stand-in's): Instantiate copies it with its object, as Unity's serialization does.
 		static bool IsSerializableClass(Type t)
 		{
 			return t.IsClass && t.Assembly == typeof(Engine).Assembly && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t);
 		}
 
 		// What the editor would have set: a child object for each null Component/GameObject field, empty arrays and lists,
-		// and [Serializable] class fields filled the same way (target is c or such a class in it).
-		static void Wire(Component c, int depth, object target = null)
+		// and a new instance of each [Serializable] class of its own, whose fields are wired the same way.
+		static void Wire(Component c, int depth)
 		{
-			target = target ?? c;
-			foreach (var f in target == c ? OwnFields(c.GetType()) : target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			Wire(c, c, depth);
+		}
+
+		static void Wire(object target, Component c, int depth)
+		{
+			foreach (var f in OwnFields(target.GetType()))
 			{
 				if (!IsSerialized(f) || f.GetValue(target) != null) continue;
 				var ft = f.FieldType;
 				if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
 				else if (IsList(ft)) f.SetValue(target, Activator.CreateInstance(ft));
-				else if (depth < 3 && IsSerializableClass(ft))
+				else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft))
 				{
-					f.SetValue(target, Activator.CreateInstance(ft, true));
-					Wire(c, depth, f.GetValue(target));
+					var value = Activator.CreateInstance(ft, true);
+					f.SetValue(target, value);
+					Wire(value, c, depth);
 				}
 				else if (depth < 3 && (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)))
 				{
