@@ -26,6 +26,11 @@ namespace GameServer
 				{ "/card/get_special_card_list.php", GetSpecialCardList },
 				{ "/card/set_card_protect_flag.php", SetCardProtectFlag },
 				{ "/card/get_card_collection_list.php", GetCardCollectionList },
+				{ "/friend/get_friend_list.php", GetFriendList },
+				{ "/friend/friend_manager.php", FriendManager },
+				{ "/shop/get_charges_stone_list.php", GetChargesStoneList },
+				{ "/shop/buy_charges_stone.php", BuyChargesStone },
+				{ "/exchange/exchange_stone.php", ExchangeStone },
 			};
 		}
 	}

@@ -15,7 +15,7 @@ namespace GameServer
 		// table name -> { "last_modified": "...", "rows": { id: row } or deeper for the nested tables }
 		public readonly JsonElement Master;
 		public readonly Dictionary<string, DateTime> MasterModified = new Dictionary<string, DateTime>();	// tables updated since master.json
-		long mLastPlayerId = 10000000000;
+		long mLastPlayerId;	// ids are 11 digits with leading zeros, within an int (friend_player_id)
 		string mSavePath;
 		static readonly JsonSerializerOptions mSaveOptions = new JsonSerializerOptions { IncludeFields = true };
 
@@ -60,7 +60,7 @@ namespace GameServer
 				PlatformType = platformType,
 			};
 			PlayerInfo p = user.Player;
-			p.name = "Player" + (mLastPlayerId - 10000000000);
+			p.name = "Player" + mLastPlayerId;
 			p.level = 1;
 			p.grade = 1;
 			p.stones = 10;
@@ -109,6 +109,9 @@ namespace GameServer
 		public Dictionary<int, CardRow> Cards = new Dictionary<int, CardRow>();		// by the user's card id
 		public Dictionary<int, PartyRow> Parties = new Dictionary<int, PartyRow>();
 		public Dictionary<int, int> Items = new Dictionary<int, int>();				// item id -> count
+		public HashSet<string> Friends = new HashSet<string>();						// player ids
+		public HashSet<string> Applying = new HashSet<string>();					// player ids it sent a friend request to
+		public HashSet<string> Orders = new HashSet<string>();						// store orders credited to this user
 		[JsonInclude] int mLastCardId;
 
 		// Returns the user's id of the new card.
