@@ -21,7 +21,7 @@ namespace Host
 		public Player(string dataPath = null)
 		{
 			Engine.Reset();
-			Server = GameServer.Server.Start(0);
+			Server = GameServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "assets"));
 			mKeepData = dataPath != null;
 			DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataPath);
@@ -38,6 +38,8 @@ namespace Host
 			// Scenes whose component is not named like the scene.
 			Engine.Scenes["StartupNotesScene"] = typeof(StartupNoteScene);
 			Engine.Scenes["SmartBeat"] = typeof(SmartBeat.SmartBeatBehaviour);
+			Engine.Scenes["__DebugBootMenuScene"] = typeof(DebugBootMenuScene);
+			Engine.Scenes["__DebugUIScene"] = typeof(DebugUIScene);
 			Engine.Scenes["__DebugMenuScene"] = typeof(DebugMenuScene);
 		}
 
