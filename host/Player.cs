@@ -41,6 +41,9 @@ namespace Host
 			Engine.Scenes["__DebugBootMenuScene"] = typeof(DebugBootMenuScene);
 			Engine.Scenes["__DebugUIScene"] = typeof(DebugUIScene);
 			Engine.Scenes["__DebugMenuScene"] = typeof(DebugMenuScene);
+			// The card detail dialogs' scenes, which hold more than their component's fields.
+			Engine.Scenes["CharacterDetailScene"] = typeof(DetailScene<CharacterDetailScene>);
+			Engine.Scenes["CollectionDetailScene"] = typeof(DetailScene<CollectionDetailScene>);
 		}
 
 		// The first scene of the build: the boot object with the AppInfo asset pointed at the server stand-in.
