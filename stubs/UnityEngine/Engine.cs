@@ -219,6 +219,12 @@ namespace UnityEngine
 
 		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
+		// A [Serializable] class of the game's own (or a stand-in's): Instantiate copies it with its object, as Unity's serialization does.
+		static bool IsSerializableClass(Type t)
+		{
+			return t.IsClass && t.Assembly == typeof(Engine).Assembly && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t);
+		}
+
 		// What the editor would have set: a child object for each null Component/GameObject field, empty arrays and lists,
 		// and a new instance of each [Serializable] class of its own, whose fields are wired the same way.
 		static void Wire(Component c, int depth)
@@ -441,6 +447,14 @@ namespace UnityEngine
 			{
 				var copy = (IList)Activator.CreateInstance(value.GetType());
 				foreach (var x in (IList)value) copy.Add(Remap(x, map));
+				return copy;
+			}
+			if (IsSerializableClass(value.GetType()))
+			{
+				var copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(value.GetType());
+				for (var t = value.GetType(); t != null; t = t.BaseType)
+					foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						f.SetValue(copy, Remap(f.GetValue(value), map));
 				return copy;
 			}
 			return value;
