@@ -86,7 +86,7 @@ namespace GameServer
 			if (wants("card")) info["card_list"] = user.Cards;
 			if (wants("party")) info["party_info"] = user.Parties;
 			if (wants("item")) info["item_list"] = user.Items.ToDictionary(x => x.Key, x => new { item_count = x.Value });
-			if (wants("recent")) info["recent_info"] = new { friend_approving_count = 0, present_count = 0, defense_area_flg = false };
+			if (wants("recent")) info["recent_info"] = new { friend_approving_count = 0, present_count = user.Presents.Count(p => !p.Received), defense_area_flg = false };
 			if (wants("banner")) info["banner_list"] = new Dictionary<string, object>();
 			return new Dictionary<string, object> { { "mypage_info", info } };
 		}

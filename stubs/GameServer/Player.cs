@@ -38,5 +38,13 @@ namespace GameServer
 			req.SessionUser = user;
 			return new Dictionary<string, object>();
 		}
+
+		// The debug menu's grant: type 1 stones, 2 medals, 5 gold, 6 card experience (the present categories).
+		Dictionary<string, object> AddPlayerStatusData(Request req)
+		{
+			User user = req.User;
+			AddStatus(user.Player, req.GetInt("type"), req.GetInt("point"));
+			return new Dictionary<string, object>();
+		}
 	}
 }

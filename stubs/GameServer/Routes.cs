@@ -24,6 +24,10 @@ namespace GameServer
 				{ "/player/login.php", Login },
 				{ "/quest/get_todays_defense_schedule.php", GetTodaysDefenseSchedule },
 				{ "/card/get_special_card_list.php", GetSpecialCardList },
+				{ "/card/add_card_data.php", AddCardData },
+				{ "/player/add_player_status_data.php", AddPlayerStatusData },
+				{ "/present_box/get_user_present_box.php", GetUserPresentBox },
+				{ "/present_box/present_manager.php", PresentManager },
 			};
 		}
 	}

@@ -128,6 +128,7 @@ namespace GameServer
 			}
 			if (!path.EndsWith(".php"))
 			{
+				if (SendPage(context.Response, path)) return;
 				SendFile(context.Response, Uri.UnescapeDataString(path));
 				return;
 			}

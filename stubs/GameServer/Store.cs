@@ -56,6 +56,7 @@ namespace GameServer
 				user.Parties[id] = new PartyRow { party_name = "Party " + id, select_flag = id == 1 ? 1 : 0, leader_id = leader, member_id1 = id == 1 ? member : 0 };
 			}
 			user.Items[1] = 3;
+			Server.GiveWelcomePresents(user);
 			Users[user.PlayerId] = user;
 			return user;
 		}
@@ -87,6 +88,7 @@ namespace GameServer
 		public Dictionary<int, CardRow> Cards = new Dictionary<int, CardRow>();		// by the user's card id
 		public Dictionary<int, PartyRow> Parties = new Dictionary<int, PartyRow>();
 		public Dictionary<int, int> Items = new Dictionary<int, int>();				// item id -> count
+		public List<Present> Presents = new List<Present>();							// pending and received, in the order given
 		int mLastCardId;
 
 		// Returns the user's id of the new card.
