@@ -28,6 +28,8 @@ namespace GameServer
 				{ "/player/add_player_status_data.php", AddPlayerStatusData },
 				{ "/present_box/get_user_present_box.php", GetUserPresentBox },
 				{ "/present_box/present_manager.php", PresentManager },
+				{ "/friend/get_friend_list.php", GetFriendList },
+				{ "/friend/friend_manager.php", FriendManager },
 			};
 		}
 	}
