@@ -39,6 +39,10 @@ namespace Host
 			Engine.Scenes["StartupNotesScene"] = typeof(StartupNoteScene);
 			Engine.Scenes["SmartBeat"] = typeof(SmartBeat.SmartBeatBehaviour);
 			Engine.Scenes["__DebugMenuScene"] = typeof(DebugMenuScene);
+			// What scenes and prefabs hold beyond their serialized fields: the components and parts their code looks up.
+			Engine.Prefabs["CardMenu.ListView"] = go => { go.AddComponent<UIGrid>(); go.AddComponent<UICenterOnChild>(); };
+			Engine.Prefabs["CardMenu.ListNodePrefab"] = go => { NGUITools.AddChild<UILabel>(go); go.AddComponent<UICenterOnClick>(); };
+			Engine.Prefabs["StatusMenu.GiveButton"] = go => go.name = "GivePointButton";
 		}
 
 		// The first scene of the build: the boot object with the AppInfo asset pointed at the server stand-in.

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's layout and scrolling (UIGrid, UIScrollView, UIDragScrollView, UICenterOnChild, UIDragDropItem); nothing is moved on screen.
+// Stand-in for NGUI's layout and scrolling (UIGrid, UIScrollView, UIDragScrollView, UICenterOnChild, UICenterOnClick, UIDragDropItem); nothing is moved on screen.
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
@@ -46,6 +46,16 @@ public class UICenterOnChild : MonoBehaviour
 	{
 		mCenteredObject = target.gameObject;
 		if (onCenter != null) onCenter(mCenteredObject);
+	}
+}
+
+// A tap on the object centers the UICenterOnChild above it on it.
+public class UICenterOnClick : MonoBehaviour
+{
+	void OnClick()
+	{
+		var center = NGUITools.FindInParents<UICenterOnChild>(gameObject);
+		if (center != null) center.CenterOn(transform);
 	}
 }
 

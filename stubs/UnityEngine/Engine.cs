@@ -10,6 +10,8 @@ namespace UnityEngine
 	{
 		// scene name -> component type on the scene's root object
 		public static readonly Dictionary<string, Type> Scenes = new Dictionary<string, Type>();
+		// What a scene ("SceneName") or a wired field's object ("Type.field") holds beyond its serialized fields; the host fills it
+		public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>();
 		public static Action<string> Log = Console.WriteLine;
 
 		public static int FrameCount { get; private set; }
@@ -71,6 +73,7 @@ namespace UnityEngine
 			Coroutines.sRunning.Clear();
 			WWW.AbortAll();
 			Scenes.Clear();
+			Prefabs.Clear();
 			Caching.sCached.Clear();
 			FrameCount = 0;
 			Time.Reset();
@@ -249,6 +252,7 @@ namespace UnityEngine
 					if (prefab < 0 && ft == typeof(GameObject) && ComponentType(f.Name) != null) prefab = f.Name.Length;
 					var child = new GameObject(f.Name, prefab >= 0 || c.gameObject.mIsAsset);
 					if (prefab < 0 || c.gameObject.mIsAsset) child.transform.SetParent(c.transform, false);
+					Fill(child, f.DeclaringType.Name + "." + f.Name);
 					if (ft != typeof(GameObject)) f.SetValue(target, AddComponent(child, ft, depth + 1));
 					else
 					{
@@ -258,6 +262,12 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		static void Fill(GameObject go, string key)
+		{
+			Action<GameObject> fill;
+			if (Prefabs.TryGetValue(key, out fill)) fill(go);
 		}
 
 		internal static IEnumerable<Component> InChildren(GameObject go, Type type, bool includeInactive)
@@ -462,6 +472,7 @@ namespace UnityEngine
 					foreach (var root in sRoots.ToArray())
 						if (!root.mDontDestroyOnLoad) DestroyNow(root);
 				var go = new GameObject(name);
+				Fill(go, name);
 				var type = SceneType(name);
 				if (type != null) go.AddComponent(type);
 			});

@@ -1,4 +1,4 @@
-// Stand-in for gree/unity-webview's WebViewObject: renders nothing; fetches the page and hands its Unity.call messages to the callback.
+// Stand-in for gree/unity-webview's WebViewObject: renders nothing; fetches the page and offers its Unity.call messages as links, each a child object named by its message, whose tap hands the message to the callback.
 using System.Collections;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -46,7 +46,20 @@ public class WebViewObject : MonoBehaviour
 		if (!string.IsNullOrEmpty(www.error) || mCallback == null) yield break;
 		foreach (Match match in mCallPattern.Matches(www.text))
 		{
-			mCallback(match.Groups[2].Value);
+			var link = new GameObject(match.Groups[2].Value).AddComponent<Link>();
+			link.transform.parent = transform;
+			link.mView = this;
+			Debug.Log("WebViewObject link: " + link.name);
+		}
+	}
+
+	class Link : MonoBehaviour
+	{
+		internal WebViewObject mView;
+
+		void OnClick()
+		{
+			mView.mCallback(name);
 		}
 	}
 }
