@@ -48,6 +48,8 @@ public class CommonUI : MonoBehaviour
 	GameObject LoadingIndicator;
 	[SerializeField]
 	GameObject InputBlocker;
+	[SerializeField]
+	UILabel LoadingProgress;
 
 	/// <summary>
 	/// 戻るボタン、ヘッダーにある
@@ -59,6 +61,7 @@ public class CommonUI : MonoBehaviour
 
 	int mLoadingCount;
 	int mLockCount;
+	AssetLoader mAssetLoader;
 
 	void Awake()
 	{
@@ -101,6 +104,25 @@ public class CommonUI : MonoBehaviour
 	}
 
 	/// <summary>
+	/// ローディング表示にアセットの読み込みの進み具合を出す
+	/// </summary>
+	public static void SetAssetLoaderToLoading(AssetLoader loader)
+	{
+		Instance.mAssetLoader = loader;
+	}
+
+	void Update()
+	{
+		// ローディング表示中で読み込み中の間だけ出す
+		var loading = LoadingIndicator.activeSelf && mAssetLoader != null && !mAssetLoader.isDone;
+		LoadingProgress.gameObject.SetActive(loading);
+		if (loading)
+		{
+			LoadingProgress.text = string.Format("{0}%", (int)(mAssetLoader.progress * 100));
+		}
+	}
+
+	/// <summary>
 	/// Disposeまで入力を受け付けない
 	/// </summary>
 	public static IDisposable UILock()
@@ -117,14 +139,14 @@ public class CommonUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// ダイアログを開く、破棄されたらonCloseを呼ぶ
+	/// ダイアログを開く、破棄か非表示で閉じたらonCloseを呼ぶ
 	/// </summary>
 	public static GameObject OpenDialog(GameObject prefab, Action onClose = null, bool isBlockInput = false)
 	{
 		var dialog = Instance.Overlay.AddChild(prefab, true);
 		var lockToken = isBlockInput ? UILock() : null;
 		Observable.EveryUpdate()
-			.SkipWhile(_ => dialog != null)
+			.SkipWhile(_ => dialog != null && dialog.activeSelf)
 			.First()
 			.Subscribe(_ =>
 			{

@@ -28,8 +28,13 @@ namespace GameServer
 				{ "/player/add_player_status_data.php", AddPlayerStatusData },
 				{ "/present_box/get_user_present_box.php", GetUserPresentBox },
 				{ "/present_box/present_manager.php", PresentManager },
+				{ "/card/set_card_protect_flag.php", SetCardProtectFlag },
+				{ "/card/get_card_collection_list.php", GetCardCollectionList },
 				{ "/friend/get_friend_list.php", GetFriendList },
 				{ "/friend/friend_manager.php", FriendManager },
+				{ "/shop/get_charges_stone_list.php", GetChargesStoneList },
+				{ "/shop/buy_charges_stone.php", BuyChargesStone },
+				{ "/exchange/exchange_stone.php", ExchangeStone },
 			};
 		}
 	}

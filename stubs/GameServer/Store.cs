@@ -112,6 +112,7 @@ namespace GameServer
 		public Dictionary<int, int> Items = new Dictionary<int, int>();				// item id -> count
 		public HashSet<string> Friends = new HashSet<string>();						// player ids
 		public HashSet<string> Applying = new HashSet<string>();					// player ids it sent a friend request to
+		public HashSet<string> Orders = new HashSet<string>();						// store orders credited to this user
 		public List<Present> Presents = new List<Present>();							// pending and received, in the order given
 		[JsonInclude] int mLastCardId;
 

@@ -74,7 +74,6 @@ namespace UnityEngine
 			WWW.AbortAll();
 			Scenes.Clear();
 			Prefabs.Clear();
-			Caching.sCached.Clear();
 			FrameCount = 0;
 			Time.Reset();
 			Random.Reseed();
@@ -223,6 +222,12 @@ namespace UnityEngine
 
 		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
+		// A [Serializable] class of the game's own (or a stand-in's): Instantiate copies it with its object, as Unity's serialization does.
+		static bool IsSerializableClass(Type t)
+		{
+			return t.IsClass && t.Assembly == typeof(Engine).Assembly && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t);
+		}
+
 		// What the editor would have set: a child object for each null Component/GameObject field, empty arrays and lists,
 		// and a new instance of each [Serializable] class of its own, whose fields are wired the same way.
 		static void Wire(Component c, int depth)
@@ -246,7 +251,8 @@ namespace UnityEngine
 				}
 				else if (depth < 3 && (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)))
 				{
-					// A field named ...Prefab refers to a prefab asset, not to a scene object; MessageDialogPrefab carries a MessageDialog.
+					// A field named ...Prefab refers to a prefab asset, not to a scene object; MessageDialogPrefab carries a MessageDialog,
+					// and StonePurchaseScene's BannerPrefab, with no Banner class, a StonePurchaseBanner.
 					int prefab = f.Name.IndexOf("Prefab");
 					// So does a GameObject field named after the component its prefab carries (FriendReleaseDialog).
 					if (prefab < 0 && ft == typeof(GameObject) && ComponentType(f.Name) != null) prefab = f.Name.Length;
@@ -257,7 +263,7 @@ namespace UnityEngine
 					else
 					{
 						f.SetValue(target, child);
-						var carried = prefab > 0 ? ComponentType(f.Name.Substring(0, prefab)) : null;
+						var carried = prefab > 0 ? ComponentType(f.Name.Substring(0, prefab)) ?? ComponentType(c.GetType().Name.Replace("Scene", "") + f.Name.Substring(0, prefab)) : null;
 						if (carried != null) AddComponent(child, carried, depth + 1);
 					}
 				}
@@ -451,6 +457,14 @@ namespace UnityEngine
 			{
 				var copy = (IList)Activator.CreateInstance(value.GetType());
 				foreach (var x in (IList)value) copy.Add(Remap(x, map));
+				return copy;
+			}
+			if (IsSerializableClass(value.GetType()))
+			{
+				var copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(value.GetType());
+				for (var t = value.GetType(); t != null; t = t.BaseType)
+					foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						f.SetValue(copy, Remap(f.GetValue(value), map));
 				return copy;
 			}
 			return value;
