@@ -48,6 +48,9 @@ namespace Host
 			Engine.Prefabs["CardMenu.ListView"] = go => { go.AddComponent<UIGrid>(); go.AddComponent<UICenterOnChild>(); };
 			Engine.Prefabs["CardMenu.ListNodePrefab"] = go => { NGUITools.AddChild<UILabel>(go); go.AddComponent<UICenterOnClick>(); };
 			Engine.Prefabs["StatusMenu.GiveButton"] = go => go.name = "GivePointButton";
+			Engine.Prefabs["ItemListScene.ItemListView"] = go => go.AddComponent<UIGrid>();
+			Engine.Prefabs["PresentBoxScene.receiveAllButton"] = go => go.AddComponent<UISprite>();
+			Engine.Prefabs["PresentBoxScene.badgeLabel"] = go => go.transform.parent = go.transform.parent.Find("badge");
 		}
 
 		// The first scene of the build: the boot object with the AppInfo asset pointed at the server stand-in.

@@ -26,9 +26,10 @@ public class ItemListSceneContext : ISceneContext  {
 		}
 
 		// Keeps only items whose window strictly contains the server time, ordered by mi_id; an
-		// unparsable date throws.
+		// unparsable date throws. Rows without a window (MasterDataManager's debug items) are left out.
 		itemList = MasterData.All< MstItem >()
 			.OrderBy( x => x.mi_id )
+			.Where( item => item.mi_startdate != null )
 			.Where( item => {
 				var start = DateTime.Parse( item.mi_startdate );
 				var end = DateTime.Parse( item.mi_enddate );

@@ -14,6 +14,8 @@ public class MypageScene : MonoBehaviour, IScene<MypageSceneContext>
 	public UIButton FriendMenuButton;
 	public UIButton ShopMenuButton;
 	public UIButton CharacterMenuButton;
+	public UIButton PresentBoxButton;
+	public UIButton ItemListButton;
 	public UIButton DebugMenuButton;
 
 	public void SetContext(MypageSceneContext context)
@@ -33,6 +35,8 @@ public class MypageScene : MonoBehaviour, IScene<MypageSceneContext>
 		EventDelegate.Add(FriendMenuButton.onClick, () => SceneManager.ChangeScene("FriendScene", new FriendSceneContext()));
 		EventDelegate.Add(ShopMenuButton.onClick, () => SceneManager.ChangeScene("ShopScene", new ShopSceneContext()));
 		EventDelegate.Add(CharacterMenuButton.onClick, () => SceneManager.ChangeScene("CharacterMenuScene"));
+		EventDelegate.Add(PresentBoxButton.onClick, () => SceneManager.ChangeScene("PresentBoxScene", new PresentBoxSceneeContext()));
+		EventDelegate.Add(ItemListButton.onClick, () => SceneManager.ChangeScene("ItemListScene", new ItemListSceneContext()));
 #if UNITY_EDITOR || UNITY_DEBUG || BUILD_TYPE_DEBUG || BUILD_TYPE_DEVELOPMENT
 		EventDelegate.Add(DebugMenuButton.onClick, DebugMenuScene.Open);
 #else
