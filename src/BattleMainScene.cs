@@ -730,6 +730,153 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
     public void SetContext(BattleMainSceneContext context)
     {
         mContext = context;
+        // Init が読むので、ここで戦闘の情報を用意しておく
+        mContextResult = context.Result;
+        InitializeBattle();
+    }
+
+    /// <summary>
+    /// 事前ロードの結果から戦闘の情報を用意する、中断したバトルならその時の状態に戻す
+    /// </summary>
+    protected void InitializeBattle()
+    {
+        var result = mContextResult;
+        var stageInfo = result.StageInfo;
+        var saveInfos = mSaveInfos = result.SaveInfos;
+        // 結果画面は FreeObjects で Context を破棄した後にも読むので写しを持つ
+        mPlayerStatusList = new List<PlayerStatus>(result.PlayerStatusList);
+        mEnemyStatusList = new List<EnemyStatus>(result.EnemyStatusList);
+        mFieldInfo = new PlayerStatus[(int)PositionName.MAX];
+        mFieldPlayers = new List<PlayerStatus>();
+        mLeaderSkill = stageInfo.LeaderSkill;
+        mSupporterSkill = stageInfo.SupporterSkill;
+        mStageWayLength = stageInfo.Way;
+        mCharacterLowestDistance = (int)(mStageWayLength * Battle.Const.CHARACTER_LOWEST_DISTANCE);
+        mMstSummonLevel = MasterData.All<Data.Gen.MstBattleBondsLevel>().OrderBy(l => l.mbbl_level).ToArray();
+        mMaxUnisonPoints = Battle.Const.MAX_UNISON_POINT;
+        UpdateSummonParams(saveInfos.SummonLevel);
+
+        var speed = DataStorage.Prefs.Load(Battle.Const.KEY_CONFIG_PLAY_SPEED);
+        SetSpeed(null != speed ? (RunSpeed)System.BitConverter.ToInt32(speed, 0) : RunSpeed.NORMAL);
+
+        mDamagePopupManager = new DamagePopupManager(DamagePopupPrefab, BodyObject);
+        mDamageEffectManager = new DamageEffectManager(DamageEffectPrefab, BodyObject);
+        mParamFluctuateEffectManager = new ParamFluctuateEffectManager(ParamFluctuateEffectPrefab, BodyObject);
+
+        // 特技のカットイン
+        mPlayerStatusList.ForEach(p => p.SkillCutinAnimator = NGUITools.AddChild(CutinRoot, p.SkillCutinPrefab).GetComponent<Animator>());
+        if (null != result.SupporterStatus)
+        {
+            result.SupporterStatus.SkillCutinAnimator = NGUITools.AddChild(CutinRoot, result.SupporterStatus.SkillCutinPrefab).GetComponent<Animator>();
+        }
+
+        // 中断データにあるプレイヤーはその時の状態、ほかは全快で出撃できる状態
+        for (int i = 0; i < mPlayerStatusList.Count; i++)
+        {
+            var player = mPlayerStatusList[i];
+            player.PositionId = -1;
+            if (i < saveInfos.PlayerCount)
+            {
+                player.StrengthLevel = saveInfos.PlayerStrengthLevel[i];
+                player.Hp = saveInfos.PlayerHp[i];
+                player.ReturnCount = saveInfos.PlayerReturnCount[i];
+                player.CanSortieInterval = saveInfos.PlayerCanSortieInterval[i];
+                player.UnisonUpCount = saveInfos.PlayerUnisonUpCount[i];
+                player.UnisonUpRate = saveInfos.PlayerUnisonUpRate[i];
+                player.Attack = saveInfos.PlayerAttack[i];
+                player.Defence = saveInfos.PlayerDefence[i];
+                player.Agility = saveInfos.PlayerAgility[i];
+            }
+            else
+            {
+                player.Hp = player.MaxHp;
+            }
+            player.PrevHp = player.Hp;
+            player.CanSortie = player.ReturnCount <= 0f;
+        }
+
+        // 倒していない敵は全快、場にいた敵は中断時の体力
+        mEnemyStatusList.ForEach(e => e.Hp = e.MaxHp);
+        if (0 <= saveInfos.EnemyHp && 0 < saveInfos.PlayerCount && saveInfos.CurrentEnemyIndex < mEnemyStatusList.Count)
+        {
+            mEnemyStatusList[saveInfos.CurrentEnemyIndex].Hp = saveInfos.EnemyHp;
+        }
+        // 位置は先頭の敵から（敗北、コンティニュー時は最初の敵から）保存されている
+        if (null != saveInfos.EnemyPositon)
+        {
+            int offset = saveInfos.SortieEnemyCount - saveInfos.EnemyPositon.Length;
+            for (int i = 0; i < saveInfos.EnemyPositon.Length; i++)
+            {
+                mEnemyStatusList[offset + i].CurrentPosition = saveInfos.EnemyPositon[i];
+            }
+        }
+    }
+
+    /// <summary>
+    /// Init の後、中断時の配置に戻して戦闘を始める、敗北画面で中断していればコンティニューを待つ
+    /// </summary>
+    protected void StartBattle()
+    {
+        var saveInfos = mSaveInfos;
+
+        // アニメーションイベントの通知先
+        var unisonDispather = mUnionCutin.Amimator.GetComponent<AnimationEventDispather>();
+        if (null != unisonDispather)
+        {
+            unisonDispather.SetCallback(gameObject, UnisonCutinAnimationEvent);
+        }
+        var dropDispather = ItemDropEffectAnimator.GetComponent<AnimationEventDispather>();
+        if (null != dropDispather)
+        {
+            dropDispather.SetCallback(gameObject, ItemDropAnimationEvent);
+        }
+
+        if (0 < saveInfos.PlayerCount)
+        {
+            for (int place = 0; place < mFieldInfo.Length; place++)
+            {
+                int id = saveInfos.FieldPlayerIndexes[place];
+                var player = mPlayerStatusList.Find(p => p.Id == id);
+                if (-1 != id && null != player)
+                {
+                    SortiePlayer(player.ListId, (PositionName)place);
+                }
+            }
+            for (int i = saveInfos.CurrentEnemyIndex; i < saveInfos.SortieEnemyCount; i++)
+            {
+                CreateEnemyIcon(i == saveInfos.CurrentEnemyIndex, i);
+            }
+        }
+        SetLeaderSkillEffectFlag();
+        SetSupporterSkillEffectFlag();
+        UpdateUnisonParams();
+        UpdateMovePointDecrease();
+
+        if (saveInfos.IsLoseScreen)
+        {
+            mFieldEnemy = mEnemyStatusList[saveInfos.CurrentEnemyIndex];
+            CreateFieldEnemyObject(mFieldEnemy, true);
+            var obj = NGUITools.AddChild(RestGaugeTransform.gameObject, PlayerPositionIconPrefab);
+            NGUITools.SetChildLayer(obj.transform, LayerMask.NameToLayer("BattleFront"));
+            mPlayerPositionIcon = obj.GetComponent<PlayerPositionIcon>();
+            mPlayerPositionIcon.StartListening();
+            mGameState = GameState.LOSE;
+        }
+        else
+        {
+            mGameState = GameState.WAIT;
+        }
+    }
+
+    /// <summary>
+    /// 毎フレームの戦闘処理
+    /// </summary>
+    public void Update()
+    {
+        if (null != mSaveInfos)
+        {
+            UpdateBattle();
+        }
     }
 
     /// <summary>
@@ -782,6 +929,8 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
         mCommonHeader.gameObject.SetActive(false);
         mCommonFooter = FindObjectOfType<Footer>();
         mCommonFooter.gameObject.SetActive(false);
+
+        StartBattle();
 
         yield break;
     }
@@ -1865,7 +2014,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
                 {
                     enemy.Vitality = (int)Battle.Const.VITALITY_FLAG.OFF;
                     enemy.LastAttackTime = Time.time;
-                    enemyObject.FourceChangeState(EnemyObject.BattleStatus.VITALITY);
+                    enemyObject.FourceChangeState((int)EnemyObject.BattleStatus.VITALITY);
                 }
             }
             else
@@ -1874,7 +2023,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
                 // DEAD.
                 if (0u == (MaskFunction & 128u))
                 {
-                    enemyObject.FourceChangeState(EnemyObject.BattleStatus.DEAD);
+                    enemyObject.FourceChangeState((int)EnemyObject.BattleStatus.DEAD);
                 }
                 else
                 {
@@ -1910,7 +2059,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
             {
                 int cost = player.StrengtheningCostList[player.StrengthLevel];
                 var character = player.Controller as PlayerObject;
-                character.FourceChangeState(PlayerObject.BattleStatus.ATTACK);
+                character.FourceChangeState((int)PlayerObject.BattleStatus.ATTACK);
                 // Summon points are paid when the attack starts, not when it is requested. The
                 // request only checks that they suffice.
                 saveInfos.SummonPoints -= cost;
@@ -1943,7 +2092,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
                 {
                     var players
                          = UniLinq.Enumerable.ToList(UniLinq.Enumerable.Where(mFieldPlayers, p => 0 < p.Hp));
-                    players.ForEach(p => { p.Controller.FourceChangeState(PlayerObject.BattleStatus.ATTACK); });
+                    players.ForEach(p => { p.Controller.FourceChangeState((int)PlayerObject.BattleStatus.ATTACK); });
                     saveInfos.UnisonPoints = 0;
                     mIsExecSkillChain = false;
                     mIsSkillChainAttacking = true;
@@ -2354,14 +2503,14 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
                 {
                     enemy.Vitality = (int)Battle.Const.VITALITY_FLAG.OFF;
                     enemy.LastAttackTime = Time.time;
-                    enemyObject.FourceChangeState(EnemyObject.BattleStatus.VITALITY);
+                    enemyObject.FourceChangeState((int)EnemyObject.BattleStatus.VITALITY);
                 }
             }
             else
             {
                 if (0u == (MaskFunction & 128u))
                 {
-                    enemyObject.FourceChangeState(EnemyObject.BattleStatus.DEAD);
+                    enemyObject.FourceChangeState((int)EnemyObject.BattleStatus.DEAD);
                 }
                 else
                 {
@@ -2399,7 +2548,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
         {
             if (null != mFieldEnemy)
             {
-                mFieldEnemy.Controller.FourceChangeState(EnemyObject.BattleStatus.DAMAGE);
+                mFieldEnemy.Controller.FourceChangeState((int)EnemyObject.BattleStatus.DAMAGE);
                 mFieldEnemy.MovePoint = 0;
                 ChargeGaugeAnimator.SetTrigger("Break");
                 SoundManager.Play(SoundID.SE_0044, false, 2);
@@ -2437,11 +2586,11 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
             // 残り体力を使用してステータス変更 0 < hp は生き残る
             if (0 < p.Hp)
             {
-                p.Controller.FourceChangeState(PlayerObject.BattleStatus.STUN_TO_LIVE);
+                p.Controller.FourceChangeState((int)PlayerObject.BattleStatus.STUN_TO_LIVE);
             }
             else
             {
-                p.Controller.FourceChangeState(PlayerObject.BattleStatus.STUN_TO_DEAD);
+                p.Controller.FourceChangeState((int)PlayerObject.BattleStatus.STUN_TO_DEAD);
             }
         });
     }
@@ -2635,7 +2784,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
             && !mIsShuffling && mIsEnemyStateWait && mIsPlayersStateAllWait && !mIsRotating)
         {
             ChargeGaugeAnimator.SetTrigger("Full");
-            mFieldEnemy.Controller.FourceChangeState(EnemyObject.BattleStatus.ATTACK_READY);
+            mFieldEnemy.Controller.FourceChangeState((int)EnemyObject.BattleStatus.ATTACK_READY);
             SetEnemyJumpState(true);
             mIsExecEnemyMove = false;
         }
@@ -2658,7 +2807,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
             {
                 mFieldPlayers.ForEach(p =>
                 {
-                    p.Controller.FourceChangeState(PlayerObject.BattleStatus.RUN);
+                    p.Controller.FourceChangeState((int)PlayerObject.BattleStatus.RUN);
                 });
 
                 this.mGround.SetScrollSpeed(1.0f, false);
@@ -3762,7 +3911,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
         var disposable = CommonUI.ShowLoadingIndicator(false);
 
         // 戦闘が 勝利 で終了したことをAPIに送信
-        var endBattle = CallEndBattle(questInfo.QuestID,
+        var endBattle = CallEndBattle(questInfo.QuestId,
                                       questInfo.AreaManagedId,
                                       questInfo.AreaType,
                                       context).ToLazyTask();
@@ -3782,102 +3931,44 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
 
         var response = endBattle.Result;
         TmpPlayerData resources = UpdatePlayerStatus(response);
+        // 結果画面は Context の EndBattleResult を読む
+        mContextResult.EndBattleResult = response;
 
+        // 結果画面のアイコン、カードは所持カードID、アイテムはアイテムIDをキーに格納
         Dictionary<int, Texture2D> textures1 = new Dictionary<int, Texture2D>();
         Dictionary<int, Texture2D> textures2 = new Dictionary<int, Texture2D>();
         using (AssetLoader al = new AssetLoader())
         {
-            // レア度で分けられているカードIDをキーに格納(カードリストの表示用)
             var dropCards = response.result_drop_card_list;
+            var dropItems = response.result_drop_item_list;
+            foreach (var pair in dropCards)
+            {
+                al.Add<Texture2D>(MasterData.GetCard(pair.Value.mt_card_id).GetIconPath());
+            }
+            foreach (var pair in dropItems)
+            {
+                al.Add<Texture2D>(MasterData.GetItem(pair.Value.drop_item_id).GetIconPath());
+            }
+            al.Load();
+            while (!al.isDone)
+            {
+                yield return null;
+            }
             foreach (var pair in dropCards)
             {
                 var c = pair.Value;
-                var card = MasterData.GetCard(c.mt_card_id);
-                if (null != card)
-                {
-                    if (!textures1.ContainsKey(card.mc_rarity))
-                    {
-                        UnityEngine.Texture2D texture =
-                            al.Get(string.Format(UIPath.CARD_SMALL_BUST_UP_BIG_AB, card.mc_rarity));
-                        if (null != texture)
-                        {
-                            textures1.Add(card.mc_rarity, texture);
-                        }
-                    }
-                }
+                textures1[c.card_id] = al.Get<Texture2D>(MasterData.GetCard(c.mt_card_id).GetIconPath()) as Texture2D;
             }
-            // レア度で分けられているアイテムIDをキーに格納(アイテムリストの表示用)
-            var dropItems = response.result_drop_item_list;
             foreach (var pair in dropItems)
             {
                 var i = pair.Value;
-                var item = MasterData.GetItem(i.mt_item_id);
-                if (null != item)
-                {
-                    if (!textures2.ContainsKey(item.mi_type))
-                    {
-                        UnityEngine.Texture2D texture =
-                            al.Get(string.Format(UIPath.ITEM_ICON_BIG_PATH, item.mi_type));
-                        if (null != texture)
-                        {
-                            textures2.Add(item.mi_type, texture);
-                        }
-                    }
-                }
+                textures2[i.drop_item_id] = al.Get<Texture2D>(MasterData.GetItem(i.drop_item_id).GetIconPath()) as Texture2D;
             }
         }
 
-        // 表示フラグを反映
-        var values = response.result_reward_info;
-        {
-            var valuesCount = values.Count();
-            int index = 0;
-            while (index < valuesCount)
-            {
-                var valueTask = UniLinq.Enumerable.Zip(values, UniLinq.Enumerable.Range(0, valuesCount),
-                    (rewardValue, rewardIndex) => { return new { RewardValue = rewardValue, RewardIndex = rewardIndex }; })
-                   .Skip(index).First();
-                var rewardValueInfo = valueTask.RewardValue.Value;
-                // Only the first reward entry shows its value. Entries are visited in the
-                // dictionary's enumeration order.
-                rewardValueInfo.show_value = (0 == valueTask.RewardIndex);
-                ++index;
-            }
-
-            int infoLength = 1;
-            switch (TutorialController.GetInProgressFlag())
-            {
-                case TutorialFlag.BattleQuest1:
-                    infoLength = 2;
-                    break;
-                case TutorialFlag.BattleQuest2:
-                    infoLength = 2;
-                    break;
-                default:
-                    break;
-            }
-            index = 0;
-            var infos = response.result_reward_info;
-            var infosCount = infos.Count();
-            while (index < infosCount)
-            {
-                var infoTask = UniLinq.Enumerable.Zip(
-                 infos, UniLinq.Enumerable.Range(0, infosCount),
-                 (infoValue, infoIndex) => { return new { value = infoValue, inIndex = infoIndex }; })
-                   .Skip(index).First();
-                var rewardInfo = infoTask.value.Value;
-                rewardInfo.show_data = false;
-                // Only the entry at position infoLength − 1 shows its data and the fallback
-                // message. That is the first entry normally, and the second during the battle
-                // tutorial quests.
-                if ((infoLength - 1) == infoTask.inIndex)
-                {
-                    rewardInfo.show_data = true;
-                    rewardInfo.noDataMessage = "これ以上のアイテムは獲得できませんでした";
-                }
-                ++index;
-            }
-        }
+        // 戦友の絆が2部以上の時に表示
+        // FreeObjects が Context のサポーターを破棄するので先に取っておく
+        var supporter = mContextResult.SupporterStatus;
 
         ClearFieldEnemyInfo();
         if (null != mFieldEnemy)
@@ -3892,105 +3983,30 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
         FreeObjects();
         mGroundAnimator.speed = 0;
 
-        if (StageInfo.BattleType.EVENT == mContextResult.StageInfo.BattleType)
+        if (StageInfo.BattleType.EVENT == mContextResult.StageInfo.Type)
         {
-            BattleRewardScreen.ResultData.DropList = new Dictionary<int, WebAPI.Gen.EndBattle.EndBattleResponse.RewardInfo>();
+            mBattleRewardScreen.Open(resources, textures1, textures2);
+            while (!mBattleRewardScreen.IsDone)
             {
-                var list = response.reward_info1_mt_item_ids;
-                for (int i = 0; i < list.Length; i++)
-                {
-                    if (0 != list[i])
-                    {
-                        int itemId = list[i];
-                        var item = response.result_drop_item_list[itemId.ToString()];
-                        var data = new WebAPI.Gen.EndBattle.EndBattleResponse.RewardInfo();
-                        data.data_type = item.data_type;
-                        data.count_value = item.count_value;
-                        data.mt_item_id = item.mt_item_id;
-                        data.icon_path = item.icon_path;
-                        data.name_value = item.name_value;
-                        data.count_extra = item.count_extra;
-                        data.name_value = item.name_value;
-                        data.show_data = item.show_stock;
-                        data.stock_count_value = item.stock_count_value;
-                        data.stockFontSize = item.stockFontSize;
-
-                        BattleRewardScreen.ResultData.DropList[i + 1] = data;
-                        BattleRewardScreen.ResultData.TexturesDict[data.mt_item_id] = textures2[item.mi_type];
-                    }
-                }
-                list = response.reward_info2_mt_item_ids;
-                for (int i = 0; i < list.Length; i++)
-                {
-                    if (0 != list[i])
-                    {
-                        int itemId = list[i];
-                        var item = response.result_drop_item_list[itemId.ToString()];
-                        var data = new WebAPI.Gen.EndBattle.EndBattleResponse.RewardInfo();
-                        data.data_type = item.data_type;
-                        data.count_value = item.count_value;
-                        data.mt_item_id = item.mt_item_id;
-                        data.icon_path = item.icon_path;
-                        data.name_value = item.name_value;
-                        data.count_extra = item.count_extra;
-                        data.name_value = item.name_value;
-                        data.show_data = item.show_stock;
-                        data.stock_count_value = item.stock_count_value;
-                        data.stockFontSize = item.stockFontSize;
-
-                        // The second reward list fills slots from 5 up (i + 1 + 4); the first list
-                        // fills slots from 1 up. Zero ids are empty slots and are skipped.
-                        BattleRewardScreen.ResultData.DropList[i + 1 + 4] = data;
-                        BattleRewardScreen.ResultData.TexturesDict[data.mt_item_id] = textures2[item.mi_type];
-                    }
-                }
+                yield return null;
             }
-
-            BattleRewardScreen.ResultData.Title = response.event_point_info.exp_title;
-            BattleRewardScreen.ResultData.TotalExp = "TOTAL " + response.event_point_info.total_point;
-            BattleRewardScreen.ResultData.Name = response.result_player_info.name;
-            BattleRewardScreen.ResultData.Message = response.event_point_info.end_message;
-
-            yield return null;
-            var barController = CommonUIController.Instance;
-            if (null != barController) barController.AnimationForCommonUI(DepthScene.CommonResultUI);
-            yield return null;
-
-            yield return BattleRewardScreen.ResultData.Open(BattleRewardScreen.DispMode.BOSS);
         }
         else
         {
-            ExpResult.ResultData.level = response.result_player_info.before_level;
-            ExpResult.ResultData.nowExp = response.result_player_info.before_total_exp;
-            ExpResult.ResultData.nextExp = response.result_player_info.before_next_exp;
-            ExpResult.ResultData.gold = response.result_player_info.total_gold;
-            ExpResult.ResultData.cardExp = response.result_player_info.total_card_exp;
-            ExpResult.ResultData.totalCardExp = response.result_support_info.total_card_exp;
-            ExpResult.ResultData.cardCount = response.result_support_info.support_point;
-
-            ExpResult.ResultData.Textures1Dict = textures1;
-            ExpResult.ResultData.Textures2Dict = textures2;
-            ExpResult.ResultData.Title = response.result_reward_info.comp_msg_top;
-            ExpResult.ResultData.TargetInfo = response.result_reward_info.comp_msg_progress;
-            ExpResult.ResultData.Exp = response.result_reward_info.total_exp;
-            ExpResult.ResultData.totalExp = response.result_reward_info.before_total_exp;
-            ExpResult.ResultData.AreaClassImagePath = response.result_mt_area_info.icon_path;
-            ExpResult.ResultData.AreaName = response.result_mt_area_info.area_name;
-            ExpResult.ResultData.QuestName = response.result_mt_quest_info.quest_name;
-            ExpResult.ResultData.LevelupData = response.result_player_info.level_up_info;
-            ExpResult.ResultData.DropCards = response.result_drop_card_list;
-            ExpResult.ResultData.DropItems = response.result_drop_item_list;
-            ExpResult.ResultData.CompRewardInfo = response.result_comp_reward_info;
             mResultCompRewardInfo = response.result_comp_reward_info;
-            ExpResult.ResultData.Attraction = response.result_reward_info.attraction;
-            ExpResult.ResultData.NGUIDrawDepth = (int)DepthScene.CommonResultUI;
 
-            yield return null;
-            var barController = CommonUIController.Instance;
-            if (null != barController) barController.AnimationForCommonUI(DepthScene.CommonResultUI);
-            yield return null;
+            mQuestResultScreen.Open(resources, response.result_support_info.total_card_exp);
+            while (!mQuestResultScreen.IsDone)
+            {
+                yield return null;
+            }
+            mQuestResultScreen.Close();
 
-            yield return ExpResult.ResultData.Open(ExpResult.DispMode.BATTLE, status);
+            mQuestRewardScreen.Open(resources, textures1, textures2);
+            while (!mQuestRewardScreen.IsDone)
+            {
+                yield return null;
+            }
 
             // 更新処理を止めてダイアログが終了するのを待つ
             var old = Time.timeScale;
@@ -4008,32 +4024,29 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
             case TutorialFlag.BattleQuest2:
                 break;
             default:
-                if (StageInfo.BattleType.EVENT != mContextResult.StageInfo.BattleType)
+                if (StageInfo.BattleType.EVENT != mContextResult.StageInfo.Type)
                 {
-                    yield return ExpResult.ResultData.Close();
+                    mQuestRewardScreen.Close();
                 }
                 break;
         }
 
-        // 戦友の絆が2部以上の時に表示
-        var supporter = mContextResult.SupporterStatus;
         // The invite dialog appears only for a supporter whose CardId is above 1.
-        if (null != supporter && 1 < supporter.CardId)
+        if (null != supporter && 1 < int.Parse(supporter.CardId))
         {
             var support = response.result_support_info;
 
             using (UniRx.AsyncSubject<InviteFriendDialog> open = new UniRx.AsyncSubject<InviteFriendDialog>())
             {
-                var name = supporter.Name;
-
                 int supportPoint = support.support_point;
 
                 var dialogObject
                     = NGUITools.AddChild(mUIRootPanel.gameObject, InviteFriendDialogPrefab);
                 var dialog = dialogObject.GetComponent<InviteFriendDialog>();
-                dialog.Init(name, supportPoint, (int)DepthScene.CommonResultUI);
+                dialog.DrawSupporterStatus(supporter, null, supportPoint, support.total_card_exp);
 
-                using (System.IDisposable subscription = dialog.OnClose
+                // ダイアログは閉じると破棄される
+                using (System.IDisposable subscription = Observable.EveryUpdate().Where(_ => null == dialog)
                     .Take(1)
                     .Subscribe((_) =>
                     {
@@ -4042,8 +4055,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
                         open.OnCompleted();
                     }))
                 {
-                    // Waits frame by frame until the dialog's first OnClose completes the subject.
-                    // The dialog object is destroyed inside that callback.
+                    // Waits frame by frame until the dialog's close completes the subject.
                     while (!open.IsCompleted)
                     {
                         yield return null;
@@ -4054,9 +4066,9 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
             }
         }
 
-        if (StageInfo.BattleType.EVENT != mContextResult.StageInfo.BattleType)
+        if (StageInfo.BattleType.EVENT != mContextResult.StageInfo.Type)
         {
-            yield return ExpResult.ResultData.Close();
+            mQuestRewardScreen.Close();
         }
         #endregion
 
@@ -4389,7 +4401,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
                     var players = mFieldPlayers;
                     players.ForEach(p =>
                     {
-                        p.Controller.FourceChangeState(PlayerObject.BattleStatus.WAIT);
+                        p.Controller.FourceChangeState((int)PlayerObject.BattleStatus.WAIT);
                     });
                     // With no field players, the all-WAIT check in UpdateBattle never passes, so
                     // ROUND_START is entered here.
@@ -4772,6 +4784,15 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
         FRONT = 1,
         BEHIND = 2,
         NONE = 3,
+    }
+
+    /// <summary>
+    /// PlayerStatus.Status（PlayerObject.BattleStatus の値）の別名、撤退の状態はないので不明と同じ
+    /// </summary>
+    public enum CharacterState
+    {
+        PERMANENT_DEATH = (int)PlayerObject.BattleStatus.DEAD,
+        ESCAPE = (int)PlayerObject.BattleStatus.UNKNOWN,
     }
 
     public enum DrapItemRank

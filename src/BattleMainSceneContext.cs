@@ -436,7 +436,7 @@ public class BattleMainSceneContext : ISceneContext
 	// アセットバンドルを読み込み
 	protected IEnumerator LoadAssetBundle()
 	{
-		// The using block disposes the loader only after StartLoad has finished, because the yield
+		// The using block disposes the loader only after the load has finished, because the yield
 		// is inside it.
 		using (var AssetLoader = new AssetLoader())
 		{
@@ -470,8 +470,49 @@ public class BattleMainSceneContext : ISceneContext
 			foreach(var path in mEnemyVoicePathList) if (!string.IsNullOrEmpty(path)) AssetLoader.Add(path);
 
 			// 読み込み
-			yield return AssetLoader.StartLoad();
+			AssetLoader.Load();
+			while (!AssetLoader.isDone) yield return null;
+			if (AssetLoader.error != null) throw AssetLoader.error;
+
+			// 読み込んだものを各ステータスへ、パスとボイスキーのリストはステータスと同じ並び
+			for (int i = 0; i < mPlayerStatusList.Count; i++)
+			{
+				var player = mPlayerStatusList[i];
+				player.SDCharPrefab = AssetLoader.Get(mPlayerSdCharPathList[i]) as GameObject;
+				player.SkillCutinPrefab = AssetLoader.Get(mSkillCutinPathList[i]) as GameObject;
+				player.FaceIcon = AssetLoader.Get(mCardImgPathList[i]) as Texture2D;
+				player.PanelIcon = AssetLoader.Get(mPanelImgPathList[i]) as Texture2D;
+				player.UnisonCutInImage = AssetLoader.Get(mUnisonCutinPathList[i]) as Texture2D;
+				player.VoiceSortieClip = GetVoice(AssetLoader, mPlayerSortieVoiceKey[i]);
+				player.VoiceFinishClip = GetVoice(AssetLoader, mPlayerFinishVoiceKey[i]);
+				player.VoiceDeathClip = GetVoice(AssetLoader, mPlayerDeathVoiceKey[i]);
+				player.VoiceEscapeClip = GetVoice(AssetLoader, mPlayerEscapeVoiceKey[i]);
+				player.VoiceUnisonClip = GetVoice(AssetLoader, mPlayerUnisonVoiceKey[i]);
+				player.VoiceSpecialSkillClip = GetVoice(AssetLoader, mPlayerSpecialSkillVoiceKey[i]);
+			}
+			for (int i = 0; i < mEnemyStatusList.Count; i++)
+			{
+				var enemy = mEnemyStatusList[i];
+				enemy.SDCharPrefab = AssetLoader.Get(mEnemySdCharPathList[i]) as GameObject;
+				enemy.FaceIcon = AssetLoader.Get(mEnemyIconPathList[i]) as Texture2D;
+				enemy.VoiceClip = GetVoice(AssetLoader, mEnemyVoiceKey[i]);
+			}
+			if (null != mSupporterStatus)
+			{
+				mSupporterStatus.SDCharPrefab = AssetLoader.Get(mSupporterSdPath) as GameObject;
+				mSupporterStatus.FaceIcon = AssetLoader.Get(mSupporterCardPath) as Texture2D;
+				mSupporterStatus.SkillCutinPrefab = AssetLoader.Get(mSupporterSkillCutinPath) as GameObject;
+				mSupporterStatus.VoiceSpecialSkillClip = GetVoice(AssetLoader, mSupporterSpecialSkillVoiceKey);
+			}
 		}
+	}
+
+	/// <summary>
+	/// ボイスキーのないものは null
+	/// </summary>
+	protected AudioClip GetVoice(AssetLoader loader, string key)
+	{
+		return null != key ? loader.Get(key) as AudioClip : null;
 	}
 
 	/// <summary>

@@ -47,6 +47,22 @@ public class MasterData
 		return container.Get(id);
 	}
 
+	/// <summary>
+	/// カードのマスタ
+	/// </summary>
+	public static Data.Gen.MstCardInfo GetCard(int id)
+	{
+		return Get<Data.Gen.MstCardInfo>(id.ToString());
+	}
+
+	/// <summary>
+	/// アイテムのマスタ
+	/// </summary>
+	public static Data.Gen.MstItem GetItem(int id)
+	{
+		return Get<Data.Gen.MstItem>(id.ToString());
+	}
+
 	public static IEnumerable<T> All<T>(string id) where T : GenData
 	{
 		DataContainer<T> container = GetContainer<T>();

@@ -13,7 +13,7 @@ public static partial class SceneManager
     /// </summary>
     static IEnumerator ChangeSceneRoutine<TContext>(string nextScene, TContext context, bool showLongLoading) where TContext : ISceneContext
     {
-        var loading = showLongLoading ? CommonUI.ShowLoadingIndicator() : null;
+        var loading = showLongLoading ? CommonUI.ShowLoadingIndicator(false) : null;
         try
         {
             yield return FadeScreen(0, 1).ToLazyTask().Start();

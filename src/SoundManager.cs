@@ -31,6 +31,15 @@ public class SoundManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Play の第3引数（重複確認する要素数）に渡す値の名前
+	/// </summary>
+	public enum Channel
+	{
+		MainLow = 2,
+		SystemVoice = 2,
+	}
+
 	class SoundResource
 	{
 		public string id;

@@ -866,5 +866,54 @@ namespace Battle
 		/// キャラクターがまだ動ける最低距離
 		/// </summary>
 		public const float CHARACTER_LOWEST_DISTANCE = 0.02f;
+
+		/// <summary>
+		/// ブレイクゲージの状態
+		/// </summary>
+		public enum VITALITY_FLAG
+		{
+			OFF = 0,
+		}
+
+		/// <summary>
+		/// イベント報酬の種別、REWARD_CATEGORY_* と同じ並び
+		/// </summary>
+		public enum RewardCategory
+		{
+			Coin = REWARD_CATEGORY_STONE,
+			Gold = REWARD_CATEGORY_MEDAL,
+			Card = REWARD_CATEGORY_CARD,
+			Item = REWARD_CATEGORY_ITEM,
+			ItemStone = REWARD_CATEGORY_GOLD,
+			ItemTablet = REWARD_CATEGORY_CARD_EXP,
+		}
+
+		/// <summary>
+		/// イベント報酬の獲得状態：今回獲得、獲得済み
+		/// </summary>
+		public enum GameEventRewardState
+		{
+			Achivement = REWARD_GET_FLAG,
+			Unachieved = REWARD_ACQUIRED_FLAG,
+		}
+
+		/// <summary>
+		/// リーダースキルの効果（BattleMainScene.LeaderSkillEffect と同じ値）
+		/// </summary>
+		public enum LeaderSkillType
+		{
+			Defense = 2,
+			Unity = 4,
+			Cost = 10,
+		}
+
+		/// <summary>
+		/// ATTR_BUFF_TBL の列
+		/// </summary>
+		public enum AttrCapability
+		{
+			Strong = 0,
+			Weak = 1,
+		}
 	}
 }

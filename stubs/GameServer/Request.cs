@@ -54,6 +54,17 @@ namespace GameServer
 			return mForm.TryGetValue(key + "[]", out values) ? values : new List<string>();
 		}
 
+		// A map field (key[a]=1&key[b]=2) as a -> 1, b -> 2; none gives an empty map.
+		public Dictionary<string, string> GetMap(string key)
+		{
+			var map = new Dictionary<string, string>();
+			foreach (var pair in mForm)
+			{
+				if (pair.Key.StartsWith(key + "[") && pair.Key.EndsWith("]")) map[pair.Key.Substring(key.Length + 1, pair.Key.Length - key.Length - 2)] = pair.Value[0];
+			}
+			return map;
+		}
+
 		// The user of the posted session; an unknown or missing session gives error SessionTimeout.
 		public User User
 		{

@@ -24,6 +24,12 @@ namespace GameServer
 				{ "/player/login.php", Login },
 				{ "/quest/get_todays_defense_schedule.php", GetTodaysDefenseSchedule },
 				{ "/card/get_special_card_list.php", GetSpecialCardList },
+				{ "/quest/begin_battle.php", BeginBattle },
+				{ "/quest/get_tmp_battle.php", GetTmpBattle },
+				{ "/quest/check_tmp_battle.php", CheckTmpBattle },
+				{ "/quest/end_battle.php", EndBattle },
+				{ "/quest/retire_battle.php", RetireBattle },
+				{ "/exchange/exchange_stone.php", ExchangeStone },
 			};
 		}
 	}

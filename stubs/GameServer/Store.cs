@@ -109,6 +109,7 @@ namespace GameServer
 		public Dictionary<int, CardRow> Cards = new Dictionary<int, CardRow>();		// by the user's card id
 		public Dictionary<int, PartyRow> Parties = new Dictionary<int, PartyRow>();
 		public Dictionary<int, int> Items = new Dictionary<int, int>();				// item id -> count
+		public System.Text.Json.Nodes.JsonObject Battle;									// begin_battle's answer while the battle goes on
 		[JsonInclude] int mLastCardId;
 
 		// Returns the user's id of the new card.

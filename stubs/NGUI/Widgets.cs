@@ -104,6 +104,7 @@ public class UIBasicSprite : UIWidget
 {
 	public Texture mainTexture;
 	public Material material;
+	public float fillAmount = 1f;
 }
 
 public class UISprite : UIBasicSprite

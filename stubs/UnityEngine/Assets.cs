@@ -36,6 +36,14 @@ namespace UnityEngine
 		// A blank asset of the asked type, named like the asset.
 		internal static Object Make(Type type, string name)
 		{
+			if ((type == null || type == typeof(Object) || type == typeof(GameObject)) && name != null)
+				foreach (var prefab in Engine.Prefabs)
+					if (name.StartsWith(prefab.Key))
+					{
+						var go = new GameObject(name, true);
+						foreach (var c in prefab.Value) go.AddComponent(c);
+						return go;
+					}
 			if (type == null || type == typeof(Object)) type = typeof(TextAsset);
 			Object o;
 			if (type == typeof(GameObject)) o = new GameObject(name, true);

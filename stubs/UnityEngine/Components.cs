@@ -25,16 +25,37 @@ namespace UnityEngine
 		public AnimatorUpdateMode updateMode { get; set; }
 		public float speed { get; set; } = 1f;
 
-		public void Play(string stateName) { mState = stateName; }
-		public void Play(string stateName, int layer) { mState = stateName; }
-		public void Play(string stateName, int layer, float normalizedTime) { mState = stateName; }
+		public void Play(string stateName) { Enter(stateName); }
+		public void Play(string stateName, int layer) { Enter(stateName); }
+		public void Play(string stateName, int layer, float normalizedTime) { Enter(stateName); }
 		public void Play(int stateNameHash, int layer, float normalizedTime) { }
-		public void SetTrigger(string name) { mState = name; }
+		public void SetTrigger(string name) { Enter(name); }
 		public void ResetTrigger(string name) { }
 		public void SetInteger(string name, int value) { mParams[name] = value; }
 		public void SetFloat(string name, float value) { mParams[name] = value; }
 		public void SetBool(string name, bool value) { mParams[name] = value; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { mName = mState }; }
+
+		// Clips take no time here: the events of the state's clip are sent after the next frame's Update, as messages to this object.
+		internal static readonly List<KeyValuePair<Animator, AnimationEvent[]>> sPending = new List<KeyValuePair<Animator, AnimationEvent[]>>();
+
+		void Enter(string state)
+		{
+			mState = state;
+			AnimationEvent[] events;
+			if (state != null && Engine.AnimationEvents.TryGetValue(state, out events)) sPending.Add(new KeyValuePair<Animator, AnimationEvent[]>(this, events));
+		}
+
+		internal static void SendEvents()
+		{
+			var pending = sPending.ToArray();
+			sPending.Clear();
+			foreach (var p in pending)
+			{
+				if (p.Key == null || !p.Key.enabled) continue;
+				foreach (var e in p.Value) p.Key.gameObject.SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
+			}
+		}
 
 		// Deterministic string hash (FNV-1a).
 		public static int StringToHash(string name)
@@ -46,6 +67,12 @@ namespace UnityEngine
 				return (int)h;
 			}
 		}
+	}
+
+	public sealed class AnimationEvent
+	{
+		public string functionName;
+		public string stringParameter;
 	}
 
 	public class Animation : Behaviour

@@ -10,6 +10,10 @@ namespace UnityEngine
 	{
 		// scene name -> component type on the scene's root object
 		public static readonly Dictionary<string, Type> Scenes = new Dictionary<string, Type>();
+		// asset name prefix -> the components a prefab asset of that name carries (the host's, as the project's prefabs hold them)
+		public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>();
+		// animator state name -> the events its clip sends (the host's, as the project's animation clips hold them)
+		public static readonly Dictionary<string, AnimationEvent[]> AnimationEvents = new Dictionary<string, AnimationEvent[]>();
 		public static Action<string> Log = Console.WriteLine;
 
 		public static int FrameCount { get; private set; }
@@ -40,6 +44,7 @@ namespace UnityEngine
 			}
 			StartPending();
 			foreach (var mb in sBehaviours.ToArray()) if (mb.mLive && mb.mStarted) Message(mb, "Update");
+			Animator.SendEvents();
 			Coroutines.Advance();
 			foreach (var mb in sBehaviours.ToArray()) if (mb.mLive && mb.mStarted) Message(mb, "LateUpdate");
 			Coroutines.EndOfFrame();
@@ -71,6 +76,9 @@ namespace UnityEngine
 			Coroutines.sRunning.Clear();
 			WWW.AbortAll();
 			Scenes.Clear();
+			Prefabs.Clear();
+			AnimationEvents.Clear();
+			Animator.sPending.Clear();
 			Caching.sCached.Clear();
 			FrameCount = 0;
 			Time.Reset();

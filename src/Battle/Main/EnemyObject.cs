@@ -27,6 +27,14 @@ namespace Battle.Main
 			MOVE_ATTACK = 6,	// 移動攻撃
 			MOVE = 7,			// 移動
 			MOVE_REVERSE = 8,	// 移動引き戻り
+			// BattleMainScene と PlayerObject が使う名前
+			STN = STUN,				// 怯み
+			VITALITY = STUN,		// ブレイク
+			DAMAGE = STUN,			// 連撃崩し
+			ATTACK_READY = MOVE_ATTACK,	// 移動攻撃
+			JUMP = MOVE,			// 移動
+			RUN = DEAD,				// 撃破
+			WALK = WAIT,			// 圧迫（前進）
 		}
 		
 		/// <summary>
@@ -384,7 +392,7 @@ namespace Battle.Main
 					PlayAttackStartSound();
 				}
 
-				main.SetAttributeToPlayer (mEnemyStatus, mEnemyAttack);
+				main.SetAttributeToPlayer (mEnemyStatus, mEnemyAttack, false);
 				SetEnemyAttackHitSound (mEnemyAttack);
 			} else {
 				var enemyInfo = mEnemyStatus;

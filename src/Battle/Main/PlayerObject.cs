@@ -21,6 +21,10 @@ namespace Battle.Main
             MOVE = 9,
             MOVE_REVERSE_START = 10,
             MOVE_REVERSE_END = 11,
+            // BattleMainScene が使う名前
+            RUN = MOVE_REVERSE_START,  //引き戻り
+            STUN_TO_LIVE = STUN,  //移動攻撃を受けて感電
+            STUN_TO_DEAD = DEAD,  //移動攻撃で死亡
         }
 
         //--------------------------

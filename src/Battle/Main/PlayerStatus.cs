@@ -221,7 +221,7 @@ namespace Battle.Main
         {
             get
             {
-                int basepowerForCalc = mAttack;
+                int basepowerForCalc = (int)mAttack;
 
                 // Truncated to a whole number but returned as float, e.g. 105 * 1.15 = 120.75
                 // gives 120.
@@ -234,7 +234,7 @@ namespace Battle.Main
         {
             get
             {
-                int basepowerForCalc = mDefence;
+                int basepowerForCalc = (int)mDefence;
 
                 return (int)(basepowerForCalc * mDefenseRate);
             }
@@ -275,7 +275,7 @@ namespace Battle.Main
         {
             get
             {
-                int basepowerForCalc = mAgility;
+                float basepowerForCalc = mAgility;
 
                 // Unlike the other stats, agility is divided by its rate, so a rate above 100
                 // lowers this value; a rate of 0 in the table would give infinity.

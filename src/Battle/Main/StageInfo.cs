@@ -20,5 +20,15 @@ namespace Battle.Main
         public LeaderSkill SupporterSkill;
         public int LoseGradePoint;
         public int LoseRankingPoint;
+        public BattleType Type;
+
+        /// <summary>
+        /// 通常のクエストかイベントのクエストか
+        /// </summary>
+        public enum BattleType
+        {
+            NORMAL,
+            EVENT,
+        }
     }
 }

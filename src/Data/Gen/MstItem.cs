@@ -10,6 +10,18 @@ namespace Data.Gen
 		public MstItem()
 		{
 		}
+
+		/// <summary>
+		/// ドロップアイテムの種別（drop_item_category）
+		/// </summary>
+		public enum ETYPE
+		{
+			LIMIT_UP = 2,		// 限界突破素材
+			SPECIAL_UP = 3,		// 特殊アイテム
+			FCM_EXP_UP = 4,		// 熟練度上昇素材
+			SKILL_UP = 5,		// 技能成長素材
+			CLASS_UP = 6,		// 階級ポイント素材
+		}
 		
 		public override string Id
 		{

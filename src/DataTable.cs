@@ -1,0 +1,6 @@
+/// <summary>
+/// バトルのデータテーブル
+/// </summary>
+namespace DataTable
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// バトルの計算処理
+/// </summary>
+namespace Logic
+{
+}
