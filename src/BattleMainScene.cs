@@ -925,9 +925,10 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
         // Reads mContextResult, so it must be set before Init runs.
         mSupporterButton.StartListening(mContextResult.SupporterStatus).AddTo(mEventResources);
 
-        mCommonHeader = FindObjectOfType<Header>();
+        // 前のシーンが隠していても見つかるよう CommonUI のものを使う
+        mCommonHeader = CommonUI.Instance.Header;
         mCommonHeader.gameObject.SetActive(false);
-        mCommonFooter = FindObjectOfType<Footer>();
+        mCommonFooter = CommonUI.Instance.Footer;
         mCommonFooter.gameObject.SetActive(false);
 
         StartBattle();

@@ -56,7 +56,7 @@ namespace GameServer
 				["player_info"] = new JsonObject { ["ap"] = user.Player.ap, ["recovery_time"] = user.Player.recovery_time.ToString(TimeFormat), ["grade_id"] = user.Player.grade, ["grade_point"] = user.Player.grade_point },
 				["party_info"] = new JsonObject { ["party_id"] = req.GetInt("party_id"), ["party_name"] = party.party_name, ["leader_id"] = party.leader_id, ["member_id1"] = party.member_id1, ["member_id2"] = party.member_id2, ["member_id3"] = party.member_id3, ["member_id4"] = party.member_id4 },
 				["use_item_info"] = new JsonObject(),
-				["supporter_info"] = Supporter(req.Get("supporter_id")),
+				["supporter_info"] = Supporter(user, req.Get("supporter_id")),
 			};
 			user.Battle = answer;
 			return Fields(answer);
@@ -180,13 +180,13 @@ namespace GameServer
 		}
 
 		// Another player by id, or battle.json's supporter for TUTORIAL_SUPPORTER_PID; none for any other id.
-		JsonNode Supporter(string id)
+		JsonNode Supporter(User user, string id)
 		{
 			User other;
-			if (mStore.Users.TryGetValue(id, out other))
+			if (mStore.Users.TryGetValue(int.Parse(id).ToString("D11"), out other))
 			{
 				CardRow card = other.Cards[other.Parties.Values.First(x => x.select_flag == 1).leader_id];
-				return new JsonObject { ["player_id"] = long.Parse(other.PlayerId), ["player_name"] = other.Player.name, ["player_level"] = other.Player.level, ["player_grade"] = other.Player.grade, ["last_login_date"] = DateTime.Now.ToString(TimeFormat), ["leader_card_id"] = card.mt_card_id, ["card_level"] = card.level, ["card_max_level"] = card.max_level, ["card_exp"] = card.exp, ["card_special_skill_level"] = card.special_skill_level, ["point"] = 10, ["friend_flag"] = 0 };
+				return new JsonObject { ["player_id"] = int.Parse(other.PlayerId), ["player_name"] = other.Player.name, ["player_level"] = other.Player.level, ["player_grade"] = other.Player.grade, ["last_login_date"] = DateTime.Now.ToString(TimeFormat), ["leader_card_id"] = card.mt_card_id, ["card_level"] = card.level, ["card_max_level"] = card.max_level, ["card_exp"] = card.exp, ["card_special_skill_level"] = card.special_skill_level, ["point"] = 10, ["friend_flag"] = user.Friends.Contains(other.PlayerId) ? 1 : 0 };
 			}
 			string tutorial = mStore.Master.GetProperty("MstSettingParams").GetProperty("rows").GetProperty("TUTORIAL_SUPPORTER_PID").GetProperty("sp_value").GetString();
 			return id == tutorial ? JsonNode.Parse(sBattle.GetProperty("supporter").GetRawText()) : null;
