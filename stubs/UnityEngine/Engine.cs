@@ -79,7 +79,6 @@ namespace UnityEngine
 			Prefabs.Clear();
 			AnimationEvents.Clear();
 			Animator.sPending.Clear();
-			Caching.sCached.Clear();
 			FrameCount = 0;
 			Time.Reset();
 			Random.Reseed();
