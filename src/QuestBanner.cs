@@ -122,9 +122,9 @@ public class QuestBanner : MonoBehaviour
 				mAnimator.enabled = true;
 				break;
 		}
-		// Star ratings show only once the whole stage list is Complete. Otherwise all icons are
+		// Star ratings show only on a normal stage list; in Defense and Recover all icons are
 		// hidden, and they are never reactivated here.
-		if (mInfo.stageList.info.state == QuestStageList.ClearState.Complete) 
+		if (mInfo.stageList.info.state == QuestStageList.State.Normal) 
 		{
 			for (int i = 0; i < EvalutionIcons.Length; i++) {
 				// Lights the first evalutionIconNumber icons; for example, 2 out of 3 lights icons

@@ -3,7 +3,7 @@ using UnityEngine;
 public class QuestDifficultyTab : MonoBehaviour
 {
 	[SerializeField]
-	private QuestStageList.Difficulty Difficulty   = QuestStageList.Difficulty.Normal;
+	private QuestStageList.Difficulty Difficulty   = QuestStageList.Difficulty.Usually;
 	[SerializeField]
     private string DifficultyName                  = "";
 

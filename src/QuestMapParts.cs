@@ -188,11 +188,11 @@ public class QuestMapParts : MonoBehaviour {
 			{
 				mLightDark.Remove( Mask );
 			}
-			// Going back to Before restores the normal look, since the defence or recovery colour
+			// Going back to Normal restores the normal look, since the defence or recovery colour
 			// would otherwise remain.
-			if( ( oldStageState != QuestStageButton.State.Before )
+			if( ( oldStageState != QuestStageButton.State.Normal )
 			   &&
-			   ( nowStageState == QuestStageButton.State.Before ) )
+			   ( nowStageState == QuestStageButton.State.Normal ) )
 			{
 				SetNormalColor();
 			}

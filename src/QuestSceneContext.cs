@@ -142,61 +142,43 @@ public class QuestSceneContext : ISceneContext
 
 	public IEnumerator PreLoad()
 	{
-		// Running counter shared by every Prepare call below, so the loader sees one continuous
-		// progress sequence across icons, other assets and motions.
-		int index = 0;
-
-		var getUserAreaList = new WebAPI.Gen.GetUserAreaList(true);
+		var getUserAreaList = new WebAPI.Gen.GetUserAreaList();
+		getUserAreaList.Call();
+		while (!getUserAreaList.isDone) {
+			yield return null;
+		}
+		if (getUserAreaList.error != null) throw getUserAreaList.error;
 
 		var resources = new List<string>();
 
-		// Response is read before any asset is prepared; the same object is stored in
-		// mUserAreaListResponse only at the end, so isNew fails with a null reference until
-		// PreLoad has run to completion.
-		var response = getUserAreaList.Response;
+		// The response is stored in mUserAreaListResponse only at the end, so isNew fails with a
+		// null reference until PreLoad has run to completion.
+		var response = getUserAreaList.result;
 
-		// 地域
-		if (response.runningArea != null) {
-			foreach (var qit in response.runningArea) {
-				foreach (var qu in qit.Value) {
-					var path = qu.Value.card_info.GetIconPath();
-					// Several areas can share a card, so paths are de-duplicated to avoid
-					// preparing the same icon twice.
-					if (!resources.Contains(path))
-						resources.Add(path);
-				}
-			}
-		}
-
-		// エリアマネージャー
-		if (response.runAreaManager != null) {
-			foreach (var qit in response.runAreaManager) {
-				foreach (var qu in qit.Value) {
-					var path = qu.Value.card_info.GetIconPath();
-					if (!resources.Contains(path))
-						resources.Add(path);
-				}
-			}
-		}
-
-		var getItemList = new WebAPI.Gen.GetItemList(null, true);
-
-		mItemListResponse = getItemList.Response;
-
-		// 表示したいアイテム
-		if (mItemListResponse.userItemListSpecialItemSmashOnly != null) {
-			foreach (var userItemListSpecialItemSmashOnlyEntry in mItemListResponse.userItemListSpecialItemSmashOnly) {
-				var item = userItemListSpecialItemSmashOnlyEntry.Value.item_info;
-				// Only the single pickup item's icon is preloaded; every other special item is
-				// skipped.
-				if (item.id != Data.Gen.Gen_Defines.PICKUP_ITEM_ID_0000001) {
-					continue;
-				}
-				var path = item.GetIconPath();
+		// 部隊のカード
+		foreach (var party in PlayerData.Party.Values) {
+			foreach (var card in party.GetMembers()) {
+				if (card == null) continue;
+				var path = card.GetInfo().GetIconPath();
+				// Several parties can share a card, so paths are de-duplicated to avoid
+				// preparing the same icon twice.
 				if (!resources.Contains(path))
 					resources.Add(path);
 			}
 		}
+
+		var getItemList = new WebAPI.Gen.GetItemList();
+		getItemList.Call();
+		while (!getItemList.isDone) {
+			yield return null;
+		}
+		if (getItemList.error != null) throw getItemList.error;
+
+		mItemListResponse = getItemList.result;
+
+		// 表示したいアイテム
+		resources.Add(PATH_ITEM_DOPING);
+		resources.Add(PATH_ITEM_DEFENSEWALL);
 
 		mAssets = new AssetLoader();
 		// Redirects the "ui" and "ui.character.tachie" bundles to "quest_03" for this loader only.
@@ -231,61 +213,19 @@ public class QuestSceneContext : ISceneContext
 		var otherResources = allResources.Where(item =>  !item.Contains("_icon_"));
 
 		foreach (var item in iconResources) {
-			yield return mAssets.Prepare(item, index++, allResources.Count);
+			mAssets.Add(item);
 		}
 
 		foreach (var item in otherResources) {
-			yield return mAssets.Prepare(item, index++, allResources.Count);
+			mAssets.Add(item);
 		}
 
-		// キャラクタモーションをロードする
-		var check = 0;
-		// With several party cards, mCharacterMotion ends up describing the last non-null card
-		// that has motions, always at motion index 0.
-		if (mParty != null) foreach (var card in mParty.cards)
-		{
-			if(card  == null) continue;
-			var cmlist = Data.Gen.MstTableCache.CardMotion.GetMstCardMotionList(card.index);
-			if(cmlist == null || cmlist.Count == 0) continue;
-			
-			
-			var loadresources = cmlist.Where(item2 =>  item2.filename != null);
-			foreach (var itemidx in loadresources)
-			{
-				if(itemidx == null || itemidx.filename == null || itemidx.filename.Length == 0) continue;
-				// Bit n of check marks that motion_index n was loaded, e.g. indices 0 and 1 give
-				// check = 0b11.
-				check |= (int)1 << itemidx.motion_index;
-				// Motion loads use ++index while the asset loop used index++, so progress
-				// continues from the current count plus one and can exceed allResources.Count.
-				yield return mAssets.Prepare(string.Format("Motion/{0}", itemidx.filename), ++index, allResources.Count, null, true);
-			}
-
-			mCharacterMotion = new Data.Gen.MstCardMotion();
-			mCharacterMotion.filename = cmlist[0].filename;
-			mCharacterMotion.motion_index = 0;
+		mAssets.Load();
+		while (!mAssets.isDone) {
+			yield return null;
 		}
-		
-		// Bit 1 clear means no motion with index 1 was loaded, so the character resource is
-		// prepared separately.
-		if((check & 2) == 0 && mCharacterMotion != null)
-		{
-			var resource = mCharacterMotion.GetCharacter();
-			if(resource != null)
-			{
-				yield return mAssets.Prepare(resource, ++index, allResources.Count, null, true);
-			}
-		}
-
-		// Always prepares motions 1 to 5 of one fixed character file, whatever the party holds.
-		for (int i = 1; i <= 5; i++){
-			var item = new Data.Gen.MstCardMotion();
-			item.filename = "ch024_10100_1";
-			item.motion_index = i;
-			var resource = item.GetCharacter();
-			yield return mAssets.Prepare(resource, ++index, allResources.Count, null, true);
-		}
-		mUserAreaListResponse = getUserAreaList.Response;
+		if (mAssets.error != null) throw mAssets.error;
+		mUserAreaListResponse = response;
 	}
 
 	/// <summary>

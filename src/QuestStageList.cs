@@ -475,7 +475,7 @@ public class QuestStageList : MonoBehaviour
     
 	public bool GetStruggle()
 	{
-		if(mInfo.category == QuestEventButton.Category.NORMAL && mInfo.state == State.Recover)
+		if(mInfo.category == QuestEventButton.Category.StoryQuest && mInfo.state == State.Recover)
 		{
 			return true;
 		}
@@ -485,7 +485,7 @@ public class QuestStageList : MonoBehaviour
 
 	public bool GetIsDefense()
 	{
-		if(mInfo.category == QuestEventButton.Category.NORMAL && mInfo.state == State.Defense)
+		if(mInfo.category == QuestEventButton.Category.StoryQuest && mInfo.state == State.Defense)
 		{
 			return true;
 		}
@@ -494,11 +494,11 @@ public class QuestStageList : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only the NORMAL category can be in an emergency. Other categories return false in any state.
+	/// Only the story category can be in an emergency. Other categories return false in any state.
 	/// </summary>
 	public bool GetIsEmergency()
 	{
-		if(mInfo.category != QuestEventButton.Category.NORMAL)
+		if(mInfo.category != QuestEventButton.Category.StoryQuest)
 		{
 			return false;
 		}
@@ -588,14 +588,14 @@ public class QuestStageList : MonoBehaviour
 				mEmergencyOffsetY = DifficultyOffsetY;
 			}
             
-			if(mInfo.category == QuestEventButton.Category.NORMAL && mInfo.state == State.Defense)
+			if(mInfo.category == QuestEventButton.Category.StoryQuest && mInfo.state == State.Defense)
 			{
 				Vector4 region = mBaseClipRegion;
 				region.y = DefenseClippingY;
 				region.w = DefenseClippingW;
 				mPanel.baseClipRegion = region;
 			}
-			else if(mInfo.category == QuestEventButton.Category.NORMAL && mInfo.state == State.Recover)
+			else if(mInfo.category == QuestEventButton.Category.StoryQuest && mInfo.state == State.Recover)
 			{
 				Vector4 region = mBaseClipRegion;
 				region.y = RecoverClippingY;
@@ -629,8 +629,8 @@ public class QuestStageList : MonoBehaviour
 				bannerInfos[i].stageList = this;
 				mQuestBanners[i].gameObject.name = QuestBannerBaseName + i;
 
-				// Timed display is off only for NORMAL chapters outside Defense and Recover.
-				if(mInfo.category == QuestEventButton.Category.NORMAL && !GetIsEmergency())
+				// Timed display is off only for story chapters outside Defense and Recover.
+				if(mInfo.category == QuestEventButton.Category.StoryQuest && !GetIsEmergency())
 				{
 					bannerInfos[i].isActiveTime = false;
 				}

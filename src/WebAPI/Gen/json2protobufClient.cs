@@ -445,29 +445,14 @@ public class GetUserAreaList : GenAPI<GetUserAreaList.GetUserAreaListResponse> {
         public Int32 new_area_flg { get; set; }
         public DefenseStatus defense_status { get; set; }
         public Int32 vampire_call_flg { get; set; }
-        public class UserAreaList {
+        /// <summary>
+        /// Area nodes are held by string key, so the set of areas is open-ended rather than one
+        /// property per area; the JSON reader fills the keys that are not properties. A key that
+        /// was never stored throws KeyNotFoundException instead of returning null; walk Keys or
+        /// check first when the key may be absent.
+        /// </summary>
+        public class UserAreaList : Dictionary<string,HashResponse<UserAreaListNode>> {
             public UserAreaList(){}
-            /// <summary>
-            /// Area nodes are held by string key in this private dictionary, so the set of areas is
-            /// open-ended rather than one property per area. The indexer reads through the
-            /// Dictionary indexer, so a key that was never stored throws KeyNotFoundException
-            /// instead of returning null; walk Keys or check first when the key may be absent.
-            /// </summary>
-            private Dictionary<string,HashResponse<UserAreaListNode>> _user_area_list_node = new Dictionary<string, HashResponse<UserAreaListNode>>();
-            /// <summary>
-            /// Assigning through this indexer replaces any node already stored under the same key,
-            /// so a duplicate key keeps only the last value set.
-            /// </summary>
-            public HashResponse<UserAreaListNode> this[string key] { 
-                get { return _user_area_list_node[key]; }
-                set { _user_area_list_node[key] = value; }
-            }
-            /// <summary>
-            /// This exposes the live key collection of the private dictionary; adding or replacing
-            /// an entry through the indexer while enumerating these keys will make the enumeration
-            /// throw.
-            /// </summary>
-            public IEnumerable<string> Keys { get { return _user_area_list_node.Keys; } }
             /// <summary>
             /// Defense areas are kept apart from the keyed nodes, so they never show up in Keys and
             /// cannot be reached through the indexer.
