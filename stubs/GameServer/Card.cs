@@ -11,5 +11,15 @@ namespace GameServer
 			User user = req.User;
 			return new Dictionary<string, object> { { "card_list", new Dictionary<string, object>() } };
 		}
+
+		// The party the user sorties with from now on.
+		Dictionary<string, object> SelectParty(Request req)
+		{
+			User user = req.User;
+			int id = req.GetInt("party_id");
+			if (!user.Parties.ContainsKey(id)) throw new ApiError(ErrorCodes.BadRequest, "unknown party");
+			foreach (var party in user.Parties) party.Value.select_flag = party.Key == id ? 1 : 0;
+			return new Dictionary<string, object> { { "select_party_id", id } };
+		}
 	}
 }

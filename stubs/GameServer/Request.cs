@@ -89,8 +89,10 @@ namespace GameServer
 		public const int LoginFailed = 90101;
 		public const int BadNonce = 90102;
 		public const int BadTransferCode = 90103;
+		public const int GoldShortage = 90302;
 		public const int StoneShortage = 90303;		// the client's ShopMenuBase codes
 		public const int ExpandLimit = 91004;
+		public const int AlreadyFullAP = 91006;
 		public const int FriendLimit = 91008;
 		public const int UnknownProduct = 91704;	// the codes IAPManager.FixTransaction drops a receipt for
 		public const int NoReceipt = 91705;

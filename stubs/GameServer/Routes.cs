@@ -29,6 +29,13 @@ namespace GameServer
 				{ "/shop/get_charges_stone_list.php", GetChargesStoneList },
 				{ "/shop/buy_charges_stone.php", BuyChargesStone },
 				{ "/exchange/exchange_stone.php", ExchangeStone },
+				{ "/exchange/exchange_gold.php", ExchangeGold },
+				{ "/quest/get_user_area_list.php", GetUserAreaList },
+				{ "/quest/get_user_quest_list.php", GetUserQuestList },
+				{ "/quest/get_supporter_list.php", GetSupporterList },
+				{ "/item/get_item_list.php", GetItemList },
+				{ "/card/select_party.php", SelectParty },
+				{ "/shop/buy_product.php", BuyProduct },
 			};
 		}
 	}

@@ -1,4 +1,4 @@
-// The stand-in of the game's API server: the /shop/ endpoints (the stone packs on sale, crediting a store purchase).
+// The stand-in of the game's API server: the /shop/ endpoints (the stone packs on sale, crediting a store purchase, the quest's items for stones).
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -48,6 +48,28 @@ namespace GameServer
 			user.Orders.Add(order);
 			user.Player.stones += pack.num;
 			return new Dictionary<string, object> { { "stones", user.Player.stones } };
+		}
+
+		// The quest's items on sale for stones: product id -> the item, how many, the price in stones.
+		static readonly Dictionary<int, (int item, int count, int price)> Products = new Dictionary<int, (int, int, int)>
+		{
+			{ 502001, (501001, 1, 1) }, { 502003, (501002, 1, 1) },
+		};
+
+		// The answer lists all the user's items, as the client rebuilds its item list from it.
+		Dictionary<string, object> BuyProduct(Request req)
+		{
+			User user = req.User;
+			PlayerInfo p = user.Player;
+			(int item, int count, int price) product;
+			if (!Products.TryGetValue(req.GetInt("product_id"), out product)) throw new ApiError(ErrorCodes.BadRequest, "unknown product");
+			if (p.stones < product.price) throw new ApiError(ErrorCodes.StoneShortage, "not enough stones");
+			p.stones -= product.price;
+			user.Items[product.item] = user.Items.GetValueOrDefault(product.item) + product.count;
+			return new Dictionary<string, object>
+			{
+				{ "total_gold", p.gold }, { "total_stone", p.stones }, { "result_item_list", user.Items.ToDictionary(x => x.Key.ToString(), x => x.Value) },
+			};
 		}
 	}
 }

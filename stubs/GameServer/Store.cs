@@ -112,6 +112,7 @@ namespace GameServer
 		public HashSet<string> Friends = new HashSet<string>();						// player ids
 		public HashSet<string> Applying = new HashSet<string>();					// player ids it sent a friend request to
 		public HashSet<string> Orders = new HashSet<string>();						// store orders credited to this user
+		public DateTime DefenseStart;												// when the vampire call's defense began (none when default)
 		[JsonInclude] int mLastCardId;
 
 		// Returns the user's id of the new card.
