@@ -113,6 +113,7 @@ namespace GameServer
 		public HashSet<string> Applying = new HashSet<string>();					// player ids it sent a friend request to
 		public HashSet<string> Orders = new HashSet<string>();						// store orders credited to this user
 		public System.Text.Json.Nodes.JsonObject Battle;									// begin_battle's answer while the battle goes on
+		public DateTime DefenseStart;												// when the vampire call's defense began (none when default)
 		[JsonInclude] int mLastCardId;
 
 		// Returns the user's id of the new card.
