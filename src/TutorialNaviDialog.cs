@@ -8,4 +8,10 @@ public class TutorialNaviDialog : MonoBehaviour {
     public UIWidget Guren;
     public UILabel Text;
     public UIWidget Lock;
+
+    // 画面のタップで閉じる(プレハブのボタンが呼ぶ)
+    public void Close()
+    {
+        Destroy(gameObject);
+    }
 }

@@ -10,6 +10,7 @@ public class TutorialSlideDialog : MonoBehaviour
 	public UIGrid DotContainer;
 	public UIButton NextButton;
 	public UILabel ButtonLabel;
+	public SlideViewer.SlideViewer SlideViewer;
 
 	List<UITexture> slideTextures;
 	List<UISprite> dotSprites;

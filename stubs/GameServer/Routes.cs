@@ -29,6 +29,7 @@ namespace GameServer
 				{ "/shop/get_charges_stone_list.php", GetChargesStoneList },
 				{ "/shop/buy_charges_stone.php", BuyChargesStone },
 				{ "/exchange/exchange_stone.php", ExchangeStone },
+				{ "/tutorial/update_tutorial_status.php", UpdateTutorialStatus },
 			};
 		}
 	}
