@@ -21,7 +21,7 @@ namespace Host
 		public Player(string dataPath = null)
 		{
 			Engine.Reset();
-			Server = GameServer.Server.Start(0);
+			Server = GameServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "assets"));
 			mKeepData = dataPath != null;
 			DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataPath);
@@ -38,7 +38,12 @@ namespace Host
 			// Scenes whose component is not named like the scene.
 			Engine.Scenes["StartupNotesScene"] = typeof(StartupNoteScene);
 			Engine.Scenes["SmartBeat"] = typeof(SmartBeat.SmartBeatBehaviour);
+			Engine.Scenes["__DebugBootMenuScene"] = typeof(DebugBootMenuScene);
+			Engine.Scenes["__DebugUIScene"] = typeof(DebugUIScene);
 			Engine.Scenes["__DebugMenuScene"] = typeof(DebugMenuScene);
+			// The card detail dialogs' scenes, which hold more than their component's fields.
+			Engine.Scenes["CharacterDetailScene"] = typeof(DetailScene<CharacterDetailScene>);
+			Engine.Scenes["CollectionDetailScene"] = typeof(DetailScene<CollectionDetailScene>);
 		}
 
 		// The first scene of the build: the boot object with the AppInfo asset pointed at the server stand-in.
