@@ -43,6 +43,7 @@ namespace GameServer
 				{ "/item/get_item_list.php", GetItemList },
 				{ "/card/select_party.php", SelectParty },
 				{ "/shop/buy_product.php", BuyProduct },
+				{ "/tutorial/update_tutorial_status.php", UpdateTutorialStatus },
 			};
 		}
 	}
