@@ -45,12 +45,12 @@ namespace Host
 			Engine.Scenes["CharacterDetailScene"] = typeof(DetailScene<CharacterDetailScene>);
 			Engine.Scenes["CollectionDetailScene"] = typeof(DetailScene<CollectionDetailScene>);
 			// What scenes and prefabs hold beyond their serialized fields: the components and parts their code looks up.
-			Engine.Prefabs["CardMenu.ListView"] = go => { go.AddComponent<UIGrid>(); go.AddComponent<UICenterOnChild>(); };
-			Engine.Prefabs["CardMenu.ListNodePrefab"] = go => { NGUITools.AddChild<UILabel>(go); go.AddComponent<UICenterOnClick>(); };
-			Engine.Prefabs["StatusMenu.GiveButton"] = go => go.name = "GivePointButton";
-			Engine.Prefabs["ItemListScene.ItemListView"] = go => go.AddComponent<UIGrid>();
-			Engine.Prefabs["PresentBoxScene.receiveAllButton"] = go => go.AddComponent<UISprite>();
-			Engine.Prefabs["PresentBoxScene.badgeLabel"] = go => go.transform.parent = go.transform.parent.Find("badge");
+			Engine.Contents["CardMenu.ListView"] = go => { go.AddComponent<UIGrid>(); go.AddComponent<UICenterOnChild>(); };
+			Engine.Contents["CardMenu.ListNodePrefab"] = go => { NGUITools.AddChild<UILabel>(go); go.AddComponent<UICenterOnClick>(); };
+			Engine.Contents["StatusMenu.GiveButton"] = go => go.name = "GivePointButton";
+			Engine.Contents["ItemListScene.ItemListView"] = go => go.AddComponent<UIGrid>();
+			Engine.Contents["PresentBoxScene.receiveAllButton"] = go => go.AddComponent<UISprite>();
+			Engine.Contents["PresentBoxScene.badgeLabel"] = go => go.transform.parent = go.transform.parent.Find("badge");
 		}
 
 		// The first scene of the build: the boot object with the AppInfo asset pointed at the server stand-in.

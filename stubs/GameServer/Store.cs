@@ -113,6 +113,8 @@ namespace GameServer
 		public HashSet<string> Friends = new HashSet<string>();						// player ids
 		public HashSet<string> Applying = new HashSet<string>();					// player ids it sent a friend request to
 		public HashSet<string> Orders = new HashSet<string>();						// store orders credited to this user
+		public System.Text.Json.Nodes.JsonObject Battle;									// begin_battle's answer while the battle goes on
+		public DateTime DefenseStart;												// when the vampire call's defense began (none when default)
 		public List<Present> Presents = new List<Present>();							// pending and received, in the order given
 		[JsonInclude] int mLastCardId;
 

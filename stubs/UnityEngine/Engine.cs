@@ -11,7 +11,11 @@ namespace UnityEngine
 		// scene name -> component type on the scene's root object
 		public static readonly Dictionary<string, Type> Scenes = new Dictionary<string, Type>();
 		// What a scene ("SceneName") or a wired field's object ("Type.field") holds beyond its serialized fields; the host fills it
-		public static readonly Dictionary<string, Action<GameObject>> Prefabs = new Dictionary<string, Action<GameObject>>();
+		public static readonly Dictionary<string, Action<GameObject>> Contents = new Dictionary<string, Action<GameObject>>();
+		// asset name prefix -> the components a prefab asset of that name carries (the host's, as the project's prefabs hold them)
+		public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>();
+		// animator state name -> the events its clip sends (the host's, as the project's animation clips hold them)
+		public static readonly Dictionary<string, AnimationEvent[]> AnimationEvents = new Dictionary<string, AnimationEvent[]>();
 		public static Action<string> Log = Console.WriteLine;
 
 		public static int FrameCount { get; private set; }
@@ -42,6 +46,7 @@ namespace UnityEngine
 			}
 			StartPending();
 			foreach (var mb in sBehaviours.ToArray()) if (mb.mLive && mb.mStarted) Message(mb, "Update");
+			Animator.SendEvents();
 			Coroutines.Advance();
 			foreach (var mb in sBehaviours.ToArray()) if (mb.mLive && mb.mStarted) Message(mb, "LateUpdate");
 			Coroutines.EndOfFrame();
@@ -74,6 +79,9 @@ namespace UnityEngine
 			WWW.AbortAll();
 			Scenes.Clear();
 			Prefabs.Clear();
+			Contents.Clear();
+			AnimationEvents.Clear();
+			Animator.sPending.Clear();
 			FrameCount = 0;
 			Time.Reset();
 			Random.Reseed();
@@ -273,7 +281,7 @@ namespace UnityEngine
 		static void Fill(GameObject go, string key)
 		{
 			Action<GameObject> fill;
-			if (Prefabs.TryGetValue(key, out fill)) fill(go);
+			if (Contents.TryGetValue(key, out fill)) fill(go);
 		}
 
 		internal static IEnumerable<Component> InChildren(GameObject go, Type type, bool includeInactive)
