@@ -51,6 +51,23 @@ namespace Host
 			Engine.Contents["ItemListScene.ItemListView"] = go => go.AddComponent<UIGrid>();
 			Engine.Contents["PresentBoxScene.receiveAllButton"] = go => go.AddComponent<UISprite>();
 			Engine.Contents["PresentBoxScene.badgeLabel"] = go => go.transform.parent = go.transform.parent.Find("badge");
+			Engine.Contents["CommonUI"] = go => go.AddComponent<UIRoot>();
+			Engine.Contents["WebViewScene.window"] = go =>
+			{
+				var caption = NGUITools.AddChild(go);
+				caption.name = "GameObject";
+				Part<UILabel>(caption, "Caption");
+				Part<UIWidget>(go, "View");
+				Part<UIWidget>(go, "ViewFull");
+			};
+		}
+
+		// An inactive part named name under parent, found by name and shown by the scene's code.
+		static void Part<T>(GameObject parent, string name) where T : Component
+		{
+			var part = NGUITools.AddChild<T>(parent).gameObject;
+			part.name = name;
+			part.SetActive(false);
 		}
 
 		// The first scene of the build: the boot object with the AppInfo asset pointed at the server stand-in.

@@ -16,6 +16,7 @@ public class MypageScene : MonoBehaviour, IScene<MypageSceneContext>
 	public UIButton CharacterMenuButton;
 	public UIButton PresentBoxButton;
 	public UIButton ItemListButton;
+	public UIButton NoticeButton;
 	public UIButton DebugMenuButton;
 
 	public void SetContext(MypageSceneContext context)
@@ -37,6 +38,7 @@ public class MypageScene : MonoBehaviour, IScene<MypageSceneContext>
 		EventDelegate.Add(CharacterMenuButton.onClick, () => SceneManager.ChangeScene("CharacterMenuScene"));
 		EventDelegate.Add(PresentBoxButton.onClick, () => SceneManager.ChangeScene("PresentBoxScene", new PresentBoxSceneeContext()));
 		EventDelegate.Add(ItemListButton.onClick, () => SceneManager.ChangeScene("ItemListScene", new ItemListSceneContext()));
+		EventDelegate.Add(NoticeButton.onClick, () => WebViewScene.Open(WebAPI.WebAPIConf.StorageServerPath + "/information/notice.html", "お知らせ"));
 #if UNITY_EDITOR || UNITY_DEBUG || BUILD_TYPE_DEBUG || BUILD_TYPE_DEVELOPMENT
 		EventDelegate.Add(DebugMenuButton.onClick, DebugMenuScene.Open);
 #else

@@ -13,7 +13,7 @@ namespace Game.Tests
 			{
 				TitleTests.Start(player);
 				Assert.Contains("[MypageButton]", player.Screen());
-				Assert.Contains("Player1\nLv.1\n10\n[FriendMenuButton]\n[ShopMenuButton]\n[CharacterMenuButton]\n[PresentBoxButton]\n[ItemListButton]\n[DebugMenuButton]\n", player.Screen());
+				Assert.Contains("Player1\nLv.1\n10\n[FriendMenuButton]\n[ShopMenuButton]\n[CharacterMenuButton]\n[PresentBoxButton]\n[ItemListButton]\n[NoticeButton]\n[DebugMenuButton]\n", player.Screen());
 
 				player.Tap("ShopMenuButton");
 				player.Settle();
