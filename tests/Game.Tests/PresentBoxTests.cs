@@ -44,7 +44,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ACardThatDoesntFitStaysInTheBoxAndItsDialogOpensTheCardBoxExpansion()
+		public void ACardThatDoesntFitInTheCardBoxStaysInThePresentBoxAndItsDialogOpensTheExpansion()
 		{
 			using (var player = new Player())
 			{
@@ -57,6 +57,9 @@ namespace Game.Tests
 					Engine.RunFrames(100, () => api.isDone);
 				}
 				Tap(player, "PresentBoxButton");
+				Tap(player, "PresentBoxScene.OnClickReceiveAll");
+				Assert.Contains("鬼呪石 ×5個\nmint ×2個\nキャラクター ×1体\n", player.Screen());
+				Tap(player, "PresentBoxReceivedDialog.OnClose");
 				Tap(player, "Present_3");
 				Assert.Contains("灼炎の魔神フレスベルク ×1体", player.Screen());
 				Assert.NotNull(Object.FindObjectOfType<PresentBoxCharacterOverDialog>());
