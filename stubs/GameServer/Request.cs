@@ -54,6 +54,17 @@ namespace GameServer
 			return mForm.TryGetValue(key + "[]", out values) ? values : new List<string>();
 		}
 
+		// A map field (key[a]=1&key[b]=2) as a -> 1, b -> 2; none gives an empty map.
+		public Dictionary<string, string> GetMap(string key)
+		{
+			var map = new Dictionary<string, string>();
+			foreach (var pair in mForm)
+			{
+				if (pair.Key.StartsWith(key + "[") && pair.Key.EndsWith("]")) map[pair.Key.Substring(key.Length + 1, pair.Key.Length - key.Length - 2)] = pair.Value[0];
+			}
+			return map;
+		}
+
 		// The user of the posted session; an unknown or missing session gives error SessionTimeout.
 		public User User
 		{
@@ -89,8 +100,10 @@ namespace GameServer
 		public const int LoginFailed = 90101;
 		public const int BadNonce = 90102;
 		public const int BadTransferCode = 90103;
+		public const int GoldShortage = 90302;
 		public const int StoneShortage = 90303;		// the client's ShopMenuBase codes
 		public const int ExpandLimit = 91004;
+		public const int AlreadyFullAP = 91006;
 		public const int FriendLimit = 91008;
 		public const int UnknownProduct = 91704;	// the codes IAPManager.FixTransaction drops a receipt for
 		public const int NoReceipt = 91705;

@@ -26,7 +26,7 @@ namespace Game.Tests
 
 				player.Tap("PrizeList2");
 				player.Settle();
-				Assert.Contains("十字名剣オークレール\nSkill 1\n灼炎の魔神フレスベルク\nSkill 1\n", player.Screen());
+				Assert.Contains("十字名剣オークレール\nLeader 1\nSkill 1\n灼炎の魔神フレスベルク\nLeader 1\nSkill 1\n", player.Screen());
 				Assert.DoesNotContain("[PrizeList1]", player.Screen());
 				Assert.Equal(new[] { true, false, true, false }, Object.FindObjectsOfType<GashaPrizeListNode>().Select(x => x.GetFlag.activeSelf));
 				player.Tap("BackButton");
