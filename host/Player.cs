@@ -44,6 +44,8 @@ namespace Host
 			// The card detail dialogs' scenes, which hold more than their component's fields.
 			Engine.Scenes["CharacterDetailScene"] = typeof(DetailScene<CharacterDetailScene>);
 			Engine.Scenes["CollectionDetailScene"] = typeof(DetailScene<CollectionDetailScene>);
+			// The battle scene and its prefabs and animation clips.
+			BattleScene.Register();
 		}
 
 		// The first scene of the build: the boot object with the AppInfo asset pointed at the server stand-in.

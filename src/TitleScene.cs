@@ -17,6 +17,11 @@ public class TitleScene : MonoBehaviour
 	public UIInput TransferCode;
 	public UIButton TransferButton;
 
+	/// <summary>
+	/// 途中で終わったバトルがサーバーにある
+	/// </summary>
+	bool mHasTmpBattle;
+
 	void Awake()
 	{
 		EventDelegate.Add(StartButton.onClick, OnTapStart);
@@ -37,7 +42,18 @@ public class TitleScene : MonoBehaviour
 	void GameStart(UniRx.IObservable<Unit> account)
 	{
 		Observable.FromCoroutine(() => GameStartRoutine(account))
-			.Subscribe(_ => SceneManager.ChangeScene("MypageScene", new MypageSceneContext()), SceneManager.ErrorHandler);
+			.Subscribe(_ =>
+			{
+				// 途中で終わったバトルがあれば、そのバトルから再開する
+				if (mHasTmpBattle)
+				{
+					SceneManager.ChangeScene("BattleMainScene", new BattleMainSceneContext(), true);
+				}
+				else
+				{
+					SceneManager.ChangeScene("MypageScene", new MypageSceneContext());
+				}
+			}, SceneManager.ErrorHandler);
 	}
 
 	IEnumerator GameStartRoutine(UniRx.IObservable<Unit> account)
@@ -52,6 +68,10 @@ public class TitleScene : MonoBehaviour
 			yield return PlayerDataManager.GetInfo(PlayerDataManager.InfoKey.Player, PlayerDataManager.InfoKey.Card, PlayerDataManager.InfoKey.Party, PlayerDataManager.InfoKey.Item).ToYieldInstruction();
 			yield return PlayerDataManager.GetDefenseSchedule().ToYieldInstruction();
 			yield return CardSpecialForce.Init().ToYieldInstruction();
+			var tmpBattle = new WebAPI.Gen.CheckTmpBattle();
+			tmpBattle.Call();
+			yield return tmpBattle.ToObservable().ToYieldInstruction();
+			mHasTmpBattle = tmpBattle.result.exist;
 		}
 	}
 }
