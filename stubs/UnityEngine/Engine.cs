@@ -10,6 +10,8 @@ namespace UnityEngine
 	{
 		// scene name -> component type on the scene's root object
 		public static readonly Dictionary<string, Type> Scenes = new Dictionary<string, Type>();
+		// What a scene ("SceneName") or a wired field's object ("Type.field") holds beyond its serialized fields; the host fills it
+		public static readonly Dictionary<string, Action<GameObject>> Contents = new Dictionary<string, Action<GameObject>>();
 		// asset name prefix -> the components a prefab asset of that name carries (the host's, as the project's prefabs hold them)
 		public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>();
 		// animator state name -> the events its clip sends (the host's, as the project's animation clips hold them)
@@ -77,6 +79,7 @@ namespace UnityEngine
 			WWW.AbortAll();
 			Scenes.Clear();
 			Prefabs.Clear();
+			Contents.Clear();
 			AnimationEvents.Clear();
 			Animator.sPending.Clear();
 			FrameCount = 0;
@@ -263,6 +266,7 @@ namespace UnityEngine
 					if (prefab < 0 && ft == typeof(GameObject) && ComponentType(f.Name) != null) prefab = f.Name.Length;
 					var child = new GameObject(f.Name, prefab >= 0 || c.gameObject.mIsAsset);
 					if (prefab < 0 || c.gameObject.mIsAsset) child.transform.SetParent(c.transform, false);
+					Fill(child, f.DeclaringType.Name + "." + f.Name);
 					if (ft != typeof(GameObject)) f.SetValue(target, AddComponent(child, ft, depth + 1));
 					else
 					{
@@ -272,6 +276,12 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		static void Fill(GameObject go, string key)
+		{
+			Action<GameObject> fill;
+			if (Contents.TryGetValue(key, out fill)) fill(go);
 		}
 
 		internal static IEnumerable<Component> InChildren(GameObject go, Type type, bool includeInactive)
@@ -484,6 +494,7 @@ namespace UnityEngine
 					foreach (var root in sRoots.ToArray())
 						if (!root.mDontDestroyOnLoad) DestroyNow(root);
 				var go = new GameObject(name);
+				Fill(go, name);
 				var type = SceneType(name);
 				if (type != null) go.AddComponent(type);
 			});
