@@ -93,6 +93,10 @@ namespace Host
 				}
 			}
 
+			var tutorial = Child(root, "TutorialPlayer", typeof(TutorialPlayer)).GetComponent<TutorialPlayer>();
+			Get<UISprite>(tutorial, "RedFrame1").gameObject.AddComponent<TweenAlpha>();
+			Get<UISprite>(tutorial, "RedFrame2").gameObject.AddComponent<TweenAlpha>();
+
 			var scene = Child(root, "BattleMain", typeof(BattleMainScene)).GetComponent<BattleMainScene>();
 			colliders[0] = Get<UIButton>(scene, "MenuButton").gameObject.AddComponent<BoxCollider>();
 			Set(scene, "Colliders", colliders);
