@@ -51,7 +51,7 @@ namespace Host
 			Engine.Contents["ItemListScene.ItemListView"] = go => go.AddComponent<UIGrid>();
 			Engine.Contents["PresentBoxScene.receiveAllButton"] = go => go.AddComponent<UISprite>();
 			Engine.Contents["PresentBoxScene.badgeLabel"] = go => go.transform.parent = go.transform.parent.Find("badge");
-			Engine.Contents["CommonUI"] = go => go.AddComponent<UIRoot>();
+			Engine.Contents["CommonUI"] = go => { go.AddComponent<UIRoot>(); go.AddComponent<UIPanel>(); };
 			Engine.Contents["WebViewScene.window"] = go =>
 			{
 				var caption = NGUITools.AddChild(go);
@@ -60,6 +60,8 @@ namespace Host
 				Part<UIWidget>(go, "View");
 				Part<UIWidget>(go, "ViewFull");
 			};
+			// The battle scene and its prefabs and animation clips.
+			BattleScene.Register();
 		}
 
 		// An inactive part named name under parent, found by name and shown by the scene's code.
