@@ -52,6 +52,9 @@ namespace Host
 			Engine.Contents["PresentBoxScene.receiveAllButton"] = go => go.AddComponent<UISprite>();
 			Engine.Contents["PresentBoxScene.badgeLabel"] = go => go.transform.parent = go.transform.parent.Find("badge");
 			Engine.Contents["CommonUI"] = go => { go.AddComponent<UIRoot>(); go.AddComponent<UIPanel>(); };
+			// The gasha movie's camera with the listener that the scene turns off, and the skill voice among the voices.
+			Engine.Contents["GashaMovieScene"] = go => NGUITools.AddChild<Camera>(go).gameObject.AddComponent<AudioListener>();
+			Engine.Contents["GashaMovieScene.VoiceObjectContainer"] = go => go.transform.parent.Find("CharacterSkillVoice").parent = go.transform;
 			Engine.Contents["WebViewScene.window"] = go =>
 			{
 				var caption = NGUITools.AddChild(go);

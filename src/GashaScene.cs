@@ -49,10 +49,12 @@ public class GashaScene : MonoBehaviour, IScene, IScene<GashaSceneContext>
 			view.SetData(mContext.assets, gasha.Value);
 			view.StartLoopImage();
 
-			// 価格
-			foreach (var buttonData in gasha.Value.execButton.Values)
+			// 引くボタンと価格
+			foreach (var button in gasha.Value.execButton)
 			{
-				NGUITools.AddChild<UILabel>(view.gameObject).text = string.Format("{0} {1} {2}", buttonData.title, buttonData.cost, buttonData.cost_name);
+				var gashaID = button.Key;
+				var buttonData = button.Value;
+				AddButton(view.gameObject, "Draw" + gashaID, string.Format("{0} {1} {2}", buttonData.title, buttonData.cost, buttonData.cost_name), () => Draw(gashaID, buttonData));
 			}
 			AddButton(view.gameObject, "PrizeList" + key, null, () => OpenPrizeList(key));
 
@@ -97,6 +99,14 @@ public class GashaScene : MonoBehaviour, IScene, IScene<GashaSceneContext>
 		}
 		NGUITools.AddWidgetCollider(button);
 		EventDelegate.Add(button.AddComponent<UIButton>().onClick, () => onClick());
+	}
+
+	void Draw(string gashaID, GetGashaList.GetGashaListResponse.Execbutton buttonData)
+	{
+		var context = new GashaMovieSceneContext();
+		context.gashaID = gashaID;
+		context.buttonData = buttonData;
+		SceneManager.ChangeScene<GashaMovieSceneContext>("GashaMovieScene", context, false);
 	}
 
 	void OpenPrizeList(string gashaID)

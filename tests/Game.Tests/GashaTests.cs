@@ -16,13 +16,18 @@ namespace Game.Tests
 			player.Settle();
 		}
 
+		static bool Loaded(string scene)
+		{
+			return Engine.RootObjects.Any(o => o.name == scene);
+		}
+
 		[Fact]
 		public void TheGashaTopShowsEachGashasPriceItsPrizeListAndResetsABox()
 		{
 			using (var player = new Player())
 			{
 				OpenGashaTop(player);
-				Assert.Contains("Draw 1 6 stones\n[PrizeList1]\nBox draw 1 3 stones\n[PrizeList2]\n4\n[ResetBox2]\n", player.Screen());
+				Assert.Contains("[Draw1]\nDraw 1 6 stones\n[PrizeList1]\n[Draw2]\nBox draw 1 3 stones\n[PrizeList2]\n4\n[ResetBox2]\n", player.Screen());
 
 				player.Tap("PrizeList2");
 				player.Settle();
@@ -41,6 +46,59 @@ namespace Game.Tests
 				player.Tap("ResetBox2");
 				player.Settle();
 				Assert.Contains("[PrizeList2]\n4\n[ResetBox2]\n", player.Screen());
+			}
+		}
+
+		[Fact]
+		public void ADrawTakesTheStonesPlaysTheMovieAndPutsTheCardInThePlayersBox()
+		{
+			using (var player = new Player())
+			{
+				OpenGashaTop(player);
+				player.Tap("Draw1");
+				player.Settle();
+				Assert.True(Loaded("GashaMovieScene"));
+				Assert.Equal(4, PlayerData.Status.Stones);
+				Assert.Equal(3, PlayerData.Card.Count);
+				Assert.NotNull(MasterData.Get<Data.Gen.MstCardInfo>(PlayerData.Card.Values.Last().CardId));
+
+				player.Tap("FlickArea");
+				player.Settle();
+				player.Tap("FlickArea");
+				player.Settle();
+				Assert.True(Loaded("GashaGetCardListScene"));
+			}
+		}
+
+		[Theory]
+		[InlineData(false, "エラーが発生しました\ncode=90303", "タイトルに戻る", "TitleScene")]
+		[InlineData(true, "開催期間が終了しました。", "OK", "GashaScene")]
+		public void ADrawTheServerRefusesTakesNothingAndEndsInItsDialog(bool closed, string title, string button, string next)
+		{
+			using (var player = new Player())
+			{
+				OpenGashaTop(player);
+				if (closed)
+				{
+					player.Server.EndGasha(1);
+				}
+				else
+				{
+					var draw = new ExecGasha(1);
+					draw.Call();
+					Engine.RunFrames(100, () => draw.isDone);
+				}
+
+				int stones = PlayerData.Status.Stones;
+				player.Tap("Draw1");
+				player.Settle();
+				Assert.Contains(title, player.Screen());
+				Assert.Equal(stones, PlayerData.Status.Stones);
+
+				player.Tap(button);
+				player.Settle();
+				Assert.True(Loaded(next));
+				Assert.DoesNotContain("[Draw1]", player.Screen());
 			}
 		}
 	}
