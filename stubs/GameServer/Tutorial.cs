@@ -5,6 +5,9 @@ namespace GameServer
 {
 	public partial class Server
 	{
+		// For tests: players created from now on have finished the tutorial (a new user starts at its first step).
+		public bool TutorialFinished { get; set; }
+
 		// tutorial_status holds one character a step ('0' not yet, '1' finished); tutorial_id n is its n-th character.
 		Dictionary<string, object> UpdateTutorialStatus(Request req)
 		{
