@@ -15,10 +15,11 @@ namespace SlideViewer
 			Textures = textures;
 		}
 
-		// What the viewer's close button calls (the host's `--tap SlideViewer.Close`).
+		// What the viewer's close button calls (the host's `--tap SlideViewer.Close`): the show ends and the dialog holding the viewer closes.
 		public void Close()
 		{
 			OnFinished.Invoke();
+			Destroy(transform.parent.gameObject);
 		}
 	}
 }
