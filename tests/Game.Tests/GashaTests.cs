@@ -67,6 +67,10 @@ namespace Game.Tests
 				player.Tap("FlickArea");
 				player.Settle();
 				Assert.True(Loaded("GashaGetCardListScene"));
+				Assert.Contains(MasterData.Get<Data.Gen.MstCardInfo>(PlayerData.Card.Values.Last().CardId).mci_name, player.Screen());
+				player.Tap("BackButton");
+				player.Settle();
+				Assert.True(Loaded("GashaScene"));
 			}
 		}
 
