@@ -29,7 +29,7 @@ public class Footer : MonoBehaviour
 	{
 		EventDelegate.Add(MypageButton.onClick, () => SceneManager.ChangeScene("MypageScene", new MypageSceneContext()));
 		EventDelegate.Add(CharacterButton.onClick, () => SceneManager.ChangeScene("CharacterMenuScene"));
-		EventDelegate.Add(QuestButton.onClick, () => SceneManager.ChangeScene("QuestScene"));
+		EventDelegate.Add(QuestButton.onClick, () => SceneManager.ChangeScene("QuestScene", new QuestSceneContext(0)));
 		EventDelegate.Add(GashaButton.onClick, () => SceneManager.ChangeScene("GashaScene"));
 		EventDelegate.Add(ShopButton.onClick, () => SceneManager.ChangeScene("ShopScene", new ShopSceneContext()));
 		EventDelegate.Add(FriendButton.onClick, () => SceneManager.ChangeScene("FriendScene", new FriendSceneContext()));
