@@ -8,7 +8,8 @@ namespace GameServer
 	{
 		// action_type 1 recovers AP (a full max_ap on top of the AP now) unless it is full,
 		// 2 adds PLAYER_ADD_CARD_STORAGE card box slots a stone up to PLAYER_LIMIT_CARD_STORAGE,
-		// 3 five friend slots a stone up to PLAYER_LIMIT_FRIEND, 5 calls the vampires: a defense on area 1 begins.
+		// 3 five friend slots a stone up to PLAYER_LIMIT_FRIEND, 4 continues the lost battle that goes on,
+		// 5 calls the vampires: a defense on area 1 begins.
 		Dictionary<string, object> ExchangeStone(Request req)
 		{
 			User user = req.User;
@@ -41,6 +42,10 @@ namespace GameServer
 					if (p.friend_capacity >= friendLimit) throw new ApiError(ErrorCodes.FriendLimit, "the friend cap is at its limit");
 					if (p.stones < count) throw new ApiError(ErrorCodes.StoneShortage, "not enough stones");
 					p.friend_capacity = Math.Min(p.friend_capacity + 5 * count, friendLimit);
+					break;
+				case 4:
+					if (user.Battle == null) throw new ApiError(NoTmpBattle, "no battle");
+					if (p.stones < count) throw new ApiError(ErrorCodes.StoneShortage, "not enough stones");
 					break;
 				default:
 					throw new ApiError(ErrorCodes.BadRequest, "unknown action_type");

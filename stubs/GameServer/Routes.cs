@@ -30,6 +30,11 @@ namespace GameServer
 				{ "/friend/friend_manager.php", FriendManager },
 				{ "/shop/get_charges_stone_list.php", GetChargesStoneList },
 				{ "/shop/buy_charges_stone.php", BuyChargesStone },
+				{ "/quest/begin_battle.php", BeginBattle },
+				{ "/quest/get_tmp_battle.php", GetTmpBattle },
+				{ "/quest/check_tmp_battle.php", CheckTmpBattle },
+				{ "/quest/end_battle.php", EndBattle },
+				{ "/quest/retire_battle.php", RetireBattle },
 				{ "/exchange/exchange_stone.php", ExchangeStone },
 				{ "/exchange/exchange_gold.php", ExchangeGold },
 				{ "/quest/get_user_area_list.php", GetUserAreaList },
@@ -38,6 +43,7 @@ namespace GameServer
 				{ "/item/get_item_list.php", GetItemList },
 				{ "/card/select_party.php", SelectParty },
 				{ "/shop/buy_product.php", BuyProduct },
+				{ "/tutorial/update_tutorial_status.php", UpdateTutorialStatus },
 			};
 		}
 	}
