@@ -167,6 +167,18 @@ public class QuestSceneContext : ISceneContext
 			}
 		}
 
+		// 背景、エリアと防衛エリアの背景画像の拡張子を除いたもの
+		foreach (var userAreaList in response.user_area_list.Values) {
+			var areas = userAreaList.Values.SelectMany(x => x.Values.Select(area => area.background_img));
+			if (userAreaList.defense_area != null)
+				areas = areas.Concat(userAreaList.defense_area.Values.Select(area => area.background_img));
+			foreach (var image in areas) {
+				var path = PATH_BACKGROUND + image.Substring(0, image.IndexOf("."));
+				if (!resources.Contains(path))
+					resources.Add(path);
+			}
+		}
+
 		var getItemList = new WebAPI.Gen.GetItemList();
 		getItemList.Call();
 		while (!getItemList.isDone) {
