@@ -78,6 +78,7 @@ namespace GameServer
 				user.Parties[id] = new PartyRow { party_name = "Party " + id, select_flag = id == 1 ? 1 : 0, leader_id = leader, member_id1 = id == 1 ? member : 0 };
 			}
 			user.Items[1] = 3;
+			Server.GiveWelcomePresents(user);
 			Users[user.PlayerId] = user;
 			return user;
 		}
@@ -114,6 +115,7 @@ namespace GameServer
 		public HashSet<string> Orders = new HashSet<string>();						// store orders credited to this user
 		public System.Text.Json.Nodes.JsonObject Battle;									// begin_battle's answer while the battle goes on
 		public DateTime DefenseStart;												// when the vampire call's defense began (none when default)
+		public List<Present> Presents = new List<Present>();							// pending and received, in the order given
 		[JsonInclude] int mLastCardId;
 
 		// Returns the user's id of the new card.
