@@ -41,9 +41,10 @@ namespace Host
 			Engine.Scenes["__DebugBootMenuScene"] = typeof(DebugBootMenuScene);
 			Engine.Scenes["__DebugUIScene"] = typeof(DebugUIScene);
 			Engine.Scenes["__DebugMenuScene"] = typeof(DebugMenuScene);
-			// The card detail dialogs' scenes, which hold more than their component's fields.
+			// The card detail dialogs' scenes and the quest map's, which hold more than their component's fields.
 			Engine.Scenes["CharacterDetailScene"] = typeof(DetailScene<CharacterDetailScene>);
 			Engine.Scenes["CollectionDetailScene"] = typeof(DetailScene<CollectionDetailScene>);
+			Engine.Scenes["QuestScene"] = typeof(QuestSceneAsset);
 			// What scenes and prefabs hold beyond their serialized fields: the components and parts their code looks up.
 			Engine.Contents["CardMenu.ListView"] = go => { go.AddComponent<UIGrid>(); go.AddComponent<UICenterOnChild>(); };
 			Engine.Contents["CardMenu.ListNodePrefab"] = go => { NGUITools.AddChild<UILabel>(go); go.AddComponent<UICenterOnClick>(); };

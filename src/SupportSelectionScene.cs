@@ -100,9 +100,16 @@ public class SupportSelectionScene : MonoBehaviour
 			}
 			Grid.Reposition();
 
-			// サポーターがいなければサポートなしで進む
-			if (count == 0)
+			// チュートリアル中は最初のバナーだけ押せる
+			var tutorial = FindObjectOfType<QuestTutorialController>();
+			tutorial.SetInvalidSupportCollider(transform);
+			if (count > 0)
 			{
+				tutorial.SetSupportBannerCollider(Grid.transform.GetChild(Grid.transform.childCount - count).gameObject);
+			}
+			else
+			{
+				// サポーターがいなければサポートなしで進む
 				isSupportUnnecessary = true;
 				suppoterId = 0;
 				Close();
