@@ -48,6 +48,10 @@ namespace GameServer
 				{ "/card/select_party.php", SelectParty },
 				{ "/shop/buy_product.php", BuyProduct },
 				{ "/tutorial/update_tutorial_status.php", UpdateTutorialStatus },
+				{ "/gasha/get_gasha_list.php", GetGashaList },
+				{ "/gasha/get_gasha_prize_list.php", GetGashaPrizeList },
+				{ "/gasha/exec_gasha.php", ExecGasha },
+				{ "/gasha/reset_box_gasha.php", ResetBoxGasha },
 			};
 		}
 	}

@@ -116,6 +116,7 @@ namespace GameServer
 		public System.Text.Json.Nodes.JsonObject Battle;									// begin_battle's answer while the battle goes on
 		public DateTime DefenseStart;												// when the vampire call's defense began (none when default)
 		public List<Present> Presents = new List<Present>();							// pending and received, in the order given
+		public Dictionary<int, List<int>> Boxes = new Dictionary<int, List<int>>();	// box gasha id -> the card ids still in the box
 		[JsonInclude] int mLastCardId;
 
 		// Returns the user's id of the new card.

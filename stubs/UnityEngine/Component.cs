@@ -106,9 +106,10 @@ namespace UnityEngine
 			mParent.mChildren.Add(this);
 		}
 
-		// Direct children by name, "a/b" walks down; inactive children are found too.
+		// Direct children by name, "a/b" walks down; inactive children are found too. No child is named null.
 		public Transform Find(string name)
 		{
+			if (name == null) return null;
 			var t = this;
 			foreach (var part in name.Split('/'))
 			{
