@@ -104,6 +104,7 @@ namespace GameServer
 				gold += sBattle.GetProperty("enemies").GetProperty(id).GetProperty("drop_gold").GetInt32();
 			}
 			user.Battle = null;
+			user.Clears[req.GetInt("quest_id")] = user.Clears.GetValueOrDefault(req.GetInt("quest_id")) + 1;
 
 			PlayerInfo p = user.Player;
 			int exp = quest.GetProperty("exp").GetInt32();

@@ -25,7 +25,7 @@ namespace GameServer
 		{
 			(101, 1, 1, "Area 1", 1), (102, 1, 2, "Area 2", 3), (103, 1, 3, "Area 3", 5), (201, 2, 0, "Event 1", 5),
 		};
-		// The quests of each area (and of the defense area): quest id, difficulty (1 normal, 2 hard, 3 demon), AP.
+		// The quests of each area (and of the defense area): quest id, difficulty (1 normal, 2 hard, 3 demon), AP; a quest won is cleared.
 		static readonly (int area, int id, int difficulty, int ap)[] Quests =
 		{
 			(101, 1011, 1, 5), (101, 1012, 1, 10), (101, 1013, 2, 20), (102, 1021, 1, 5), (103, 1031, 1, 5), (201, 2011, 1, 10),
@@ -56,7 +56,8 @@ namespace GameServer
 				{
 					area_name = area.name, recommend_rank = area.rank, open_datetime = DateTime.Today.AddDays(-1), close_datetime = DateTime.Today.AddDays(7),
 					background_img = "bg_" + area.id + ".png", map_area_info = map, new_flg = 0,
-					quest_count = Quests.Count(q => q.area == area.id), clear_quest_count = 0, area_type = 1, clear_flg = 0,
+					quest_count = Quests.Count(q => q.area == area.id), clear_quest_count = Quests.Count(q => q.area == area.id && user.Clears.ContainsKey(q.id)),
+					area_type = 1, clear_flg = Quests.Where(q => q.area == area.id).All(q => user.Clears.ContainsKey(q.id)) ? 1 : 0,
 				};
 			}
 			int status = DefenseStatus(user);
@@ -102,7 +103,7 @@ namespace GameServer
 			var quests = Quests.Where(q => q.area == id).Select(q => new
 			{
 				quest_id = q.id, difficulity = q.difficulty, quest_name = "Quest " + q.id, attribute = 0, cond_id = 0, cond_param = 0,
-				consume_stamina = q.ap, arrival_enemy_count = 3, best_value = 0, clear_count = 0, new_flg = 1,
+				consume_stamina = q.ap, arrival_enemy_count = 3, best_value = 0, clear_count = user.Clears.GetValueOrDefault(q.id), new_flg = user.Clears.ContainsKey(q.id) ? 0 : 1,
 			}).ToList();
 			return new Dictionary<string, object>
 			{

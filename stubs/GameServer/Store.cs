@@ -114,6 +114,7 @@ namespace GameServer
 		public HashSet<string> Applying = new HashSet<string>();					// player ids it sent a friend request to
 		public HashSet<string> Orders = new HashSet<string>();						// store orders credited to this user
 		public System.Text.Json.Nodes.JsonObject Battle;									// begin_battle's answer while the battle goes on
+		public Dictionary<int, int> Clears = new Dictionary<int, int>();				// quest id -> battles won
 		public DateTime DefenseStart;												// when the vampire call's defense began (none when default)
 		public List<Present> Presents = new List<Present>();							// pending and received, in the order given
 		public Dictionary<int, List<int>> Boxes = new Dictionary<int, List<int>>();	// box gasha id -> the card ids still in the box

@@ -240,5 +240,28 @@ namespace Game.Tests
 				Assert.Contains(Engine.RootObjects, o => o.name == scene);
 			}
 		}
+
+		// A stage won in battle is marked cleared on its banner, a stage not played yet new.
+		[Fact]
+		public void AWonStageIsMarkedClearedAndTheOthersNew()
+		{
+			using (var player = new Player())
+			{
+				OpenQuest(player);
+				Tap(player, "AreaBanner0", "UsuallyButton", "QuestBanner1", "Sortie", "BattleMainScene.OnClickBattleStartTap");
+				Assert.True(Engine.RunFrames(20000, () => BattleMainScene.GameState.ON_GAME == BattleMainScene.Instance.GameStatus));
+				BattleMainScene.Instance.SortiePlayer(0, BattleMainScene.PositionName.FRONT_1);
+				BattleMainScene.Instance.SortiePlayer(1, BattleMainScene.PositionName.FRONT_2);
+				Assert.True(Engine.RunFrames(20000, () => Object.FindObjectOfType<Battle.Main.ExpResultScreen>() != null));
+				player.Settle();
+				Tap(player, "ExpResultScreen.OnClickOkButton", "RewardResultScreen.OnClickOkButton", "InviteFriendDialog.OnClickSkipButton");
+
+				Tap(player, "AreaBanner0", "UsuallyButton");
+				var banners = Object.FindObjectsOfType<QuestBanner>().ToDictionary(b => b.name, b => b.transform);
+				Assert.True(banners["QuestBanner1"].Find("Clear").gameObject.activeSelf);
+				Assert.False(banners["QuestBanner1"].Find("New").gameObject.activeSelf);
+				Assert.True(banners["QuestBanner0"].Find("New").gameObject.activeSelf);
+			}
+		}
 	}
 }
