@@ -9,7 +9,7 @@ using UnityEngine;
 public static partial class SceneManager
 {
     /// <summary>
-    /// フェードアウト、次のシーンの事前取得、現在のシーンの破棄、読み込み、初期化、フェードインの順に遷移する
+    /// フェードアウト、現在のシーンの終了、次のシーンの事前取得、現在のシーンの破棄、読み込み、初期化、フェードインの順に遷移する
     /// </summary>
     static IEnumerator ChangeSceneRoutine<TContext>(string nextScene, TContext context, bool showLongLoading) where TContext : ISceneContext
     {
@@ -18,6 +18,11 @@ public static partial class SceneManager
         {
             yield return FadeScreen(0, 1).ToLazyTask().Start();
 
+            // 今のシーンを抜けてから次のシーンの事前取得(チュートリアルの進み具合は抜けるときに送られる)
+            foreach (var scene in GetScenes())
+            {
+                yield return scene.Unload();
+            }
             if (context != null)
             {
                 yield return context.PreLoad();
@@ -26,7 +31,6 @@ public static partial class SceneManager
 
             foreach (var scene in GetScenes())
             {
-                yield return scene.Unload();
                 yield return scene.Dispose();
             }
             CommonUI.BackButton.Clear();

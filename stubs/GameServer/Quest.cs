@@ -100,7 +100,10 @@ namespace GameServer
 				throw new ApiError(ErrorCodes.BadRequest, "unknown area");
 			}
 			int rank = id == DefenseAreaId ? 3 : Areas.First(a => a.id == id).rank;
-			var quests = Quests.Where(q => q.area == id).Select(q => new
+			// In the tutorial (its steps up to the end comment) a quest is listed once the one before it in its area is cleared:
+			// the tutorial has the player take the first banner.
+			bool tutorial = user.Player.tutorial_status.Substring(0, 18).Contains('0');
+			var quests = Quests.Where(q => q.area == id && (!tutorial || !Quests.Any(p => p.area == id && p.id < q.id && !user.Clears.ContainsKey(p.id)))).Select(q => new
 			{
 				quest_id = q.id, difficulity = q.difficulty, quest_name = "Quest " + q.id, attribute = 0, cond_id = 0, cond_param = 0,
 				consume_stamina = q.ap, arrival_enemy_count = 3, best_value = 0, clear_count = user.Clears.GetValueOrDefault(q.id), new_flg = user.Clears.ContainsKey(q.id) ? 0 : 1,
