@@ -49,6 +49,11 @@ public class TitleScene : MonoBehaviour
 				{
 					SceneManager.ChangeScene("BattleMainScene", new BattleMainSceneContext(), true);
 				}
+				else if (!TutorialController.IsFinished(TutorialFlag.EndComment))
+				{
+					// チュートリアルの途中なら、その続きから
+					TutorialController.SendToInProgressScene();
+				}
 				else
 				{
 					SceneManager.ChangeScene("MypageScene", new MypageSceneContext());

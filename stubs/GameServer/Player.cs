@@ -20,6 +20,7 @@ namespace GameServer
 		{
 			if (!mStore.Nonces.Remove(req.Get("nonce_data"))) throw new ApiError(ErrorCodes.BadNonce, "unknown nonce");
 			User user = mStore.CreateUser(req.Get("platform_id"), req.GetInt("platform_type"));
+			user.Player.tutorial_status = NewUserTutorialStatus ?? user.Player.tutorial_status;
 			mStore.StartSession(user);
 			req.SessionUser = user;
 			return new Dictionary<string, object> { { "player_id", user.PlayerId } };

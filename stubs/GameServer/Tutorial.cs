@@ -5,6 +5,9 @@ namespace GameServer
 {
 	public partial class Server
 	{
+		// For tests: the tutorial status of the players created from now on (else a new user starts at the first step).
+		public string NewUserTutorialStatus { get; set; }
+
 		// tutorial_status holds one character a step ('0' not yet, '1' finished); tutorial_id n is its n-th character.
 		Dictionary<string, object> UpdateTutorialStatus(Request req)
 		{

@@ -62,15 +62,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ACachedBundleIsNotDownloadedAgain()
+		public void ABundleCachedInOneRunIsNotDownloadedInTheNext()
 		{
-			using (var player = Booted())
+			TitleTests.SecondRun(first => Assert.Null(Load("Story/Background/x").error), second =>
 			{
-				Assert.Null(Load("Story/Background/x").error);
-				player.Server.Bundles.Clear();
+				second.Boot();
+				second.Settle();
+				second.Server.Bundles.Clear();
 
 				Assert.Null(Load("Story/Background/y").error);
-			}
+			});
 		}
 
 		[Fact]

@@ -15,11 +15,12 @@ namespace Game.Tests
 			return Engine.RootObjects.Any(o => o.name == scene);
 		}
 
-		// A new player at home goes on at the tutorial's first step, the download.
+		// A new player's tap on the title: the tutorial goes on at its first step, the download.
 		static void ToTheDownload(Player player)
 		{
-			TitleTests.Start(player);
-			TutorialController.SendToInProgressScene();
+			player.Boot();
+			player.Settle();
+			player.Tap("StartButton");
 		}
 
 		[Fact]

@@ -15,6 +15,7 @@ namespace Game.Tests
 		// Boot, tap the title and wait for home.
 		public static void Start(Player player)
 		{
+			player.Server.NewUserTutorialStatus = new string('1', 22);
 			player.Boot();
 			player.Settle();
 			player.Tap("StartButton");
