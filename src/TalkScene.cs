@@ -81,7 +81,18 @@ public class TalkScene : MonoBehaviour, IScene<TalkSceneContext>
 		var finish = mContext.TutorialScript
 			? TutorialController.SendFinishFlag(TutorialFlag.RegisterName).SelectMany(_ => TutorialController.SendFinishFlag(TutorialFlag.Prologue))
 			: Observable.Return(Unit.Default);
-		finish.Subscribe(_ => mContext.CallChangeScene(), SceneManager.ErrorHandler);
+		// 次のシーンがないのはチュートリアルのエピローグ、チュートリアルの続きへ
+		finish.Subscribe(_ =>
+		{
+			if (mContext.CallChangeScene != null)
+			{
+				mContext.CallChangeScene();
+			}
+			else
+			{
+				TutorialController.SendToInProgressScene();
+			}
+		}, SceneManager.ErrorHandler);
 	}
 
 	GameObject IScene.gameObject
