@@ -48,7 +48,9 @@ namespace Game.Tests
 				using (var first = new Player(dir))
 				{
 					Start(first);
-					Assert.True(Loaded("InitialDownloadScene"));
+					// the first-run scene downloads and goes on to the prologue talk
+					Assert.True(TutorialController.IsFinished(TutorialFlag.Download));
+					Assert.True(Loaded("TalkScene"));
 					Run(TutorialController.SendFinishFlag(TutorialFlag.Download).Concat(TutorialController.SendFinishFlag(TutorialFlag.RegisterName)), first);
 					Assert.Equal("11" + new string('0', 20), PlayerData.Status.TutorialStatus);
 				}
@@ -68,7 +70,7 @@ namespace Game.Tests
 
 		// The first '0' of the status is the step in progress; the steps after EndComment are not the title's.
 		[Theory]
-		[InlineData("0000000000000000000000", TutorialFlag.Download, "InitialDownloadScene")]
+		[InlineData("1000000000000000000000", TutorialFlag.RegisterName, "TalkScene")]
 		[InlineData("1111111100000000000000", TutorialFlag.DrawGasha, "GashaScene")]
 		[InlineData("1111111111000000000000", TutorialFlag.PartyEdit, "CharacterMenuScene")]
 		[InlineData("1111111111111111110000", TutorialFlag.SlideshowGrowth, "MypageScene")]
