@@ -933,6 +933,17 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
 
         StartBattle();
 
+        // チュートリアルのバトルは台本で進める
+        switch (TutorialController.GetInProgressFlag())
+        {
+            case TutorialFlag.BattleQuest1:
+                StartCoroutine(mTutorialPlayer.BattleQuest1());
+                break;
+            case TutorialFlag.BattleQuest2:
+                StartCoroutine(mTutorialPlayer.BattleQuest2());
+                break;
+        }
+
         yield break;
     }
 
@@ -3932,6 +3943,19 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
 
         var response = endBattle.Result;
         TmpPlayerData resources = UpdatePlayerStatus(response);
+
+        // チュートリアルのバトルを終えた(報酬画面はその次のエピローグの段階で開く)
+        if (status == TutorialFlag.BattleQuest1 || status == TutorialFlag.BattleQuest2)
+        {
+            var flagSender = TutorialController.SendFinishFlag(status).ToLazyTask();
+            yield return flagSender.Start();
+            if (null != flagSender.Exception)
+            {
+                FreeObjects();
+                SceneManager.ErrorHandler(flagSender.Exception);
+                yield break;
+            }
+        }
         // 結果画面は Context の EndBattleResult を読む
         mContextResult.EndBattleResult = response;
 

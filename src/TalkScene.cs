@@ -78,9 +78,12 @@ public class TalkScene : MonoBehaviour, IScene<TalkSceneContext>
 		}
 		mFinished = true;
 		// チュートリアルのプロローグ(名前入力を含む)は済んだことをサーバーに送ってから
+		// クエストのプロローグ、エピローグもチュートリアルの段階なら済んだことを送る
 		var finish = mContext.TutorialScript
 			? TutorialController.SendFinishFlag(TutorialFlag.RegisterName).SelectMany(_ => TutorialController.SendFinishFlag(TutorialFlag.Prologue))
-			: Observable.Return(Unit.Default);
+			: BattleMainScene.IsTutorialPrologueState() || BattleMainScene.IsTutorialEpilogueState()
+				? TutorialController.SendFinishFlag(TutorialController.GetInProgressFlag())
+				: Observable.Return(Unit.Default);
 		// 次のシーンがないのはチュートリアルのエピローグ、チュートリアルの続きへ
 		finish.Subscribe(_ =>
 		{
