@@ -41,6 +41,12 @@ public class GashaScene : MonoBehaviour, IScene, IScene<GashaSceneContext>
 		CommonUI.Instance.Header.gameObject.SetActive(true);
 		CommonUI.Instance.Footer.gameObject.SetActive(true);
 
+		// チュートリアルのガシャを引いたら(GashaMovieSceneのトリガー)、その段階は済んだ
+		if (TutorialController.GetInProgressFlag() == TutorialFlag.DrawGasha)
+		{
+			TutorialController.WaitFor("DrawGasha").SelectMany(_ => TutorialController.SendFinishFlag(TutorialFlag.DrawGasha)).Subscribe(_ => { }, SceneManager.ErrorHandler);
+		}
+
 		foreach (var gasha in mContext.api.result.gasha_list.OrderBy(x => x.Value.order))
 		{
 			var key = gasha.Key;

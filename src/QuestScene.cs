@@ -35,6 +35,9 @@ public class QuestScene : MonoBehaviour , IScene< QuestSceneContext >{
 	#region パブリックメソッド
 	public IEnumerator Init() {
 		SoundManager.Play(SoundID.BGM_0002, false, 2);
+		// チュートリアルではタイトルやプロローグから直接来る、フッターのボタンへ案内する
+		CommonUI.Instance.Header.gameObject.SetActive(true);
+		CommonUI.Instance.Footer.gameObject.SetActive(true);
 		
 
 		
