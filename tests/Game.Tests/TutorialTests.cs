@@ -26,16 +26,11 @@ namespace Game.Tests
 		}
 
 		// Runs an observable of the game to its end on the engine's frames.
-		static void Run(UniRx.IObservable<Unit> flow, Player player, params string[] taps)
+		static void Run(UniRx.IObservable<Unit> flow, Player player)
 		{
 			bool done = false;
 			flow.Subscribe(_ => { }, ex => { throw ex; }, () => done = true);
 			player.Settle();
-			foreach (var tap in taps)
-			{
-				player.Tap(tap);
-				player.Settle();
-			}
 			Assert.True(done);
 		}
 
@@ -48,18 +43,17 @@ namespace Game.Tests
 				using (var first = new Player(dir))
 				{
 					Start(first);
-					// the first-run scene downloads and goes on to the prologue talk
-					Assert.True(TutorialController.IsFinished(TutorialFlag.Download));
+					// the first-run scene downloads and goes on to the prologue talk; the app stops there
 					Assert.True(Loaded("TalkScene"));
-					Run(TutorialController.SendFinishFlag(TutorialFlag.Download).Concat(TutorialController.SendFinishFlag(TutorialFlag.RegisterName)), first);
-					Assert.Equal("11" + new string('0', 20), PlayerData.Status.TutorialStatus);
+					Assert.Equal("1" + new string('0', 21), PlayerData.Status.TutorialStatus);
 				}
 				using (var second = new Player(dir))
 				{
 					Start(second);
-					// the download is done: the first-run scene's context goes on to the prologue talk
-					Assert.Equal(TutorialFlag.Prologue, TutorialController.GetInProgressFlag());
+					// the name step: through the first-run scene, whose context goes on to the prologue talk
+					Assert.Equal(TutorialFlag.RegisterName, TutorialController.GetInProgressFlag());
 					Assert.True(Loaded("TalkScene"));
+					Assert.Contains("プロローグの一行目", second.Screen());
 				}
 			}
 			finally
@@ -133,6 +127,62 @@ namespace Game.Tests
 				player.Settle();
 				Assert.True(slidesShown);
 				Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialSlideDialog>());
+			}
+		}
+
+		static void Tap(Player player, params string[] targets)
+		{
+			foreach (var target in targets)
+			{
+				player.Tap(target);
+				player.Settle();
+			}
+		}
+
+		// After the prologue: the map's navis guide to area 1's first quest, the sortie plays the quest's prologue, the
+		// battle the tutorial's script; the won battle's epilogue goes on to the map's gasha step, and a draw ends it.
+		[Fact]
+		public void TheFirstQuestsNavisLeadThroughItsTutorialBattleToTheGasha()
+		{
+			using (var player = new Player())
+			{
+				Start(player, "1110000000000000000000");
+				Assert.Contains("TutorialPhase01_Area1_Select\n", player.Screen());
+				Tap(player, "TutorialNaviDialog.Close", "AreaBanner0");
+				Assert.Contains("TutorialPhase01_Quest1_Select\n", player.Screen());
+				Tap(player, "TutorialNaviDialog.Close", "QuestBanner0", "Sortie");
+				Assert.Contains("1011_prologue\n", player.Screen());
+				Tap(player, "TalkScene", "BattleMainScene.OnClickBattleStartTap");
+				player.Settle();
+				Assert.Equal(TutorialFlag.BattleQuest1, TutorialController.GetInProgressFlag());
+				Assert.Contains("TutorialPhase02_Battle01_Intro\n", player.Screen());
+
+				// the player does what each navi asks: sends the party out, strengthens, levels the cost up, skips
+				var main = BattleMainScene.Instance;
+				for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<Battle.Main.ExpResultScreen>() == null; i++)
+				{
+					if (UnityEngine.Object.FindObjectOfType<TutorialNaviDialog>() != null)
+					{
+						player.Tap("TutorialNaviDialog.Close");
+					}
+					else
+					{
+						main.SortiePlayer(0, BattleMainScene.PositionName.FRONT_1);
+						main.SortiePlayer(1, BattleMainScene.PositionName.FRONT_2);
+						main.LevelUpStrength(0);
+						main.OnClickSummonPowerButton();
+						main.TutorialPlayer.OnClickSkipArea();
+					}
+					Engine.RunFrames(30, () => false);
+				}
+				player.Settle();
+				Assert.Equal(TutorialFlag.EpilogueQuest1, TutorialController.GetInProgressFlag());
+				Tap(player, "ExpResultScreen.OnClickOkButton", "RewardResultScreen.OnClickOkButton", "InviteFriendDialog.OnClickSkipButton");
+				Assert.Contains("1011_epilogue\n", player.Screen());
+				Tap(player, "TalkScene");
+				Assert.Contains("TutorialPhase03_Reward\n", player.Screen());
+				Tap(player, "TutorialNaviDialog.Close", "TutorialNaviDialog.Close", "GashaButton", "Draw1");
+				Assert.Equal(TutorialFlag.NavigatePartyEdit, TutorialController.GetInProgressFlag());
 			}
 		}
 
