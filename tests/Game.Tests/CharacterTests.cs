@@ -77,6 +77,11 @@ namespace Game.Tests
 				Assert.Contains("[UnlockButton]", player.Screen());
 				Assert.False(Protected(player, 1));
 
+				// The description tab puts the card's SD figure on its stand.
+				Tap(player, "DescriptionButton");
+				Assert.Single(Object.FindObjectOfType<CharacterDetailScene>().SDCharStand.GetComponentsInChildren<Animator>());
+				Assert.DoesNotContain("エラーが発生しました", player.Screen());
+
 				Tap(player, "CloseButton");
 				Assert.DoesNotContain("十字名剣オークレール", player.Screen());
 			}
