@@ -104,29 +104,25 @@ namespace Game.Tests
 			}
 		}
 
+		// After the tutorial's end comment, the quest map's defense step: four navis, each until tapped, and the slide
+		// show until its viewer ends; leaving the map sends the step.
 		[Fact]
-		public void ANaviShowsItsTextUntilTappedAndASlideShowEndsWithItsViewer()
+		public void TheQuestMapsDefenseStepShowsItsNavisAndSlidesAndIsSentWhenThePlayerLeaves()
 		{
 			using (var player = new Player())
 			{
-				Start(player, new string('1', 22));
-				bool shown = false;
-				TutorialNavi.TutorialPhase01_Area1_Select.Show().Subscribe(_ => { }, () => shown = true);
-				player.Settle();
-				Assert.Contains("TutorialPhase01_Area1_Select\n", player.Screen());
-				player.Tap("TutorialNaviDialog.Close");
-				player.Settle();
-				Assert.True(shown);
-				Assert.DoesNotContain("TutorialPhase01_Area1_Select", player.Screen());
-
-				bool slidesShown = false;
-				TutorialController.ShowSlideShow("51-1", 5).Subscribe(_ => { }, () => slidesShown = true);
-				player.Settle();
+				Start(player, "1111111111111111110000");
+				Tap(player, "QuestButton");
+				Assert.Contains("defense_battle_message_1\n", player.Screen());
+				Tap(player, "TutorialNaviDialog.Close");
+				Assert.DoesNotContain("defense_battle_message_1", player.Screen());
+				Assert.Contains("defense_battle_message_2\n", player.Screen());
+				Tap(player, "TutorialNaviDialog.Close", "TutorialNaviDialog.Close", "TutorialNaviDialog.Close");
 				Assert.Equal(5, UnityEngine.Object.FindObjectOfType<SlideViewer.SlideViewer>().Textures.Length);
-				player.Tap("SlideViewer.Close");
-				player.Settle();
-				Assert.True(slidesShown);
+				Tap(player, "SlideViewer.Close", "MypageButton");
 				Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialSlideDialog>());
+				Assert.True(Loaded("MypageScene"));
+				Assert.True(TutorialController.IsFinished(TutorialFlag.SlideshowDefense));
 			}
 		}
 
