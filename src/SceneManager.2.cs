@@ -19,7 +19,8 @@ public static partial class SceneManager
             yield return FadeScreen(0, 1).ToLazyTask().Start();
 
             // 今のシーンを抜けてから次のシーンの事前取得(チュートリアルの進み具合は抜けるときに送られる)
-            foreach (var scene in GetScenes())
+            var currentScenes = GetScenes();
+            foreach (var scene in currentScenes)
             {
                 yield return scene.Unload();
             }
@@ -29,7 +30,7 @@ public static partial class SceneManager
             }
             ChengeSceneCheckPoint();
 
-            foreach (var scene in GetScenes())
+            foreach (var scene in currentScenes)
             {
                 yield return scene.Dispose();
             }

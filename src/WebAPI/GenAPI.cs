@@ -128,7 +128,6 @@ namespace WebAPI
 			{
 				throw new WWWErrorException(www);
 			}
-			var json = JsonMapper.ToObject(www.text);
 			var response = JsonMapper.ToObject<TResponse>(www.text);
 
 			// メンテナンス中
@@ -154,6 +153,8 @@ namespace WebAPI
 			var sessionResponse = response as SessionResponse;
 			if (sessionResponse != null && !string.IsNullOrEmpty(sessionResponse.token))
 			{
+				// session is not a member of the response classes, so it is read from the raw answer.
+				var json = JsonMapper.ToObject(www.text);
 				Session.Refresh(json.Keys.Contains("session") ? (string)json["session"] : Session.session, sessionResponse.token);
 			}
 
