@@ -2071,7 +2071,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
             {
                 int cost = player.StrengtheningCostList[player.StrengthLevel];
                 var character = player.Controller as PlayerObject;
-                character.FourceChangeState((int)PlayerObject.BattleStatus.ATTACK);
+                character.FourceChangeState((int)PlayerObject.BattleStatus.SPECIAL_SKILL);
                 // Summon points are paid when the attack starts, not when it is requested. The
                 // request only checks that they suffice.
                 saveInfos.SummonPoints -= cost;

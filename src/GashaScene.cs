@@ -25,6 +25,7 @@ public class GashaScene : MonoBehaviour, IScene, IScene<GashaSceneContext>
 	GashaSceneContext mContext;
 	AssetLoader mPrizeListAssets;
 	IDisposable mPrizeListBack;
+	TutorialFlag mTutorialFlag;
 
 	public void SetContext(GashaSceneContext context)
 	{
@@ -41,11 +42,8 @@ public class GashaScene : MonoBehaviour, IScene, IScene<GashaSceneContext>
 		CommonUI.Instance.Header.gameObject.SetActive(true);
 		CommonUI.Instance.Footer.gameObject.SetActive(true);
 
-		// チュートリアルのガシャを引いたら(GashaMovieSceneのトリガー)、その段階は済んだ
-		if (TutorialController.GetInProgressFlag() == TutorialFlag.DrawGasha)
-		{
-			TutorialController.WaitFor("DrawGasha").SelectMany(_ => TutorialController.SendFinishFlag(TutorialFlag.DrawGasha)).Subscribe(_ => { }, SceneManager.ErrorHandler);
-		}
+		mTutorialFlag = TutorialController.GetInProgressFlag();
+		StartCoroutine(TutorialRoutine());
 
 		foreach (var gasha in mContext.api.result.gasha_list.OrderBy(x => x.Value.order))
 		{
@@ -82,7 +80,39 @@ public class GashaScene : MonoBehaviour, IScene, IScene<GashaSceneContext>
 
 	public IEnumerator Unload()
 	{
-		yield break;
+		// チュートリアルの部隊編成への案内は、画面を離れたら済み
+		if (mTutorialFlag == TutorialFlag.NavigatePartyEdit)
+		{
+			yield return TutorialController.SendFinishFlag(mTutorialFlag).ToLazyTask().Start();
+		}
+	}
+
+	/// <summary>
+	/// ガシャ画面でのチュートリアルの段階
+	/// ガシャを引いたら(GashaMovieSceneのトリガー)済み、最後の一言は読み終えたら済み
+	/// </summary>
+	IEnumerator TutorialRoutine()
+	{
+		switch (mTutorialFlag)
+		{
+		case TutorialFlag.DrawGasha:
+			TutorialController.WaitFor("DrawGasha").SelectMany(_ => TutorialController.SendFinishFlag(TutorialFlag.DrawGasha)).Subscribe(_ => { }, SceneManager.ErrorHandler);
+			yield return TutorialNavi.TutorialPhase03_Gasha02_.Show().ToLazyTask().Start();
+			yield return TutorialNavi.TutorialPhase03_Gasha03_Lottery.Show().ToLazyTask().Start();
+			break;
+		case TutorialFlag.DrawMedalGasha:
+			TutorialController.WaitFor("DrawGasha").SelectMany(_ => TutorialController.SendFinishFlag(TutorialFlag.DrawMedalGasha)).Subscribe(_ => { }, SceneManager.ErrorHandler);
+			break;
+		case TutorialFlag.NavigatePartyEdit:
+			yield return TutorialNavi.TutorialPhase03_Troops.Show().ToLazyTask().Start();
+			break;
+		case TutorialFlag.EndComment:
+			yield return TutorialNavi.TutorialPhase05_Defense.Show().ToLazyTask().Start();
+			yield return TutorialNavi.TutorialPhase05_MyPage.Show().ToLazyTask().Start();
+			yield return TutorialNavi.TutorialPhase05_Title.Show().ToLazyTask().Start();
+			TutorialController.SendFinishFlag(TutorialFlag.EndComment).Subscribe(_ => { }, SceneManager.ErrorHandler);
+			break;
+		}
 	}
 
 	public IEnumerator Dispose()

@@ -1,5 +1,6 @@
 using System.Collections;
 using UniLinq;
+using UniRx;
 using UnityEngine;
 
 /// <summary>
@@ -41,7 +42,11 @@ public class PartyEditScene : MonoBehaviour, IScene, IScene<PartyEditSceneContex
 
 	public IEnumerator Unload()
 	{
-		yield break;
+		// チュートリアルのパーティ編成は、画面を離れたら済み
+		if (TutorialController.GetInProgressFlag() == TutorialFlag.PartyEdit)
+		{
+			yield return TutorialController.SendFinishFlag(TutorialFlag.PartyEdit).ToLazyTask().Start();
+		}
 	}
 
 	public IEnumerator Dispose()

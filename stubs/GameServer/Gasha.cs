@@ -28,6 +28,7 @@ namespace GameServer
 		{
 			{ 1, new Gasha { Id = 1, Title = "Draw 1", Cost = 6, CostType = 1, Order = 1 } },
 			{ 2, new Gasha { Id = 2, Title = "Box draw 1", Cost = 3, CostType = 1, Box = true, Order = 2 } },
+			{ 3, new Gasha { Id = 3, Title = "Medal draw 1", Cost = 10, CostType = 2, Order = 3 } },
 		};
 
 		// Ends the gasha's period now: it leaves the list and its draws get error 91302.

@@ -125,6 +125,15 @@ namespace GameServer
 		{
 			User user = req.User;
 			var others = mStore.Users.Keys.Where(id => id != user.PlayerId && !user.Friends.Contains(id)).Take(10);
+			if (user.Player.tutorial_status.Substring(0, 18).Contains('0'))
+			{
+				// In the tutorial (its steps up to the end comment) the one supporter is the tutorial's, under TUTORIAL_SUPPORTER_PID.
+				string id = Setting("TUTORIAL_SUPPORTER_PID").ToString();
+				return new Dictionary<string, object>
+				{
+					{ "supporter_list", new { friend_supporter_list = Rows(new string[0]), other_supporter_list = new Dictionary<string, object> { { id, Supporter(user, id) } } } },
+				};
+			}
 			return new Dictionary<string, object>
 			{
 				{ "supporter_list", new { friend_supporter_list = Rows(user.Friends), other_supporter_list = Rows(others) } },

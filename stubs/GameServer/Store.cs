@@ -50,7 +50,7 @@ namespace GameServer
 			return Guid.NewGuid().ToString("N");
 		}
 
-		// A new account: level 1, full AP, tutorial not begun, the starter cards in party 1.
+		// A new account: level 1, full AP, a medal draw's medals, tutorial not begun, the starter cards in party 1.
 		public User CreateUser(string platformId, int platformType)
 		{
 			var user = new User
@@ -64,6 +64,7 @@ namespace GameServer
 			p.level = 1;
 			p.grade = 1;
 			p.stones = 10;
+			p.medal = 10;
 			p.gold = 1000;
 			p.ap = p.max_ap = MasterInt("MstPlayerLevel", "1", "mpl_ap");
 			p.recovery_time = DateTime.Now;
@@ -72,11 +73,13 @@ namespace GameServer
 			p.friend_capacity = 20;
 			p.tutorial_status = new string('0', 22);
 			int leader = user.AddCard(1011, MasterInt("MstCardStatus", "1011", "mcs_maxlevel"));
-			int member = user.AddCard(2001, MasterInt("MstCardStatus", "2001", "mcs_maxlevel"));
+			int[] members = Array.ConvertAll(new[] { 2001, 1011, 2001, 1011 }, x => user.AddCard(x, MasterInt("MstCardStatus", x.ToString(), "mcs_maxlevel")));
 			for (int id = 1; id <= 3; id++)
 			{
-				user.Parties[id] = new PartyRow { party_name = "Party " + id, select_flag = id == 1 ? 1 : 0, leader_id = leader, member_id1 = id == 1 ? member : 0 };
+				user.Parties[id] = new PartyRow { party_name = "Party " + id, select_flag = id == 1 ? 1 : 0, leader_id = leader };
 			}
+			// The first party is full: the tutorial's second battle sends five out.
+			user.Parties[1] = new PartyRow { party_name = "Party 1", select_flag = 1, leader_id = leader, member_id1 = members[0], member_id2 = members[1], member_id3 = members[2], member_id4 = members[3] };
 			user.Items[1] = 3;
 			Server.GiveWelcomePresents(user);
 			Users[user.PlayerId] = user;

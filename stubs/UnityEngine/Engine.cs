@@ -480,11 +480,12 @@ namespace UnityEngine
 
 		// ---- scenes and async operations
 
-		internal static void Schedule(AsyncOperation op, Action done)
+		internal static void Schedule(AsyncOperation op, Action done, int frames = 1)
 		{
-			sPendingOps.Add(new PendingOp { Op = op, Frame = FrameCount, Done = done });
+			sPendingOps.Add(new PendingOp { Op = op, Frame = FrameCount + frames - 1, Done = done });
 		}
 
+		// A scene loads over two frames: the scenes it replaces run one more frame, as they do while Unity loads.
 		internal static AsyncOperation LoadScene(string name, bool additive)
 		{
 			var op = new AsyncOperation();
@@ -497,7 +498,7 @@ namespace UnityEngine
 				Fill(go, name);
 				var type = SceneType(name);
 				if (type != null) go.AddComponent(type);
-			});
+			}, 2);
 			return op;
 		}
 

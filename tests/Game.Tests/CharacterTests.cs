@@ -46,7 +46,7 @@ namespace Game.Tests
 		{
 			using (var player = AtCharacterMenu())
 			{
-				Assert.True(InOrder(player, "[Card_1]", "[Card_2]", "2/100"));
+				Assert.True(InOrder(player, "[Card_1]", "[Card_2]", "5/100"));
 
 				Tap(player, "SortButton", "SortAttack");
 				Assert.True(InOrder(player, "[Card_2]", "[Card_1]"));

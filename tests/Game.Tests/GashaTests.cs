@@ -59,7 +59,7 @@ namespace Game.Tests
 				player.Settle();
 				Assert.True(Loaded("GashaMovieScene"));
 				Assert.Equal(4, PlayerData.Status.Stones);
-				Assert.Equal(3, PlayerData.Card.Count);
+				Assert.Equal(6, PlayerData.Card.Count);
 				Assert.NotNull(MasterData.Get<Data.Gen.MstCardInfo>(PlayerData.Card.Values.Last().CardId));
 
 				player.Tap("FlickArea");

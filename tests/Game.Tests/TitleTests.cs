@@ -56,7 +56,7 @@ namespace Game.Tests
 				Assert.Equal("00000000001", PlayerOption.Load().PlayerID);
 				Assert.NotNull(DataStorage.Temp.Load("MasterCache_MstCardInfo"));
 				Assert.Equal("十字名剣オークレール", MasterData.Get<Data.Gen.MstCardInfo>("1011").mci_name);
-				Assert.Equal(2, PlayerData.Card.Count);
+				Assert.Equal(5, PlayerData.Card.Count);
 				Assert.Equal(2, PlayerData.DefenseSchedule.Count);
 				Assert.Empty(CardSpecialForce.Get("1011"));
 			}

@@ -136,9 +136,9 @@ namespace Game.Tests
 		}
 
 		// After the prologue: the map's navis guide to area 1's first quest, the sortie plays the quest's prologue, the
-		// battle the tutorial's script; the won battle's epilogue goes on to the map's gasha step, and a draw ends it.
+		// battle the tutorial's script; the won battle's epilogue goes on to the map's gasha step, whose draw leads to the party.
 		[Fact]
-		public void TheFirstQuestsNavisLeadThroughItsTutorialBattleToTheGasha()
+		public void TheFirstQuestsNavisLeadThroughItsTutorialBattleAndTheGashaToTheParty()
 		{
 			using (var player = new Player())
 			{
@@ -177,8 +177,57 @@ namespace Game.Tests
 				Assert.Contains("1011_epilogue\n", player.Screen());
 				Tap(player, "TalkScene");
 				Assert.Contains("TutorialPhase03_Reward\n", player.Screen());
-				Tap(player, "TutorialNaviDialog.Close", "TutorialNaviDialog.Close", "GashaButton", "Draw1");
+				Tap(player, "TutorialNaviDialog.Close", "TutorialNaviDialog.Close", "GashaButton");
+				Assert.Contains("TutorialPhase03_Gasha02_\n", player.Screen());
+				Tap(player, "TutorialNaviDialog.Close", "TutorialNaviDialog.Close", "Draw1");
 				Assert.Equal(TutorialFlag.NavigatePartyEdit, TutorialController.GetInProgressFlag());
+
+				// back at the gasha top, the navi sends the player to the party by the footer the map's step gave back
+				Tap(player, "FlickArea", "FlickArea", "BackButton");
+				Assert.Contains("TutorialPhase03_Troops\n", player.Screen());
+				Tap(player, "TutorialNaviDialog.Close", "CharacterButton");
+				Assert.Equal(TutorialFlag.PartyEdit, TutorialController.GetInProgressFlag());
+				Assert.True(Loaded("CharacterMenuScene"));
+			}
+		}
+
+		// Leaving the party edit sends its step; the map's navis then guide to the second quest, whose supporter is the
+		// tutorial's, and its sortie plays the quest's prologue.
+		[Fact]
+		public void ThePartyEditLeadsToTheSecondQuestWithTheTutorialsSupporter()
+		{
+			using (var player = new Player())
+			{
+				Start(player, "1111111111000000000000");
+				Tap(player, "PartyEditButton", "BackButton");
+				Assert.Equal(TutorialFlag.SelectQuest2, TutorialController.GetInProgressFlag());
+				Tap(player, "QuestButton");
+				Assert.Contains("TutorialPhase03_Area2_Select\n", player.Screen());
+				Tap(player, "TutorialNaviDialog.Close", "AreaBanner1", "TutorialNaviDialog.Close", "QuestBanner0", "Supporter0");
+				Assert.Contains("TutorialPhase03_Support2_Select\n", player.Screen());
+				Tap(player, "TutorialNaviDialog.Close", "Sortie");
+				Assert.Contains("1021_prologue\n", player.Screen());
+				Assert.Equal(TutorialFlag.PrologueQuest2, TutorialController.GetInProgressFlag());
+			}
+		}
+
+		// After the second quest: the map's navis send the player to the medal gasha; its draw, then the end comment at
+		// the gasha top, finish the tutorial, and home is where the player goes on.
+		[Fact]
+		public void TheMedalGashaAndTheEndCommentFinishTheTutorial()
+		{
+			using (var player = new Player())
+			{
+				Start(player, "1111111111111110000000");
+				Assert.Contains("TutorialPhase05_Medal01_Intro\n", player.Screen());
+				Tap(player, "TutorialNaviDialog.Close", "TutorialNaviDialog.Close", "GashaButton", "Draw3", "FlickArea", "FlickArea", "BackButton");
+				Assert.Equal(0, PlayerData.Status.Medal);
+				Assert.Contains("TutorialPhase05_Defense\n", player.Screen());
+				Tap(player, "TutorialNaviDialog.Close", "TutorialNaviDialog.Close");
+				Assert.Equal(TutorialFlag.EndComment, TutorialController.GetInProgressFlag());
+				Tap(player, "TutorialNaviDialog.Close", "MypageButton");
+				Assert.True(TutorialController.IsFinished(TutorialFlag.EndComment));
+				Assert.True(Loaded("MypageScene"));
 			}
 		}
 
