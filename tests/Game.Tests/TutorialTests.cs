@@ -135,6 +135,54 @@ namespace Game.Tests
 			}
 		}
 
+		// From a tutorial quest's prologue, its battle's script as its navis ask, to the result and the epilogue: closes
+		// each navi, and uses what the script leaves unmasked (a set bit of MaskUI masks: 1-6 the places, 7-11 the
+		// members' panels, 12 the summon rank, 13 the chain, 14 the supporter, 15 the circle): a drag sends a member out,
+		// or with every place masked pulls one back, a panel's tap strengthens or fires the special skill; the buttons,
+		// a flick and the skip area.
+		static void PlayTutorialQuest(Player player, int quest, TutorialFlag battle, string firstNavi)
+		{
+			Assert.Contains(quest + "_prologue\n", player.Screen());
+			Tap(player, "TalkScene", "BattleMainScene.OnClickBattleStartTap");
+			player.Settle();
+			Assert.Equal(battle, TutorialController.GetInProgressFlag());
+			Assert.Contains(firstNavi + "\n", player.Screen());
+			var main = BattleMainScene.Instance;
+			for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<Battle.Main.ExpResultScreen>() == null; i++)
+			{
+				if (UnityEngine.Object.FindObjectOfType<TutorialNaviDialog>() != null)
+				{
+					player.Tap("TutorialNaviDialog.Close");
+				}
+				else
+				{
+					uint mask = main.MaskUI;
+					Func<int, bool> open = bit => (mask & (1u << bit)) == 0;
+					for (int k = 0; k < main.PlayerStatusList.Count; k++)
+					{
+						var member = main.PlayerStatusList[k];
+						int place = Enumerable.Range(0, 6).FirstOrDefault(x => open(x + 1) && main.FieldPlayers.All(f => f == null || f.PositionId != x), -1);
+						if (!open(k + 7)) continue;
+						if (!member.IsOnField && place >= 0) main.SortiePlayer(k, (BattleMainScene.PositionName)place);
+						else if (member.IsOnField && place < 0 && main.FieldPlayers.Count(f => f != null) == 5) main.WithdrawalPlayer(k, 1f);
+						else if (member.IsOnField && member.StrengthLevel < 5) main.LevelUpStrength(k);
+						else if (member.IsOnField) main.RequestSpecialSkill(k);
+					}
+					if (open(12)) main.OnClickSummonPowerButton();
+					if (open(13)) main.RequestSkillChain();
+					if (open(14)) main.OnClickSupporterButton();
+					if (open(15)) main.RotateFieldInfo(1);
+					main.TutorialPlayer.OnClickSkipArea();
+				}
+				Engine.RunFrames(30, () => false);
+			}
+			player.Settle();
+			Assert.Equal(battle + 1, TutorialController.GetInProgressFlag());
+			Tap(player, "ExpResultScreen.OnClickOkButton", "RewardResultScreen.OnClickOkButton", "InviteFriendDialog.OnClickSkipButton");
+			Assert.Contains(quest + "_epilogue\n", player.Screen());
+			Tap(player, "TalkScene");
+		}
+
 		// After the prologue: the map's navis guide to area 1's first quest, the sortie plays the quest's prologue, the
 		// battle the tutorial's script; the won battle's epilogue goes on to the map's gasha step, whose draw leads to the party.
 		[Fact]
@@ -147,35 +195,7 @@ namespace Game.Tests
 				Tap(player, "TutorialNaviDialog.Close", "AreaBanner0");
 				Assert.Contains("TutorialPhase01_Quest1_Select\n", player.Screen());
 				Tap(player, "TutorialNaviDialog.Close", "QuestBanner0", "Sortie");
-				Assert.Contains("1011_prologue\n", player.Screen());
-				Tap(player, "TalkScene", "BattleMainScene.OnClickBattleStartTap");
-				player.Settle();
-				Assert.Equal(TutorialFlag.BattleQuest1, TutorialController.GetInProgressFlag());
-				Assert.Contains("TutorialPhase02_Battle01_Intro\n", player.Screen());
-
-				// the player does what each navi asks: sends the party out, strengthens, levels the cost up, skips
-				var main = BattleMainScene.Instance;
-				for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<Battle.Main.ExpResultScreen>() == null; i++)
-				{
-					if (UnityEngine.Object.FindObjectOfType<TutorialNaviDialog>() != null)
-					{
-						player.Tap("TutorialNaviDialog.Close");
-					}
-					else
-					{
-						main.SortiePlayer(0, BattleMainScene.PositionName.FRONT_1);
-						main.SortiePlayer(1, BattleMainScene.PositionName.FRONT_2);
-						main.LevelUpStrength(0);
-						main.OnClickSummonPowerButton();
-						main.TutorialPlayer.OnClickSkipArea();
-					}
-					Engine.RunFrames(30, () => false);
-				}
-				player.Settle();
-				Assert.Equal(TutorialFlag.EpilogueQuest1, TutorialController.GetInProgressFlag());
-				Tap(player, "ExpResultScreen.OnClickOkButton", "RewardResultScreen.OnClickOkButton", "InviteFriendDialog.OnClickSkipButton");
-				Assert.Contains("1011_epilogue\n", player.Screen());
-				Tap(player, "TalkScene");
+				PlayTutorialQuest(player, 1011, TutorialFlag.BattleQuest1, "TutorialPhase02_Battle01_Intro");
 				Assert.Contains("TutorialPhase03_Reward\n", player.Screen());
 				Tap(player, "TutorialNaviDialog.Close", "TutorialNaviDialog.Close", "GashaButton");
 				Assert.Contains("TutorialPhase03_Gasha02_\n", player.Screen());
@@ -192,9 +212,9 @@ namespace Game.Tests
 		}
 
 		// Leaving the party edit sends its step; the map's navis then guide to the second quest, whose supporter is the
-		// tutorial's, and its sortie plays the quest's prologue.
+		// tutorial's; its prologue, the battle's second script, its epilogue, and the map's medal gasha step.
 		[Fact]
-		public void ThePartyEditLeadsToTheSecondQuestWithTheTutorialsSupporter()
+		public void ThePartyEditLeadsThroughTheSecondQuestsTutorialBattleToTheMedalGasha()
 		{
 			using (var player = new Player())
 			{
@@ -206,8 +226,8 @@ namespace Game.Tests
 				Tap(player, "TutorialNaviDialog.Close", "AreaBanner1", "TutorialNaviDialog.Close", "QuestBanner0", "Supporter0");
 				Assert.Contains("TutorialPhase03_Support2_Select\n", player.Screen());
 				Tap(player, "TutorialNaviDialog.Close", "Sortie");
-				Assert.Contains("1021_prologue\n", player.Screen());
-				Assert.Equal(TutorialFlag.PrologueQuest2, TutorialController.GetInProgressFlag());
+				PlayTutorialQuest(player, 1021, TutorialFlag.BattleQuest2, "TutorialPhase04_Battle01_Intro");
+				Assert.Contains("TutorialPhase05_Medal01_Intro\n", player.Screen());
 			}
 		}
 
