@@ -59,7 +59,7 @@ namespace GameServer
 				["supporter_info"] = Supporter(user, req.Get("supporter_id")),
 			};
 			// In the tutorial (its steps up to the end comment) a battle has its story: the scenarios Scenario/{quest}_prologue.xml and _epilogue.xml.
-			if (user.Player.tutorial_status.Substring(0, 18).Contains('0'))
+			if (InTutorial(user))
 			{
 				answer["stage_info"]["prologue_scenario_path"] = req.Get("quest_id") + "_prologue.xml";
 				answer["stage_info"]["epilogue_scenario_path"] = req.Get("quest_id") + "_epilogue.xml";

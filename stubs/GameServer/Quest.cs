@@ -102,7 +102,7 @@ namespace GameServer
 			int rank = id == DefenseAreaId ? 3 : Areas.First(a => a.id == id).rank;
 			// In the tutorial (its steps up to the end comment) a quest is listed once the one before it in its area is cleared:
 			// the tutorial has the player take the first banner.
-			bool tutorial = user.Player.tutorial_status.Substring(0, 18).Contains('0');
+			bool tutorial = InTutorial(user);
 			var quests = Quests.Where(q => q.area == id && (!tutorial || !Quests.Any(p => p.area == id && p.id < q.id && !user.Clears.ContainsKey(p.id)))).Select(q => new
 			{
 				quest_id = q.id, difficulity = q.difficulty, quest_name = "Quest " + q.id, attribute = 0, cond_id = 0, cond_param = 0,
@@ -125,7 +125,7 @@ namespace GameServer
 		{
 			User user = req.User;
 			var others = mStore.Users.Keys.Where(id => id != user.PlayerId && !user.Friends.Contains(id)).Take(10);
-			if (user.Player.tutorial_status.Substring(0, 18).Contains('0'))
+			if (InTutorial(user))
 			{
 				// In the tutorial (its steps up to the end comment) the one supporter is the tutorial's, under TUTORIAL_SUPPORTER_PID.
 				string id = Setting("TUTORIAL_SUPPORTER_PID").ToString();

@@ -79,7 +79,11 @@ namespace GameServer
 				user.Parties[id] = new PartyRow { party_name = "Party " + id, select_flag = id == 1 ? 1 : 0, leader_id = leader };
 			}
 			// The first party is full: the tutorial's second battle sends five out.
-			user.Parties[1] = new PartyRow { party_name = "Party 1", select_flag = 1, leader_id = leader, member_id1 = members[0], member_id2 = members[1], member_id3 = members[2], member_id4 = members[3] };
+			PartyRow first = user.Parties[1];
+			first.member_id1 = members[0];
+			first.member_id2 = members[1];
+			first.member_id3 = members[2];
+			first.member_id4 = members[3];
 			user.Items[1] = 3;
 			Server.GiveWelcomePresents(user);
 			Users[user.PlayerId] = user;

@@ -19,5 +19,11 @@ namespace GameServer
 			user.Player.tutorial_status = new string(status);
 			return new Dictionary<string, object> { { "tutorial_status", user.Player.tutorial_status } };
 		}
+
+		// In the tutorial: a step up to the end comment (the 18th) not yet finished.
+		static bool InTutorial(User user)
+		{
+			return user.Player.tutorial_status.Substring(0, 18).Contains('0');
+		}
 	}
 }
