@@ -42,11 +42,17 @@ namespace Host
 			Child(root, "EndPosition").transform.localPosition = new Vector3(1f, 0f, 0f);
 			// The colliders that MaskUI's bits switch: the menu button, the places, the panels (the scene sets those), the summon rank, skill chain and support buttons.
 			var colliders = new Collider[16];
-			var circle = Child(root, "Circle", typeof(UITexture), typeof(Circle));
+			// The layout in screen units (the camera maps them as they are): the circle, its flick area, with the places
+			// around it, the members' panels in a row below.
+			var circle = Child(root, "Circle", typeof(UITexture), typeof(Circle), typeof(BoxCollider), typeof(RotateCharacter));
+			circle.transform.localPosition = new Vector3(0f, 100f, 0f);
+			colliders[15] = circle.GetComponent<Collider>();
 			string[] places = { "0_Behind", "1_Side", "2_Front", "3_Front", "4_Side", "5_Behind" };
 			for (int i = 0; i < places.Length; i++)
 			{
 				var place = Child(circle, places[i], typeof(UISprite), typeof(BoxCollider), typeof(StandingPosition));
+				double angle = (150 - 60 * i) * Math.PI / 180;
+				place.transform.localPosition = new Vector3((float)(160 * Math.Cos(angle)), (float)(160 * Math.Sin(angle)), 0f);
 				place.tag = "StandingPosition";
 				colliders[i + 1] = place.GetComponent<Collider>();
 				var position = place.GetComponent<StandingPosition>();
@@ -81,10 +87,15 @@ namespace Host
 			for (int i = 0; i < 5; i++)
 			{
 				var panel = Child(root, i + "_CharacterInfoPanel", typeof(BoxCollider), typeof(CharacterInfoPanel));
+				panel.transform.localPosition = new Vector3(-256f + 128f * i, -400f, 0f);
 				Child(panel, CharacterInfoPanel.INFO_PANEL_NAME, typeof(UITexture));
 				Child(panel, CharacterInfoDragDropItem.CHARACTER_PANEL_NAME, typeof(UITexture));
 				panel.AddComponent<CharacterInfoDragDropItem>();
 				var info = panel.GetComponent<CharacterInfoPanel>();
+				info.PanelBaseTopEdge.transform.localPosition = new Vector3(0f, 80f, 0f);
+				info.PanelBaseLeftEdge.transform.localPosition = new Vector3(-60f, 0f, 0f);
+				info.PanelBaseRightEdge.transform.localPosition = new Vector3(60f, 0f, 0f);
+				info.CostLabel.transform.localPosition = new Vector3(0f, -60f, 0f);
 				info.SortieLabel.gameObject.AddComponent<TweenAlpha>();
 				for (int j = 0; j < 6; j++)
 				{

@@ -133,6 +133,49 @@ namespace Host
 			throw new ArgumentException("nothing active to tap: " + target);
 		}
 
+		// A drag as UICamera gives it: the pointer moves from the active object NAME's place to ONTO's, which is under the
+		// pointer at the release. "Parent/Child" names ONTO under the active object Parent.
+		public void Drag(string name, string onto)
+		{
+			var from = Find(name);
+			var to = Find(onto);
+			if (from == null || to == null)
+				throw new ArgumentException("nothing active to drag: " + name + " onto " + onto);
+			// A disabled collider is not hit: the press does not reach it.
+			var collider = from.GetComponent<Collider>();
+			if (collider != null && !collider.enabled)
+				return;
+			Point(from.transform.position);
+			from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			from.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+			Point(to.transform.position);
+			from.SendMessage("OnDrag", (Vector2)(to.transform.position - from.transform.position), SendMessageOptions.DontRequireReceiver);
+			UICamera.hoveredObject = to;
+			from.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+			from.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			to.SendMessage("OnDrop", from, SendMessageOptions.DontRequireReceiver);
+		}
+
+		static void Point(Vector3 position)
+		{
+			Input.mousePosition = position;
+			UICamera.lastHit = new RaycastHit { point = position };
+		}
+
+		// Typing TEXT into the active UIInput NAME and submitting it, or choosing the item TEXT of the UIPopupList NAME.
+		public void Type(string name, string text)
+		{
+			var target = Find(name);
+			var input = target == null ? null : target.GetComponent<UIInput>();
+			var popup = target == null ? null : target.GetComponent<UIPopupList>();
+			if (input != null)
+				input.value = text;
+			else if (popup != null && popup.items.Contains(text))
+				popup.value = text;
+			else
+				throw new ArgumentException("nothing active to type " + text + " into: " + name);
+		}
+
 		static GameObject Find(string name)
 		{
 			foreach (var root in Engine.RootObjects)
@@ -141,7 +184,9 @@ namespace Host
 				if (found != null)
 					return found;
 			}
-			return null;
+			int slash = name.IndexOf('/');
+			var parent = slash > 0 ? Find(name.Substring(0, slash)) : null;
+			return parent == null ? null : Find(parent.transform, name.Substring(slash + 1));
 		}
 
 		static GameObject Find(Transform t, string name)

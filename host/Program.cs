@@ -1,4 +1,4 @@
-// The host example's start: `dotnet run --project host -- [SceneName] [--tap NAME]... [--data DIR]`
+// The host example's start: `dotnet run --project host -- [SceneName] [--tap NAME | --drag NAME ONTO | --type NAME TEXT]... [--data DIR]`
 using System;
 using System.Collections.Generic;
 
@@ -10,11 +10,13 @@ namespace Host
 		{
 			string scene = null;
 			string data = null;
-			var taps = new List<string>();
+			var inputs = new List<string[]>();
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--tap")
-					taps.Add(args[++i]);
+					inputs.Add(new[] { args[i], args[++i] });
+				else if (args[i] == "--drag" || args[i] == "--type")
+					inputs.Add(new[] { args[i], args[++i], args[++i] });
 				else if (args[i] == "--data")
 					data = args[++i];
 				else
@@ -32,11 +34,16 @@ namespace Host
 				}
 				Console.WriteLine("---- scenes: " + player.Scenes() + " ----");
 				Console.Write(player.Screen());
-				foreach (var tap in taps)
+				foreach (var input in inputs)
 				{
-					player.Tap(tap);
+					if (input[0] == "--tap")
+						player.Tap(input[1]);
+					else if (input[0] == "--drag")
+						player.Drag(input[1], input[2]);
+					else
+						player.Type(input[1], input[2]);
 					player.Settle();
-					Console.WriteLine("---- after tap " + tap + ", scenes: " + player.Scenes() + " ----");
+					Console.WriteLine("---- after " + string.Join(" ", input).Substring(2) + ", scenes: " + player.Scenes() + " ----");
 					Console.Write(player.Screen());
 				}
 			}

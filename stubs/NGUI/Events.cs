@@ -156,8 +156,9 @@ public class UICamera : MonoBehaviour
 	// The host's taps all use this touch (settable, as UICamera sets it before sending OnPress).
 	public static MouseOrTouch currentTouch = new MouseOrTouch();
 
-	// The last raycast hit; there is no raycasting here, so it stays as set.
+	// The last raycast hit and the object under the pointer; there is no raycasting here, so they stay as the host sets them.
 	public static RaycastHit lastHit;
+	public static GameObject hoveredObject;
 }
 
 public class UIPopupList : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's layout and scrolling (UIGrid, UIScrollView, UIDragScrollView, UICenterOnChild, UICenterOnClick, UIDragDropItem); nothing is moved on screen.
+// Stand-in for NGUI's layout and scrolling (UIGrid, UIScrollView, UIDragScrollView, UICenterOnChild, UICenterOnClick, UIDragDropItem); nothing is moved on screen but a dragged item.
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
@@ -70,6 +70,22 @@ public class UIDragDropItem : MonoBehaviour
 	}
 
 	protected virtual void Update() { }
+
+	// UICamera's drag messages, turned into the drag-and-drop calls.
+	protected virtual void OnDragStart()
+	{
+		OnDragDropStart();
+	}
+
+	protected virtual void OnDrag(Vector2 delta)
+	{
+		if (mDragging) OnDragDropMove(delta);
+	}
+
+	protected virtual void OnDragEnd()
+	{
+		if (mDragging) OnDragDropRelease(UICamera.hoveredObject);
+	}
 
 	protected virtual void OnDragDropStart()
 	{

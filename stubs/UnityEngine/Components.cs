@@ -131,7 +131,7 @@ namespace UnityEngine
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
 	}
 
-	// What a raycast hit (NGUI's UICamera.lastHit); nothing is ever hit here.
+	// What a raycast hit (NGUI's UICamera.lastHit); there is no raycasting, the host's drag sets it.
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }

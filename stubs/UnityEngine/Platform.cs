@@ -36,10 +36,10 @@ namespace UnityEngine
 		public static int supportedRenderTargetCount { get { return 1; } }
 	}
 
-	// No input is simulated.
+	// No touches; the pointer is where the host's drag puts it.
 	public static class Input
 	{
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 mousePosition { get; set; }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }

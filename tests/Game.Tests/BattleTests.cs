@@ -24,11 +24,12 @@ namespace Game.Tests
 			return Until(() => BattleMainScene.GameState.ON_GAME == BattleMainScene.Instance.GameStatus);
 		}
 
-		// The party's two members dropped on the front places, as a panel's drag release does.
-		static void SendOut(BattleMainScene main)
+		// The party's first two members' panels dragged onto the front places, the frames between letting the first settle.
+		static void SendOut(Player player)
 		{
-			main.SortiePlayer(0, BattleMainScene.PositionName.FRONT_1);
-			main.SortiePlayer(1, BattleMainScene.PositionName.FRONT_2);
+			player.Drag("0_CharacterInfoPanel", "3_Front");
+			Engine.RunFrames(2);
+			player.Drag("1_CharacterInfoPanel", "2_Front");
 		}
 
 		static BattleMainScene Until(Func<bool> done)
@@ -72,7 +73,8 @@ namespace Game.Tests
 			using (var player = new Player())
 			{
 				TitleTests.Start(player);
-				SendOut(Sortie(player, 1011));
+				Sortie(player, 1011);
+				SendOut(player);
 				Until(() => Open<ExpResultScreen>());
 				player.Settle();
 				Assert.Contains("Rank.1\nRank.2\n", player.Screen());
@@ -134,7 +136,8 @@ namespace Game.Tests
 				TitleTests.Start(player);
 				string nonce = Post(player, "/player/get_nonce.php", "").GetProperty("nonce_data").GetString();
 				string other = Post(player, "/player/create_user.php", "platform_id=other&platform_type=1&nonce_data=" + nonce).GetProperty("player_id").GetString();
-				SendOut(Sortie(player, 1011, int.Parse(other)));
+				Sortie(player, 1011, int.Parse(other));
+				SendOut(player);
 				Until(() => Open<ExpResultScreen>());
 				player.Settle();
 				Tap(player, "ExpResultScreen.OnClickOkButton", "RewardResultScreen.OnClickOkButton");
@@ -154,7 +157,7 @@ namespace Game.Tests
 			TitleTests.SecondRun(first =>
 			{
 				var main = Sortie(first, 1011);
-				SendOut(main);
+				SendOut(first);
 				Until(() => 1 == main.CurrentEnemyIndex && null != main.FieldEnemy);
 				position = main.SaveInfos.StageSavedPosition;
 			}, second =>
@@ -201,7 +204,7 @@ namespace Game.Tests
 			{
 				TitleTests.Start(player);
 				var main = Sortie(player, 1011);
-				SendOut(main);
+				SendOut(player);
 				var member = main.PlayerStatusList[0];
 				Until(() => (int)PlayerObject.BattleStatus.WAIT == member.Status);
 				member.Vitality = nearLimit ? member.MaxVitality - 1 : 0;

@@ -21,7 +21,7 @@ namespace Game.Tests
 					Assert.Equal("__DebugBootMenuScene", player.Scenes());
 					Assert.Contains("version 1.0.0(1)", player.Screen());
 
-					Object.FindObjectOfType<DebugBootMenuScene>().optionMenu.LogViewerSelector.value = "ON";
+					player.Type("LogViewerSelector", "ON");
 					player.Tap("GameStartButton");
 					Engine.RunFrames(3);
 					Assert.Equal("http://dev1.api.example", WebAPIConf.ServerPath);

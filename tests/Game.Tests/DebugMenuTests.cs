@@ -22,7 +22,7 @@ namespace Game.Tests
 				player.Tap("GiveButton");
 				player.Settle();
 				Assert.Contains("1021 :  灼炎の魔神フレスベルクの付与に成功しました.", player.Screen());
-				Object.FindObjectOfType<DebugMenuScene>().statusMenu.InputField.value = "100";
+				player.Type("InputField", "100");
 				player.Tap("GivePointButton");
 				player.Settle();
 				Assert.Contains("100鬼呪石の付与に成功しました.", player.Screen());

@@ -98,9 +98,8 @@ namespace Game.Tests
 				SceneManager.ChangeScene("TitleScene");
 				player.Settle();
 
-				var title = UnityEngine.Object.FindObjectOfType<TitleScene>();
-				title.TransferPlayerID.value = "00000000001";
-				title.TransferCode.value = right ? api.result.transfer_code : "00000000000";
+				player.Type("TransferPlayerID", "00000000001");
+				player.Type("TransferCode", right ? api.result.transfer_code : "00000000000");
 				player.Tap("TransferButton");
 				player.Settle();
 

@@ -135,11 +135,13 @@ namespace Game.Tests
 			}
 		}
 
+		static readonly string[] Places = { "0_Behind", "1_Side", "2_Front", "3_Front", "4_Side", "5_Behind" };
+
 		// From a tutorial quest's prologue, its battle's script as its navis ask, to the result and the epilogue: closes
 		// each navi, and uses what the script leaves unmasked (a set bit of MaskUI masks: 1-6 the places, 7-11 the
-		// members' panels, 12 the summon rank, 13 the chain, 14 the supporter, 15 the circle): a drag sends a member out,
-		// or with every place masked pulls one back, a panel's tap strengthens or fires the special skill; the buttons,
-		// a flick and the skip area.
+		// members' panels, 12 the summon rank, 13 the chain, 14 the supporter, 15 the circle): a panel's drag onto a
+		// place sends a member out, or with every place masked its drag down pulls one back, a panel's tap strengthens
+		// or fires the special skill; the buttons, a flick over the circle and the skip area.
 		static void PlayTutorialQuest(Player player, int quest, TutorialFlag battle, string firstNavi)
 		{
 			Assert.Contains(quest + "_prologue\n", player.Screen());
@@ -162,16 +164,17 @@ namespace Game.Tests
 					{
 						var member = main.PlayerStatusList[k];
 						int place = Enumerable.Range(0, 6).FirstOrDefault(x => open(x + 1) && main.FieldPlayers.All(f => f == null || f.PositionId != x), -1);
+						string panel = k + "_CharacterInfoPanel";
 						if (!open(k + 7)) continue;
-						if (!member.IsOnField && place >= 0) main.SortiePlayer(k, (BattleMainScene.PositionName)place);
-						else if (member.IsOnField && place < 0 && main.FieldPlayers.Count(f => f != null) == 5) main.WithdrawalPlayer(k, 1f);
-						else if (member.IsOnField && member.StrengthLevel < 5) main.LevelUpStrength(k);
-						else if (member.IsOnField) main.RequestSpecialSkill(k);
+						if (!member.IsOnField && place >= 0) player.Drag(panel, Places[place]);
+						else if (member.IsOnField && place < 0 && main.FieldPlayers.Count(f => f != null) == 5) player.Drag(panel, panel + "/CostLabel");
+						else if (member.IsOnField) player.Tap(panel);
+						Engine.RunFrames(2);
 					}
 					if (open(12)) main.OnClickSummonPowerButton();
 					if (open(13)) main.RequestSkillChain();
 					if (open(14)) main.OnClickSupporterButton();
-					if (open(15)) main.RotateFieldInfo(1);
+					if (open(15)) player.Drag("Circle", "3_Front");
 					main.TutorialPlayer.OnClickSkipArea();
 				}
 				Engine.RunFrames(30, () => false);
