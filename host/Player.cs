@@ -56,6 +56,18 @@ namespace Host
 			// The gasha movie's camera with the listener that the scene turns off, and the skill voice among the voices.
 			Engine.Contents["GashaMovieScene"] = go => NGUITools.AddChild<Camera>(go).gameObject.AddComponent<AudioListener>();
 			Engine.Contents["GashaMovieScene.VoiceObjectContainer"] = go => go.transform.parent.Find("CharacterSkillVoice").parent = go.transform;
+			// The SoundManager scene: its contents add the manager (the table names none) with a blank clip for each id that SoundID and
+			// SystemVoiceID list, set before it wakes.
+			Engine.Scenes["SoundManager"] = null;
+			Engine.Contents["SoundManager"] = go =>
+			{
+				go.SetActive(false);
+				var manager = go.AddComponent<SoundManager>();
+				Clips(manager, "BGMResources", typeof(SoundID), "bgm_");
+				Clips(manager, "SEResources", typeof(SoundID), "se_");
+				Clips(manager, "SystemVoiceResources", typeof(SystemVoiceID), "sysvoice_");
+				go.SetActive(true);
+			};
 			Engine.Contents["WebViewScene.window"] = go =>
 			{
 				var caption = NGUITools.AddChild(go);
@@ -66,6 +78,16 @@ namespace Host
 			};
 			// The battle scene and its prefabs and animation clips.
 			BattleScene.Register();
+		}
+
+		// The manager's list field: a blank clip named by each id of ids that starts with prefix.
+		static void Clips(SoundManager manager, string field, Type ids, string prefix)
+		{
+			var clips = new List<AudioClip>();
+			foreach (var id in ids.GetFields(BindingFlags.Public | BindingFlags.Static))
+				if (((string)id.GetValue(null)).StartsWith(prefix))
+					clips.Add(new AudioClip { name = (string)id.GetValue(null) });
+			typeof(SoundManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, clips.ToArray());
 		}
 
 		// An inactive part named name under parent, found by name and shown by the scene's code.

@@ -63,6 +63,8 @@ namespace UnityEngine
 		public static ResourceRequest LoadAsync(string path, Type type)
 		{
 			var req = new ResourceRequest();
+			// An asset under Voice/ is a voice's clip.
+			if (path.StartsWith("Voice/") && (type == null || type == typeof(Object))) type = typeof(AudioClip);
 			Engine.Schedule(req, () => req.mAsset = Placeholder.Make(type, path.Substring(path.LastIndexOf('/') + 1)));
 			return req;
 		}
