@@ -37,6 +37,8 @@ namespace Host
 			Link(events, "VampireMakie", vampire);
 			Link(notice, "Scene", scene);
 			Link(notice, "TutorialController", tutorial);
+			// The new area's effect is hidden till the notice shows it.
+			Get<Animation>(notice, "NewAreaOpen").gameObject.SetActive(false);
 			// The reward of a cleared area, a dialog copied from this hidden one, and the difficulties it names by number.
 			var reward = Get<GameObject>(notice, "RewardDialog");
 			EventDelegate.Add(Child(reward, "RewardYes", typeof(UIButton)).GetComponent<UIButton>().onClick, reward.AddComponent<QuestRewardDialog>().OnClickYes);

@@ -111,6 +111,7 @@ public class FriendBannerManager : MonoBehaviour
 				AddBanner(x.Key, x.Value.player_name, x.Value.player_level);
 			}
 		}
+		infoManager.approvalCount = mBannerCount;
 		Reposition();
 		infoManager.friendList = list;
 	}

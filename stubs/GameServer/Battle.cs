@@ -110,7 +110,16 @@ namespace GameServer
 				gold += sBattle.GetProperty("enemies").GetProperty(id).GetProperty("drop_gold").GetInt32();
 			}
 			user.Battle = null;
-			user.Clears[req.GetInt("quest_id")] = user.Clears.GetValueOrDefault(req.GetInt("quest_id")) + 1;
+			int questId = req.GetInt("quest_id");
+			bool firstClear = !user.Clears.ContainsKey(questId);
+			user.Clears[questId] = user.Clears.GetValueOrDefault(questId) + 1;
+			// An area's last quest cleared: the next area list tells of the new area, or of the defense won within its hour.
+			int area = Quests.First(q => q.id == questId).area;
+			if (Quests.Where(q => q.area == area).All(q => user.Clears.ContainsKey(q.id)))
+			{
+				if (area != DefenseAreaId) user.NewArea |= firstClear;
+				else if (DefenseStatus(user) == 1) user.DefenseDirection = 1;
+			}
 
 			PlayerInfo p = user.Player;
 			int exp = quest.GetProperty("exp").GetInt32();

@@ -1,4 +1,5 @@
 // The stand-in of the game's API server: the /card/ endpoints.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -7,11 +8,23 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		// No card has a special force now.
+		// The special forces: card, item, force type (1 the leader's, 2 any member's boost of the item's drops), param;
+		// current from yesterday for a week. 1011 leads a new player's party, 2001 is in it; quest 1011 drops item 1.
+		static readonly (int card, int item, int type, int param)[] SpecialForces = { (1011, 501001, 1, 2), (2001, 1, 2, 2) };
+
 		Dictionary<string, object> GetSpecialCardList(Request req)
 		{
 			User user = req.User;
-			return new Dictionary<string, object> { { "card_list", new Dictionary<string, object>() } };
+			var list = new Dictionary<string, object>();
+			foreach (var force in SpecialForces)
+			{
+				list[(list.Count + 1).ToString()] = new
+				{
+					mt_card_id = force.card, item_id = force.item, force_type = force.type, force_param = force.param,
+					startdate = DateTime.Today.AddDays(-1), enddate = DateTime.Today.AddDays(7),
+				};
+			}
+			return new Dictionary<string, object> { { "card_list", list } };
 		}
 
 		// Protects (1) or unprotects (0) one of the user's cards.

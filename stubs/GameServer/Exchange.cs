@@ -67,6 +67,7 @@ namespace GameServer
 			if (p.gold < payment) throw new ApiError(ErrorCodes.GoldShortage, "not enough gold");
 			p.gold -= payment;
 			user.DefenseStart = default(DateTime);
+			user.DefenseDirection = 2;
 			return new Dictionary<string, object> { { "total_gold", p.gold } };
 		}
 

@@ -75,12 +75,17 @@ namespace GameServer
 					} },
 				};
 			}
-			return new Dictionary<string, object>
+			var answer = new Dictionary<string, object>
 			{
 				{ "user_area_list", new Dictionary<string, object> { { "1", categories } } },
-				{ "new_area_flg", 0 },
+				{ "new_area_flg", user.NewArea ? 1 : 0 },
 				{ "vampire_call_flg", status == 0 ? 1 : 0 },
 			};
+			// The notices of the last battle or release, told once.
+			if (user.DefenseDirection != 0) answer["defense_status"] = new { direction_status = user.DefenseDirection, direction_area_id = DefenseAreaId };
+			user.NewArea = false;
+			user.DefenseDirection = 0;
+			return answer;
 		}
 
 		// area_status is the state the client sees the area in; the answer's is the server's.

@@ -123,6 +123,8 @@ namespace GameServer
 		public System.Text.Json.Nodes.JsonObject Battle;									// begin_battle's answer while the battle goes on
 		public Dictionary<int, int> Clears = new Dictionary<int, int>();				// quest id -> battles won
 		public DateTime DefenseStart;												// when the vampire call's defense began (none when default)
+		public bool NewArea;														// the next area list tells of a new area
+		public int DefenseDirection;												// the next area list's defense notice: 1 defended, 2 recaptured (0 none)
 		public List<Present> Presents = new List<Present>();							// pending and received, in the order given
 		public Dictionary<int, List<int>> Boxes = new Dictionary<int, List<int>>();	// box gasha id -> the card ids still in the box
 		[JsonInclude] int mLastCardId;

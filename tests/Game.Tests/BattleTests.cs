@@ -79,6 +79,8 @@ namespace Game.Tests
 
 				Tap(player, "ExpResultScreen.OnClickOkButton");
 				Assert.Contains("+0\n1300\n", player.Screen());
+				// Card 2001 of the party has a special force for the dropped item 1: its count is marked.
+				Assert.Equal(Color.yellow, GameObject.Find("Icon_1").GetComponentInChildren<UILabel>().color);
 				Tap(player, "RewardResultScreen.OnClickOkButton", "InviteFriendDialog.OnClickSkipButton");
 				Assert.Contains(Engine.RootObjects, o => o.name == "QuestScene");
 				Assert.Equal(2, PlayerData.Status.Level);

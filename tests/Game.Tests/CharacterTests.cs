@@ -87,6 +87,17 @@ namespace Game.Tests
 			}
 		}
 
+		// The server's special force of card 1011, current now, marks its detail.
+		[Fact]
+		public void ACardWithASpecialForceNowShowsItsMarkInItsDetail()
+		{
+			using (var player = AtCharacterMenu())
+			{
+				Tap(player, "Card_1");
+				Assert.True(Object.FindObjectOfType<CharacterDetailScene>().SpecialForce.gameObject.activeSelf);
+			}
+		}
+
 		[Fact]
 		public void ALockTheServerDoesNotAnswerLeavesTheCardAsItWas()
 		{

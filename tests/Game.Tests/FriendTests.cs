@@ -146,6 +146,20 @@ namespace Game.Tests
 			}
 		}
 
+		// The approval's count from the server is the one the denial counts down from.
+		[Fact]
+		public void ApprovingOneRequestThenDenyingAnotherLeavesTheBadgeAtTheOneStillWaiting()
+		{
+			using (var player = new Player())
+			{
+				string me = Login(player);
+				for (int i = 0; i < 3; i++) Other(player, me, "request");
+				Tap(player, "FriendButton", "FriendApprovalButton", "FriendApprovalBanner.OnTapApproval", "FriendApprovalDialog.OnTapOk",
+					"FriendApprovalBanner.OnTapDenial", "FriendDenialDialog.OnTapOk");
+				Assert.Equal("1", Text("FriendApprovingCount"));
+			}
+		}
+
 		[Fact]
 		public void DenyingAllEmptiesTheApprovalListAndTheBadge()
 		{

@@ -52,6 +52,25 @@ namespace Game.Tests
 			return GameObject.Find(name).GetComponent<UILabel>().text;
 		}
 
+		// A quest won, as the battle's begin and end send it.
+		static void Win(Player player, int quest, int area)
+		{
+			string session = "session=" + GenAPI.Session.session + "&quest_id=" + quest;
+			Post(player, "/quest/begin_battle.php", session + "&area_manager_id=" + area + "&area_type=1&party_id=1&supporter_id=0");
+			Post(player, "/quest/end_battle.php", session);
+		}
+
+		// The taps, and frames till the map's notice shows: the new area's effect, or the effect animator in the notice's state.
+		static bool Notice(Player player, string effect, params string[] taps)
+		{
+			Tap(player, taps.SkipLast(1).ToArray());
+			player.Tap(taps.Last());
+			bool shown = Engine.RunFrames(3000, () => effect == "NewAreaOpen" ? null != GameObject.Find(effect)
+				: true == GameObject.Find("EffectAnimator")?.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(effect));
+			player.Settle();
+			return shown;
+		}
+
 		[Fact]
 		public void TheMapShowsTheAreasAndAnAreaItsStagesByDifficulty()
 		{
@@ -85,6 +104,24 @@ namespace Game.Tests
 				Assert.Contains("[RewardYes]", player.Screen());
 				Tap(player, "RewardYes");
 				Assert.DoesNotContain("[RewardYes]", player.Screen());
+			}
+		}
+
+		// The map next shown after an area's last quest is won tells of the new area; after the defense area's, won
+		// within its hour, of the defense's success; after the defense area's gold release, of the recapture.
+		[Fact]
+		public void TheMapTellsOfANewAreaADefenseWonAndARecapture()
+		{
+			using (var player = new Player())
+			{
+				OpenQuest(player);
+				foreach (int quest in new[] { 1011, 1012, 1013 }) Win(player, quest, 101);
+				Assert.True(Notice(player, "NewAreaOpen", "ReturnButton", "QuestButton"));
+
+				Tap(player, "VampireMakie", "YesName");
+				Win(player, 9011, 901);
+				Assert.True(Notice(player, "DeffenseSuccess", "ReturnButton", "QuestButton"));
+				Assert.True(Notice(player, "RecaptureSuccess", "AreaBanner0", "RequestButton", "YesName"));
 			}
 		}
 

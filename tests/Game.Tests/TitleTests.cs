@@ -58,7 +58,7 @@ namespace Game.Tests
 				Assert.Equal("十字名剣オークレール", MasterData.Get<Data.Gen.MstCardInfo>("1011").mci_name);
 				Assert.Equal(5, PlayerData.Card.Count);
 				Assert.Equal(2, PlayerData.DefenseSchedule.Count);
-				Assert.Empty(CardSpecialForce.Get("1011"));
+				Assert.NotEmpty(CardSpecialForce.Get("1011"));
 			}
 		}
 

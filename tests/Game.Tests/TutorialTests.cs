@@ -227,7 +227,8 @@ namespace Game.Tests
 				Assert.Contains("TutorialPhase03_Support2_Select\n", player.Screen());
 				Tap(player, "TutorialNaviDialog.Close", "Sortie");
 				PlayTutorialQuest(player, 1021, TutorialFlag.BattleQuest2, "TutorialPhase04_Battle01_Intro");
-				Assert.Contains("TutorialPhase05_Medal01_Intro\n", player.Screen());
+				// Area 2's one quest won, the map first tells of the new area for its time.
+				Assert.True(Engine.RunFrames(300, () => player.Screen().Contains("TutorialPhase05_Medal01_Intro\n")));
 			}
 		}
 
