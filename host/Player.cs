@@ -10,8 +10,9 @@ namespace Host
 {
 	public class Player : IDisposable
 	{
-		// Frames in which nothing changes on screen and nothing is loading before the game counts as settled.
-		const int QuietFrames = 90;
+		// Frames in which nothing changes on screen and nothing is loading before the game counts as settled; the host
+		// waits out the game's timed shows (a new area's notice stays 5 s, a tutorial battle's first navi comes later).
+		public int QuietFrames = 90;
 
 		public readonly GameServer.Server Server;
 		public readonly string DataPath;
@@ -50,6 +51,7 @@ namespace Host
 			Engine.Contents["CardMenu.ListNodePrefab"] = go => { NGUITools.AddChild<UILabel>(go); go.AddComponent<UICenterOnClick>(); };
 			Engine.Contents["StatusMenu.GiveButton"] = go => go.name = "GivePointButton";
 			Engine.Contents["ItemListScene.ItemListView"] = go => go.AddComponent<UIGrid>();
+			Engine.Contents["SupportSelectionScene.BannerPrefab"] = go => go.AddComponent<BoxCollider>();
 			Engine.Contents["PresentBoxScene.receiveAllButton"] = go => go.AddComponent<UISprite>();
 			Engine.Contents["PresentBoxScene.badgeLabel"] = go => go.transform.parent = go.transform.parent.Find("badge");
 			Engine.Contents["CommonUI"] = go => { go.AddComponent<UIRoot>(); go.AddComponent<UIPanel>(); };

@@ -23,7 +23,7 @@ namespace Host
 					scene = args[i];
 			}
 
-			using (var player = new Player(data))
+			using (var player = new Player(data) { QuietFrames = 360 })
 			{
 				player.Boot();
 				player.Settle();
