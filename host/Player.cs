@@ -38,7 +38,17 @@ namespace Host
 			// Scenes whose component is not named like the scene.
 			Engine.Scenes["StartupNotesScene"] = typeof(StartupNoteScene);
 			Engine.Scenes["SmartBeat"] = typeof(SmartBeat.SmartBeatBehaviour);
-			Engine.Scenes["__DebugBootMenuScene"] = typeof(DebugBootMenuScene);
+			// The debug boot menu, whose servers (API and storage) are each this machine's server stand-in.
+			Engine.Scenes["__DebugBootMenuScene"] = null;
+			Engine.Contents["__DebugBootMenuScene"] = go =>
+			{
+				foreach (DebugBootMenuScene.ServerMenu.ServerData server in go.AddComponent<DebugBootMenuScene>().serverMenu.ServerSelector.itemData)
+				{
+					WWW.Hosts[server.serverPath] = Server.Url;
+					WWW.Hosts[server.storageServerPath] = Server.Url;
+				}
+			};
+			Engine.Contents["UserMenu.ClearButton"] = go => NGUITools.AddChild<UILabel>(go);
 			Engine.Scenes["__DebugUIScene"] = typeof(DebugUIScene);
 			Engine.Scenes["__DebugMenuScene"] = typeof(DebugMenuScene);
 			// The card detail dialogs' scenes and the quest map's, which hold more than their component's fields.

@@ -1,4 +1,4 @@
-// The host example's start: `dotnet run --project host -- [SceneName] [--tap NAME | --drag NAME ONTO | --type NAME TEXT]... [--data DIR]`
+// The host example's start: `dotnet run --project host -- [SceneName] [--tap NAME | --drag NAME ONTO | --type NAME TEXT]... [--data DIR] [--debug-build]`
 using System;
 using System.Collections.Generic;
 
@@ -19,6 +19,8 @@ namespace Host
 					inputs.Add(new[] { args[i], args[++i], args[++i] });
 				else if (args[i] == "--data")
 					data = args[++i];
+				else if (args[i] == "--debug-build")
+					UnityEngine.Debug.isDebugBuild = true;
 				else
 					scene = args[i];
 			}

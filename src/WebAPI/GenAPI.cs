@@ -2,7 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Text;
+using Ionic.Zlib;
 using LitJson;
+using MsgPack;
 using UniRx;
 using UnityEngine;
 
@@ -32,7 +35,7 @@ namespace WebAPI
 
 	/// <summary>
 	/// WebAPIの基底クラス
-	/// フォームをServerPath + urlへPOSTし、JSONの応答をTResponseに読み込む
+	/// フォーム(またはMessagePack)をServerPath + urlへPOSTし、JSON(またはMessagePack)の応答をTResponseに読み込む
 	/// </summary>
 	public class GenAPI<TResponse> : GenAPI, IAsyncTask<TResponse> where TResponse : CommonResponse
 	{
@@ -66,6 +69,7 @@ namespace WebAPI
 		public TResponse result { get; private set; }
 
 		readonly RequestParam mParam = new RequestParam();
+		static readonly BoxingPacker mPacker = new BoxingPacker();
 
 		protected void AddFormField(string key, object value)
 		{
@@ -104,7 +108,31 @@ namespace WebAPI
 			{
 				Session.Add(form);
 			}
-			using (var www = new WWW(WebAPIConf.ServerPath + url, form))
+			// 応答の形式と圧縮はヘッダーでサーバーに伝える
+			if (WebAPIConf.viewType == WebAPIConf.ViewType.Msgpack)
+			{
+				mParam.Header["Accept"] = "application/x-msgpack";
+			}
+			if (compressResult)
+			{
+				mParam.Header["Accept-Encoding"] = "deflate";
+			}
+			byte[] postData = form.data;
+			if (WebAPIConf.contentType == WebAPIConf.ContentType.Msgpack)
+			{
+				// セッションも本文に入れる
+				if (useSession && !string.IsNullOrEmpty(Session.session))
+				{
+					mParam.Add("session", Session.session);
+				}
+				if (useSession && !string.IsNullOrEmpty(Session.token))
+				{
+					mParam.Add("token", Session.token);
+				}
+				mParam.Header["Content-Type"] = "application/x-msgpack";
+				postData = mParam.GeneratePostMsgpack();
+			}
+			using (var www = new WWW(WebAPIConf.ServerPath + url, postData, mParam.Header))
 			{
 				while (!www.isDone)
 				{
@@ -128,7 +156,11 @@ namespace WebAPI
 			{
 				throw new WWWErrorException(www);
 			}
-			var response = JsonMapper.ToObject<TResponse>(www.text);
+			// 圧縮された応答は展開し、MessagePackの応答はJSONと同じ対応で読み込む
+			var bytes = compressResult ? ZlibStream.UncompressBuffer(www.bytes) : www.bytes;
+			var text = WebAPIConf.viewType == WebAPIConf.ViewType.Msgpack ? JsonMapper.ToJson(mPacker.Unpack(bytes))
+				: compressResult ? Encoding.UTF8.GetString(bytes) : www.text;
+			var response = JsonMapper.ToObject<TResponse>(text);
 
 			// メンテナンス中
 			if (response.game_status != 0)
@@ -154,7 +186,7 @@ namespace WebAPI
 			if (sessionResponse != null && !string.IsNullOrEmpty(sessionResponse.token))
 			{
 				// session is not a member of the response classes, so it is read from the raw answer.
-				var json = JsonMapper.ToObject(www.text);
+				var json = JsonMapper.ToObject(text);
 				Session.Refresh(json.Keys.Contains("session") ? (string)json["session"] : Session.session, sessionResponse.token);
 			}
 

@@ -1,6 +1,8 @@
-// The stand-in of the game's API server: one form post, its fields, the user of its session, and the errors a handler answers with.
+// The stand-in of the game's API server: one form (or MessagePack) post, its fields, the user of its session, and the errors a handler answers with.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using MessagePack;
 
 namespace GameServer
 {
@@ -20,10 +22,28 @@ namespace GameServer
 			{
 				int eq = pair.IndexOf('=');
 				string key = Decode(eq < 0 ? pair : pair.Substring(0, eq));
-				string value = eq < 0 ? "" : Decode(pair.Substring(eq + 1));
+				Add(key, eq < 0 ? "" : Decode(pair.Substring(eq + 1)));
+			}
+		}
+
+		// A MessagePack body: its map as the form's fields (an array as key[], a map as key[a]); nil is not sent.
+		public Request(Store store, byte[] msgpack)
+		{
+			mStore = store;
+			Add(null, MessagePackSerializer.Deserialize<object>(msgpack));
+		}
+
+		void Add(string key, object value)
+		{
+			if (value is IDictionary<object, object> map)
+				foreach (var pair in map) Add(key == null ? pair.Key.ToString() : key + "[" + pair.Key + "]", pair.Value);
+			else if (value is object[] array)
+				foreach (var item in array) Add(key + "[]", item);
+			else if (value != null)
+			{
 				List<string> values;
 				if (!mForm.TryGetValue(key, out values)) mForm[key] = values = new List<string>();
-				values.Add(value);
+				values.Add(Convert.ToString(value, CultureInfo.InvariantCulture));
 			}
 		}
 

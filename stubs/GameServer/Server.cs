@@ -1,4 +1,4 @@
-// The stand-in of the game's API server: an HttpListener on 127.0.0.1 that answers the client's form posts with JSON and serves asset files.
+// The stand-in of the game's API server: an HttpListener on 127.0.0.1 that answers the client's form or MessagePack posts with JSON or MessagePack (compressed when asked) and serves asset files.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +10,8 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Threading;
+using Ionic.Zlib;
+using MessagePack;
 
 namespace GameServer
 {
@@ -18,6 +20,7 @@ namespace GameServer
 		// The form of every date in an answer (cur_time, last_modified, recovery_time ...).
 		public const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
 		const string Version = "1.0.0";
+		const string MsgpackType = "application/x-msgpack";
 
 		static readonly JsonSerializerOptions mJsonOptions = new JsonSerializerOptions
 		{
@@ -144,12 +147,9 @@ namespace GameServer
 				Send(context.Response, 404, null, null);
 				return;
 			}
-			string body;
-			using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-			{
-				body = reader.ReadToEnd();
-			}
-			var request = new Request(mStore, body);
+			var body = new MemoryStream();
+			context.Request.InputStream.CopyTo(body);
+			var request = context.Request.ContentType == MsgpackType ? new Request(mStore, body.ToArray()) : new Request(mStore, Encoding.UTF8.GetString(body.ToArray()));
 			Dictionary<string, object> json;
 			try
 			{
@@ -169,7 +169,16 @@ namespace GameServer
 				json["session"] = user.Session;
 				json["token"] = user.Token;
 			}
-			Send(context.Response, 200, "application/json; charset=utf-8", JsonSerializer.SerializeToUtf8Bytes(json, mJsonOptions));
+			// The answer in MessagePack and compressed (zlib) when the request's headers ask for it.
+			var answer = JsonSerializer.SerializeToUtf8Bytes(json, mJsonOptions);
+			bool msgpack = context.Request.Headers["Accept"] == MsgpackType;
+			if (msgpack) answer = MessagePackSerializer.ConvertFromJson(Encoding.UTF8.GetString(answer));
+			if (context.Request.Headers["Accept-Encoding"] == "deflate")
+			{
+				answer = ZlibStream.CompressBuffer(answer);
+				context.Response.AddHeader("Content-Encoding", "deflate");
+			}
+			Send(context.Response, 200, msgpack ? MsgpackType : "application/json; charset=utf-8", answer);
 		}
 
 		Dictionary<string, object> Common(int errorCode, string message)

@@ -63,7 +63,7 @@ namespace UnityEngine
 	// Goes to Engine.Log and to the callback of Application.RegisterLogCallback.
 	public static class Debug
 	{
-		// A development build: the host plays a release build unless a test says otherwise.
+		// A development build: the host plays a release build unless --debug-build or a test says otherwise.
 		public static bool isDebugBuild { get; set; }
 
 		public static void Log(object message) { Emit(message, LogType.Log, ""); }

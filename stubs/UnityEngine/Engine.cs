@@ -77,6 +77,7 @@ namespace UnityEngine
 			sPendingOps.Clear();
 			Coroutines.sRunning.Clear();
 			WWW.AbortAll();
+			WWW.Hosts.Clear();
 			Scenes.Clear();
 			Prefabs.Clear();
 			Contents.Clear();

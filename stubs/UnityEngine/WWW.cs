@@ -22,7 +22,7 @@ namespace UnityEngine
 
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
-		internal byte[] Data { get { return Encoding.UTF8.GetBytes(mBody.ToString()); } }
+		public byte[] data { get { return Encoding.UTF8.GetBytes(mBody.ToString()); } }
 	}
 
 	// isDone turns true in Engine.Step, which waits (up to 10 s) for the requests in flight.
@@ -41,23 +41,29 @@ namespace UnityEngine
 		Answer mAnswer;
 		AssetBundle mBundle;
 
-		public WWW(string url) : this(url, null, null, 0) { }
-		public WWW(string url, WWWForm form) : this(url, form.Data, null, 0) { }
+		// The host's table of the device's names: a url starting with a key goes to its value (the server stand-in) instead.
+		public static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>();
 
-		WWW(string url, byte[] postData, string cachePath, uint crc)
+		public WWW(string url) : this(url, null, null, null, 0) { }
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, null, 0) { }
+
+		WWW(string url, byte[] postData, Dictionary<string, string> headers, string cachePath, uint crc)
 		{
 			this.url = url;
 			mCachePath = cachePath;
 			mCrc = crc;
 			var token = mCancel.Token;
+			foreach (var host in Hosts)
+				if (url.StartsWith(host.Key)) url = host.Value + url.Substring(host.Key.Length);
 			if (cachePath != null && File.Exists(cachePath))
 				mTask = Task.FromResult(new Answer { Bytes = File.ReadAllBytes(cachePath), Headers = new Dictionary<string, string>() });
 			else
-				mTask = Task.Run(() => Fetch(url, postData, token));
+				mTask = Task.Run(() => Fetch(url, postData, headers, token));
 			sInFlight.Add(this);
 		}
 
-		static async Task<Answer> Fetch(string url, byte[] postData, CancellationToken token)
+		// A post is a form unless its headers name another Content-Type.
+		static async Task<Answer> Fetch(string url, byte[] postData, Dictionary<string, string> headers, CancellationToken token)
 		{
 			var answer = new Answer { Bytes = new byte[0], Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) };
 			try
@@ -67,6 +73,12 @@ namespace UnityEngine
 				{
 					request.Content = new ByteArrayContent(postData);
 					request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+				}
+				foreach (var h in headers ?? new Dictionary<string, string>())
+				{
+					if (request.Headers.TryAddWithoutValidation(h.Key, h.Value) || request.Content == null) continue;
+					request.Content.Headers.Remove(h.Key);
+					request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 				}
 				using (var response = await sClient.SendAsync(request, token))
 				{
@@ -159,6 +171,6 @@ namespace UnityEngine
 		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return LoadFromCacheOrDownload(url, version, 0); }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url, null, Caching.PathOf(url, version), crc); }
+		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url, null, null, Caching.PathOf(url, version), crc); }
 	}
 }

@@ -51,6 +51,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheMypageInfoComesCompressedAndIsReadIntoThePlayerData()
+		{
+			using (var player = new Player())
+			{
+				TitleTests.Start(player);
+				PlayerData.Status.Stones = 25;
+				bool done = false;
+				PlayerDataManager.GetInfo(PlayerDataManager.InfoKey.Player).Subscribe(_ => done = true);
+				Assert.True(Engine.RunFrames(100, () => done));
+				Assert.Equal(10, PlayerData.Status.Stones);
+			}
+		}
+
+		[Fact]
 		public void AnHttpFailureIsAWWWErrorException()
 		{
 			using (var player = new Player())
