@@ -109,7 +109,9 @@ namespace Host
 			Get<UISprite>(tutorial, "RedFrame2").gameObject.AddComponent<TweenAlpha>();
 
 			var scene = Child(root, "BattleMain", typeof(BattleMainScene)).GetComponent<BattleMainScene>();
-			colliders[0] = Get<UIButton>(scene, "MenuButton").gameObject.AddComponent<BoxCollider>();
+			var menu = Get<UIButton>(scene, "MenuButton");
+			menu.onClick.Add(new EventDelegate(scene.OnClickMenuButton));
+			colliders[0] = menu.gameObject.AddComponent<BoxCollider>();
 			Set(scene, "Colliders", colliders);
 			scene.DamagePopRoot = new GameObject[6];
 			for (int i = 0; i < 6; i++)

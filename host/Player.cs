@@ -11,7 +11,7 @@ namespace Host
 	public class Player : IDisposable
 	{
 		// Frames in which nothing changes on screen and nothing is loading before the game counts as settled; the host
-		// waits out the game's timed shows (a new area's notice stays 5 s, a tutorial battle's first navi comes later).
+		// waits out the game's timed shows (a new area's notice stays 5 s, a lost battle's continue comes after 7 s).
 		public int QuietFrames = 90;
 
 		public readonly GameServer.Server Server;
@@ -122,18 +122,36 @@ namespace Host
 			boot.SetActive(true);
 		}
 
-		// Runs frames until the screen and the loads stay still, or the frame limit.
-		public bool Settle(int maxFrames = 3000)
+		// Runs frames until the screen and the loads stay still, or the frame limit; in a battle on the move, which never
+		// stays still, until it takes the next tap or drag on the object next.
+		public bool Settle(int maxFrames = 3000, string next = null)
 		{
 			var last = Screen();
 			int quiet = 0;
 			return Engine.RunFrames(maxFrames, () =>
 			{
 				var now = Screen();
-				quiet = (now == last && Engine.PendingRequests == 0) ? quiet + 1 : 0;
+				bool moving = Moving();
+				quiet = (now == last && Engine.PendingRequests == 0 && !moving) ? quiet + 1 : 0;
 				last = now;
-				return quiet >= QuietFrames;
+				return quiet >= QuietFrames || (moving && next != null && Takes(next));
 			});
+		}
+
+		// A battle is on and its time runs.
+		static bool Moving()
+		{
+			var main = BattleMainScene.Instance;
+			return main != null && main.GameStatus == BattleMainScene.GameState.ON_GAME && Time.timeScale > 0f;
+		}
+
+		// The battle takes the player's moves now, and the object is there with its collider on.
+		static bool Takes(string name)
+		{
+			var main = BattleMainScene.Instance;
+			var target = Find(name);
+			var collider = target == null ? null : target.GetComponent<Collider>();
+			return !main.IsBlockUI && !main.IsJumpingEnemy && target != null && (collider == null || collider.enabled);
 		}
 
 		// A tap as UICamera gives it, on the active object NAME, or a prefab's EventDelegate call Type.Method.

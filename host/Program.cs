@@ -25,7 +25,7 @@ namespace Host
 					scene = args[i];
 			}
 
-			using (var player = new Player(data) { QuietFrames = 360 })
+			using (var player = new Player(data) { QuietFrames = 480 })
 			{
 				player.Boot();
 				player.Settle();
@@ -36,15 +36,16 @@ namespace Host
 				}
 				Console.WriteLine("---- scenes: " + player.Scenes() + " ----");
 				Console.Write(player.Screen());
-				foreach (var input in inputs)
+				for (int k = 0; k < inputs.Count; k++)
 				{
+					var input = inputs[k];
 					if (input[0] == "--tap")
 						player.Tap(input[1]);
 					else if (input[0] == "--drag")
 						player.Drag(input[1], input[2]);
 					else
 						player.Type(input[1], input[2]);
-					player.Settle();
+					player.Settle(20000, k + 1 < inputs.Count && inputs[k + 1][0] != "--type" ? inputs[k + 1][1] : null);
 					Console.WriteLine("---- after " + string.Join(" ", input).Substring(2) + ", scenes: " + player.Scenes() + " ----");
 					Console.Write(player.Screen());
 				}
