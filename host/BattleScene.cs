@@ -82,8 +82,10 @@ namespace Host
 			Child(root, "EnemyInfoPanel", typeof(UITexture), typeof(EnemyInfoPanel));
 			Child(root, "WayInfoPanel", typeof(WayInfoPanel)).GetComponent<WayInfoPanel>().RestGauge.gameObject.AddComponent<UISprite>();
 			Child(root, "ChargeGauge", typeof(Gauge), typeof(ChargeGauge));
-			colliders[12] = Child(root, "SummonRankButton", typeof(UIButton), typeof(UISprite), typeof(BoxCollider), typeof(SummonRankButton)).GetComponent<Collider>();
-			colliders[14] = Child(root, "SupportButton", typeof(UIButton), typeof(BoxCollider), typeof(SupportButton)).GetComponent<Collider>();
+			var summonRank = Child(root, "SummonRankButton", typeof(UIButton), typeof(UISprite), typeof(BoxCollider), typeof(SummonRankButton));
+			colliders[12] = summonRank.GetComponent<Collider>();
+			var support = Child(root, "SupportButton", typeof(UIButton), typeof(BoxCollider), typeof(SupportButton));
+			colliders[14] = support.GetComponent<Collider>();
 			for (int i = 0; i < 5; i++)
 			{
 				var panel = Child(root, i + "_CharacterInfoPanel", typeof(BoxCollider), typeof(CharacterInfoPanel));
@@ -109,8 +111,12 @@ namespace Host
 			Get<UISprite>(tutorial, "RedFrame2").gameObject.AddComponent<TweenAlpha>();
 
 			var scene = Child(root, "BattleMain", typeof(BattleMainScene)).GetComponent<BattleMainScene>();
+			// The buttons' clicks as the scene wires them.
 			var menu = Get<UIButton>(scene, "MenuButton");
 			menu.onClick.Add(new EventDelegate(scene.OnClickMenuButton));
+			summonRank.GetComponent<UIButton>().onClick.Add(new EventDelegate(scene.OnClickSummonPowerButton));
+			support.GetComponent<UIButton>().onClick.Add(new EventDelegate(scene.OnClickSupporterButton));
+			Get<UIButton>(tutorial, "SkipButton").onClick.Add(new EventDelegate(tutorial.OnClickSkipArea));
 			colliders[0] = menu.gameObject.AddComponent<BoxCollider>();
 			Set(scene, "Colliders", colliders);
 			scene.DamagePopRoot = new GameObject[6];

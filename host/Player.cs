@@ -17,6 +17,7 @@ namespace Host
 		public readonly GameServer.Server Server;
 		public readonly string DataPath;
 		readonly bool mKeepData;
+		int mInputFrame;
 
 		// dataPath: a folder kept from an earlier run (the device's data and the server's players), else a new one.
 		public Player(string dataPath = null)
@@ -145,10 +146,12 @@ namespace Host
 			return main != null && main.GameStatus == BattleMainScene.GameState.ON_GAME && Time.timeScale > 0f;
 		}
 
-		// The battle takes the player's moves now, and the object is there with its collider on.
-		static bool Takes(string name)
+		// The battle takes the player's moves now, a second after the last one, and the object is there with its collider on.
+		bool Takes(string name)
 		{
 			var main = BattleMainScene.Instance;
+			if (Engine.FrameCount - mInputFrame < 60)
+				return false;
 			var target = Find(name);
 			var collider = target == null ? null : target.GetComponent<Collider>();
 			return !main.IsBlockUI && !main.IsJumpingEnemy && target != null && (collider == null || collider.enabled);
@@ -157,6 +160,7 @@ namespace Host
 		// A tap as UICamera gives it, on the active object NAME, or a prefab's EventDelegate call Type.Method.
 		public void Tap(string target)
 		{
+			mInputFrame = Engine.FrameCount;
 			var target_ = Find(target);
 			if (target_ != null)
 			{
@@ -189,6 +193,7 @@ namespace Host
 		// pointer at the release. "Parent/Child" names ONTO under the active object Parent.
 		public void Drag(string name, string onto)
 		{
+			mInputFrame = Engine.FrameCount;
 			var from = Find(name);
 			var to = Find(onto);
 			if (from == null || to == null)

@@ -141,7 +141,7 @@ namespace Game.Tests
 		// each navi, and uses what the script leaves unmasked (a set bit of MaskUI masks: 1-6 the places, 7-11 the
 		// members' panels, 12 the summon rank, 13 the chain, 14 the supporter, 15 the circle): a panel's drag onto a
 		// place sends a member out, or with every place masked its drag down pulls one back, a panel's tap strengthens
-		// or fires the special skill; the buttons, a flick over the circle and the skip area.
+		// or fires the special skill; the buttons, a flick over the circle and the skip button.
 		static void PlayTutorialQuest(Player player, int quest, TutorialFlag battle, string firstNavi)
 		{
 			Assert.Contains(quest + "_prologue\n", player.Screen());
@@ -171,11 +171,11 @@ namespace Game.Tests
 						else if (member.IsOnField) player.Tap(panel);
 						Engine.RunFrames(2);
 					}
-					if (open(12)) main.OnClickSummonPowerButton();
-					if (open(13)) main.RequestSkillChain();
-					if (open(14)) main.OnClickSupporterButton();
+					if (open(12)) player.Tap("SummonRankButton");
+					if (open(13)) player.Tap("SkillChainButton");
+					if (open(14)) player.Tap("SupportButton");
 					if (open(15)) player.Drag("Circle", "3_Front");
-					main.TutorialPlayer.OnClickSkipArea();
+					player.Tap("SkipButton");
 				}
 				Engine.RunFrames(30, () => false);
 			}
