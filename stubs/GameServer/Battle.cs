@@ -32,8 +32,11 @@ namespace GameServer
 			PartyRow party;
 			if (!user.Parties.TryGetValue(req.GetInt("party_id"), out party)) throw new ApiError(ErrorCodes.BadRequest, "unknown party");
 			int ap = quest.GetProperty("ap").GetInt32();
-			if (user.Player.ap < ap) throw new ApiError(ApShortage, "too little AP");
-			user.Player.ap -= ap;
+			PlayerInfo p = user.Player;
+			if (CurrentAP(p) < ap) throw new ApiError(ApShortage, "too little AP");
+			// The AP left, full again one recovery interval a point later (as the client's MathAP counts it).
+			p.ap = CurrentAP(p) - ap;
+			if (p.ap < p.max_ap) p.recovery_time = DateTime.Now.AddSeconds((p.max_ap - p.ap) * Setting("ACTION_POINT_RECOVERY_INTERVAL_TIME"));
 
 			var enemies = new JsonObject();
 			int n = 0;
@@ -136,6 +139,7 @@ namespace GameServer
 			if (level != p.level)
 			{
 				p.max_ap = p.ap = mStore.MasterInt("MstPlayerLevel", p.level.ToString(), "mpl_ap");
+				p.recovery_time = DateTime.Now;
 				p.party_cost = mStore.MasterInt("MstPlayerLevel", p.level.ToString(), "mpl_cost");
 				levelUp = new { new_level = p.level, new_ap = p.ap, new_max_ap = p.max_ap, new_party_cost = p.party_cost, recovery_time = p.recovery_time };
 			}
