@@ -287,8 +287,9 @@ namespace Game.Tests
 				OpenQuest(player);
 				Tap(player, "AreaBanner0", "UsuallyButton", "QuestBanner1", "Sortie", "BattleMainScene.OnClickBattleStartTap");
 				Assert.True(Engine.RunFrames(20000, () => BattleMainScene.GameState.ON_GAME == BattleMainScene.Instance.GameStatus));
-				BattleMainScene.Instance.SortiePlayer(0, BattleMainScene.PositionName.FRONT_1);
-				BattleMainScene.Instance.SortiePlayer(1, BattleMainScene.PositionName.FRONT_2);
+				player.Drag("0_CharacterInfoPanel", "3_Front");
+				Engine.RunFrames(2);
+				player.Drag("1_CharacterInfoPanel", "2_Front");
 				Assert.True(Engine.RunFrames(20000, () => Object.FindObjectOfType<Battle.Main.ExpResultScreen>() != null));
 				player.Settle();
 				Tap(player, "ExpResultScreen.OnClickOkButton", "RewardResultScreen.OnClickOkButton", "InviteFriendDialog.OnClickSkipButton");
