@@ -8,6 +8,9 @@ namespace Host
 {
 	public class BattleScene : MonoBehaviour
 	{
+		// The places around the circle, by their position's number.
+		public static readonly string[] Places = { "0_Behind", "1_Side", "2_Front", "3_Front", "4_Side", "5_Behind" };
+
 		// The scene, the SD character and cut-in prefabs, and the clips of the motion keys that the server stand-in's data names.
 		public static void Register()
 		{
@@ -47,10 +50,9 @@ namespace Host
 			var circle = Child(root, "Circle", typeof(UITexture), typeof(Circle), typeof(BoxCollider), typeof(RotateCharacter));
 			circle.transform.localPosition = new Vector3(0f, 100f, 0f);
 			colliders[15] = circle.GetComponent<Collider>();
-			string[] places = { "0_Behind", "1_Side", "2_Front", "3_Front", "4_Side", "5_Behind" };
-			for (int i = 0; i < places.Length; i++)
+			for (int i = 0; i < Places.Length; i++)
 			{
-				var place = Child(circle, places[i], typeof(UISprite), typeof(BoxCollider), typeof(StandingPosition));
+				var place = Child(circle, Places[i], typeof(UISprite), typeof(BoxCollider), typeof(StandingPosition));
 				double angle = (150 - 60 * i) * Math.PI / 180;
 				place.transform.localPosition = new Vector3((float)(160 * Math.Cos(angle)), (float)(160 * Math.Sin(angle)), 0f);
 				place.tag = "StandingPosition";

@@ -33,9 +33,10 @@ namespace GameServer
 			if (!user.Parties.TryGetValue(req.GetInt("party_id"), out party)) throw new ApiError(ErrorCodes.BadRequest, "unknown party");
 			int ap = quest.GetProperty("ap").GetInt32();
 			PlayerInfo p = user.Player;
-			if (CurrentAP(p) < ap) throw new ApiError(ApShortage, "too little AP");
+			int now = CurrentAP(p);
+			if (now < ap) throw new ApiError(ApShortage, "too little AP");
 			// The AP left, full again one recovery interval a point later (as the client's MathAP counts it).
-			p.ap = CurrentAP(p) - ap;
+			p.ap = now - ap;
 			if (p.ap < p.max_ap) p.recovery_time = DateTime.Now.AddSeconds((p.max_ap - p.ap) * Setting("ACTION_POINT_RECOVERY_INTERVAL_TIME"));
 
 			var enemies = new JsonObject();

@@ -15,7 +15,7 @@ namespace Game.Tests
 	public class BattleTests
 	{
 		// The quest's sortie (QuestConfirm.ChangeBattleScene) with party 1 from home, and the tap that starts the battle.
-		static BattleMainScene Sortie(Player player, int quest, int supporter = 0)
+		public static BattleMainScene Sortie(Player player, int quest, int supporter = 0)
 		{
 			var info = new QuestInfo(quest, 1, 0, 0, 0, 5, 1, "Area", "Quest " + quest);
 			SceneManager.ChangeScene("BattleMainScene", new BattleMainSceneContext(info, 1, supporter, new Dictionary<int, int>()), true);
@@ -25,7 +25,7 @@ namespace Game.Tests
 		}
 
 		// The party's first two members' panels dragged onto the front places, the frames between letting the first settle.
-		static void SendOut(Player player)
+		public static void SendOut(Player player)
 		{
 			player.Drag("0_CharacterInfoPanel", "3_Front");
 			Engine.RunFrames(2);

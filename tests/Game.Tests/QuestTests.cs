@@ -287,9 +287,7 @@ namespace Game.Tests
 				OpenQuest(player);
 				Tap(player, "AreaBanner0", "UsuallyButton", "QuestBanner1", "Sortie", "BattleMainScene.OnClickBattleStartTap");
 				Assert.True(Engine.RunFrames(20000, () => BattleMainScene.GameState.ON_GAME == BattleMainScene.Instance.GameStatus));
-				player.Drag("0_CharacterInfoPanel", "3_Front");
-				Engine.RunFrames(2);
-				player.Drag("1_CharacterInfoPanel", "2_Front");
+				BattleTests.SendOut(player);
 				Assert.True(Engine.RunFrames(20000, () => Object.FindObjectOfType<Battle.Main.ExpResultScreen>() != null));
 				player.Settle();
 				Tap(player, "ExpResultScreen.OnClickOkButton", "RewardResultScreen.OnClickOkButton", "InviteFriendDialog.OnClickSkipButton");

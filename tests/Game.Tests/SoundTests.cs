@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using Battle.Main;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -36,11 +34,7 @@ namespace Game.Tests
 				Assert.True(map.isPlaying);
 				Assert.Equal(0.25f, map.volume);
 
-				// The quest's sortie (QuestConfirm.ChangeBattleScene) and the tap that starts the battle.
-				var info = new QuestInfo(1011, 1, 0, 0, 0, 5, 1, "Area", "Quest 1011");
-				SceneManager.ChangeScene("BattleMainScene", new BattleMainSceneContext(info, 1, 0, new Dictionary<int, int>()), true);
-				player.Settle();
-				Tap(player, "BattleMainScene.OnClickBattleStartTap");
+				BattleTests.Sortie(player, 1011);
 				Assert.True(map == null);
 				Assert.True(Source("bgm_0005").isPlaying);
 			}

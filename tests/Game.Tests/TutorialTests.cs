@@ -135,8 +135,6 @@ namespace Game.Tests
 			}
 		}
 
-		static readonly string[] Places = { "0_Behind", "1_Side", "2_Front", "3_Front", "4_Side", "5_Behind" };
-
 		// From a tutorial quest's prologue, its battle's script as its navis ask, to the result and the epilogue: closes
 		// each navi, and uses what the script leaves unmasked (a set bit of MaskUI masks: 1-6 the places, 7-11 the
 		// members' panels, 12 the summon rank, 13 the chain, 14 the supporter, 15 the circle): a panel's drag onto a
@@ -166,7 +164,7 @@ namespace Game.Tests
 						int place = Enumerable.Range(0, 6).FirstOrDefault(x => open(x + 1) && main.FieldPlayers.All(f => f == null || f.PositionId != x), -1);
 						string panel = k + "_CharacterInfoPanel";
 						if (!open(k + 7)) continue;
-						if (!member.IsOnField && place >= 0) player.Drag(panel, Places[place]);
+						if (!member.IsOnField && place >= 0) player.Drag(panel, BattleScene.Places[place]);
 						else if (member.IsOnField && place < 0 && main.FieldPlayers.Count(f => f != null) == 5) player.Drag(panel, panel + "/CostLabel");
 						else if (member.IsOnField) player.Tap(panel);
 						Engine.RunFrames(2);
