@@ -234,10 +234,10 @@ public class AssetLoader : IDisposable , IAsyncTask
 
 		var globalProgress = new Dictionary<string, float>();
 		
-		// Dictionary.Add throws if two web or resource profiles share a Key, which happens when
-		// one path was added under more than one type.
-		foreach (var profile in profilesFromWeb) { globalProgress.Add(profile.Key, 0f); }
-		foreach (var profile in profilesFromResource) { globalProgress.Add(profile.Key, 0f); }
+		// Web or resource profiles share a Key when one path was added under more than one type;
+		// they then share one progress entry.
+		foreach (var profile in profilesFromWeb) { globalProgress[profile.Key] = 0f; }
+		foreach (var profile in profilesFromResource) { globalProgress[profile.Key] = 0f; }
 		foreach (var key in bundledAssets.Keys) { globalProgress.Add(key, 0f); }
 		
 		// create operations
@@ -611,12 +611,21 @@ public class AssetProfile
 			w.Subscribe(textTable =>
 			{
 				// Each line is "file name<TAB>crc"; lines with no tab are skipped. A duplicate
-				// name or a non-numeric CRC throws inside the callback.
-				var table = textTable.Split('\n')
-				                     .Where(x => x.Contains('\t'))
-				                     .ToDictionary(x => x.Substring(0, x.IndexOf('\t')),
-				                                   x => uint.Parse(x.Substring(x.IndexOf('\t') + 1)))
-				;				
+				// name or a non-numeric CRC throws, and the error is passed to waiting callers.
+				Dictionary<string, uint> table;
+				try
+				{
+					table = textTable.Split('\n')
+					                     .Where(x => x.Contains('\t'))
+					                     .ToDictionary(x => x.Substring(0, x.IndexOf('\t')),
+					                                   x => uint.Parse(x.Substring(x.IndexOf('\t') + 1)))
+					;
+				}
+				catch (Exception ex)
+				{
+					subject.OnError(ex);
+					return;
+				}
 				
 				// Later callers get the parsed table directly, while callers that arrived during
 				// the download wait on the AsyncSubject.
@@ -626,6 +635,9 @@ public class AssetProfile
 				subject.OnCompleted();
 				subject.Dispose();
 				subject = null;
+			}, ex =>
+			{
+				subject.OnError(ex);
 			});
 		}
 		return crcTable

@@ -62,6 +62,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFileAddedUnderTwoTypesLoadsForBoth()
+		{
+			using (var player = Booted())
+			{
+				var web = player.Server.Url + "/AssetBundle/Android/crc.txt";
+				var loader = new AssetLoader();
+				loader.Add(web);
+				loader.Add<Texture2D>(web);
+				loader.Load();
+				Assert.True(Engine.RunFrames(300, () => loader.isDone));
+
+				Assert.Null(loader.error);
+				Assert.NotNull(loader.Get<Texture2D>(web));
+			}
+		}
+
+		// A CRC table that can't be downloaded fails the bundle's load, again after the retry's new download.
+		[Fact]
+		public void ABundleWhoseCRCTableCantBeHadFailsItsLoad()
+		{
+			using (var player = Booted())
+			{
+				AssetProfile.ClearCRCTable();
+				WebAPI.WebAPIConf.StorageServerPath = player.Server.Url + "/Missing";
+
+				Assert.StartsWith("404", Load("Story/Background/x").error.Message);
+			}
+		}
+
+		[Fact]
 		public void ABundleCachedInOneRunIsNotDownloadedInTheNext()
 		{
 			TitleTests.SecondRun(first => Assert.Null(Load("Story/Background/x").error), second =>
