@@ -73,7 +73,7 @@ namespace Battle.Main
 		public void StopListening()
 		{
 			mEventResources.Dispose();
-			mEventResources.Clear();
+			mEventResources = new CompositeDisposable();
 		}
 
 		//状態変更
