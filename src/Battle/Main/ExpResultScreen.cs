@@ -243,10 +243,9 @@ namespace Battle.Main
 				}
 
 				UpdatePlayerInfos(level, exp, maxExp, gainExp, curLevelInfo, nextLevelInfo);
-				// The step is recomputed from the new level's range after every tick, with no
-				// floor of 1. A zero here leaves gainExp unchanged for later frames until a tap
-				// skips to the final values.
-				addValue = (int)System.Math.Round(maxExp * Time.deltaTime);
+				// The step is recomputed from the new level's range after every tick, with a
+				// floor of 1 so the count always advances.
+				addValue = System.Math.Max(1, (int)System.Math.Round(maxExp * Time.deltaTime));
 
 				// A tap jumps straight to the server's final level and total_exp, showing no
 				// remaining gain.
