@@ -59,6 +59,7 @@ namespace Battle.Main
 	        // Starts equal to the current speed, so a speed set before listening is applied only
 	        // after it changes again.
 	        float prevScrollSpeed = mScrollSpeed;
+	        string prevAnimationName = mAnimationName;
 			
 			// Animation Event (or Message) Dispather を取得して登録
 			var dispather = GetComponent<AnimationEventDispather>();
@@ -78,13 +79,14 @@ namespace Battle.Main
 				}).Subscribe(
 				(main) =>
 				{
-			        if (prevScrollSpeed != mScrollSpeed)
+			        if ((prevScrollSpeed != mScrollSpeed) || (prevAnimationName != mAnimationName))
 			        {
 			            mAnimator.SetFloat(mAnimationName, mScrollSpeed);
 			            // Animator.speed also scales the whole animator, so a speed of 0 freezes
 			            // it.
 			            mAnimator.speed = mScrollSpeed;
 			            prevScrollSpeed = mScrollSpeed;
+			            prevAnimationName = mAnimationName;
 			        }
 		    	});
 		}
