@@ -280,18 +280,16 @@ namespace Battle.Main
 				dialog.ModalCover.gameObject.GetComponent<UIWidget>().depth = 0;
 				dialog.SetMessage(ApplicationCompletionCaption, ApplicationCompletionMessagge);
 				// Pressing the yes button destroys this dialog. That also stops the coroutine, so
-				// the wait below may never reach its end.
+				// nothing below waits inside it.
 				dialog.AddButton(YesButtonName, Close, "bule");
 				mIsException = false;
 				// The empty back-button callback makes the back button do nothing while the
-				// message is open. It is removed when the using block ends.
-				using (CommonUI.BackButton.AddCallback(() => {}, false))
-				{
-					while(dialog.enabled)
-					{
-						yield return null;
-					}
-				}
+				// message is open. It is removed on the first frame the message is no longer enabled.
+				Observable.Return(CommonUI.BackButton.AddCallback(() => {}, false))
+					.Concat(Observable.Never<IDisposable>())
+					.Buffer(Observable.EveryUpdate().SkipWhile(_ => dialog.enabled).Take(1))
+					.SelectMany(xs => xs)
+					.Subscribe(x => x.Dispose());
 			}
 		}
 		
