@@ -128,7 +128,7 @@ namespace Battle.Main
 			}
 			yield return null;
 			
-			int addValue = (int)Math.Round(maxExp * Time.deltaTime);
+			int addValue = Math.Max(1, (int)Math.Round(maxExp * Time.deltaTime));
 			// The gauge advances at about one full level width per second. For example, maxExp 200
 			// at 60 fps gives steps of 3. The loop ends once the remainder is smaller than one
 			// step, and that remainder is never added here.
@@ -150,7 +150,7 @@ namespace Battle.Main
 				// Reaching the next level's threshold clamps exp to it and returns the overshoot
 				// to gainExp, so one step never crosses two levels; the level data is reloaded at
 				// the top of the next pass.
-				if (exp >= nextLevelInfo.mpl_exp)
+				if (null != nextLevelInfo && exp >= nextLevelInfo.mpl_exp)
 				{
 					int surplus = exp - (int)nextLevelInfo.mpl_exp;
 					gainExp += surplus;
@@ -161,7 +161,7 @@ namespace Battle.Main
 
 				UpdatePlayerInfos(level, exp, maxExp, gainExp, curLevelInfo, nextLevelInfo);
 				
-				addValue = (int)Math.Round(maxExp * Time.deltaTime);
+				addValue = Math.Max(1, (int)Math.Round(maxExp * Time.deltaTime));
 				yield return null;
 			}
 			// After the loop, the labels are overwritten with the final level, total_exp and the
