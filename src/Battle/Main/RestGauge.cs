@@ -44,10 +44,10 @@ namespace Battle.Main
 				if (null != currentPositionTrans)
 				{
 					Vector3 localPosition = currentPositionTrans.localPosition;
-					// With a width of 200, Current 50 and Max 100 gives x = 100 - (-100) = 200.
-					// Because mOffset is negative, subtracting it adds half the width. A Max of
+					// With a width of 200, Current 50 and Max 100 gives x = 100 + (-100) = 0.
+					// Because mOffset is negative, adding it subtracts half the width. A Max of
 					// zero gives a non-finite x.
-					localPosition.x = mWidth * (mCurrent / mMax) - mOffset;
+					localPosition.x = mWidth * (mCurrent / mMax) + mOffset;
 					currentPositionTrans.localPosition = localPosition;
 				}
 			}
