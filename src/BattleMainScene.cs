@@ -1331,6 +1331,7 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
             {
                 FreeObjects();
                 SceneManager.ErrorHandler(flagSender.Exception);
+                yield break;
             }
         }
 
@@ -1799,10 +1800,10 @@ public class BattleMainScene : MonoBehaviour, IScene, IScene<BattleMainSceneCont
         if (false == mIsJumpingEnemy &&
             false == mIsBlockUI && false == IsLockAction &&
             null != mFieldEnemy &&
+            -1 != attackId &&
             null != mFieldInfo[attackId] &&
             GameState.ON_GAME == GameStatus &&
             (int)Battle.Main.CharaStatus.OnBattle != player.Status &&
-            -1 != attackId &&
             0u == (MaskFunction & 32u) &&
             cost <= saveInfo.SummonPoints)
         {
