@@ -1042,7 +1042,7 @@ public class BattleMainSceneContext : ISceneContext
 		{
 			dictionary.Add(int.Parse(item.Key), item.Value.use_item_count);
 		}
-		return null; // 消去
+		return dictionary;
 	}
 
 
