@@ -109,7 +109,7 @@ public class CharacterBoxExpansionScene : MonoBehaviour
 			if (mTargetTransform == null)
 			{
 				// mShopScene can be null here if the shop scene was not found.
-				script.Init(mShopScene.transform, transform);
+				script.Init(mShopScene != null ? mShopScene.transform : null, transform);
 			}
 			else
 			{
