@@ -259,6 +259,10 @@ public class GashaMovieScene : MonoBehaviour, IScene, IScene<GashaMovieSceneCont
 				// Source.clip and only the replacement plays.
 				sounds.Find(x => x.Source == CharacterSkillVoice).Replacement.clip = clip;
 			}
+			else
+			{
+				sounds.Find(x => x.Source == CharacterSkillVoice).Replacement.clip = null;
+			}
 		}
 		else
 		{
