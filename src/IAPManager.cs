@@ -264,7 +264,12 @@ public static class IAPManager
                     return xs.Count;
                 })
                 .SelectMany(x => Android.OnConsumeAsObservable.Take(x))
-                .Select(x => Android.ConvertTransaction(x));
+                .Select(x => Android.ConvertTransaction(x))
+                .Do(x =>
+                {
+                    SaveInProcessTransaction(x);
+                    SaveInProcessProductID(null);
+                });
         });
 
         var transaction = LoadInProcessTransaction();
@@ -438,7 +443,7 @@ public static class IAPManager
 
         void Awake()
         {
-            if (mInstance != this)
+            if (mInstance != null && mInstance != this)
             {
                 Destroy(gameObject);
                 return;
