@@ -329,8 +329,8 @@ public static class PlayerDataManager
 										.OrderBy( (x)=>{ return x.defense_start_date; } )
 										.Select( (x)=>{ return new DefenseSchedule{ StartTime = x.defense_start_date, EndTime = x.defense_end_date }; } );
 
-					// AddRange appends without clearing, so a second call adds the same entries
-					// again unless Reset runs in between.
+					// The list is cleared first, so a second call replaces the earlier entries.
+					PlayerData.DefenseSchedule.Clear();
 					PlayerData.DefenseSchedule.AddRange(defenseSchedule);
 
 				})
