@@ -71,13 +71,13 @@ public class QuestBaseObject : MonoBehaviour {
 		string name = mKeyNameList[state];
 		if (name.IndexOf("{0}") != -1)
 		{
-			name = string.Format(name, param0);
+			name = string.Format(name, param0, param1);
 		}
 		// A second Format runs on the already formatted string. A {1} survives the first pass only
 		// if it was escaped as {{1}}.
 		if (name.IndexOf("{1}") != -1)
 		{
-			name = string.Format(name, param1);
+			name = string.Format(name, param0, param1);
 		}
 
 		return name;
