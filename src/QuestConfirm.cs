@@ -582,10 +582,10 @@ public class QuestConfirm : MonoBehaviour
 				item.Count                      = result.result_item_list[key];
 				PlayerData.Item[id]             = item;
 				if (key == DopingId.ToString()) {
-					mDopingNumber               = result.result_item_list[key];
+					mDopingNumber               = result.result_item_list[key] - DopingButtons.Count(b => b.isActive);
 					Doping.text                 = mDopingNumber.ToString();
 				} else if (key == DefenseWallId.ToString()) {
-					mDefenseWallNumber          = result.result_item_list[key];
+					mDefenseWallNumber          = result.result_item_list[key] - (DefenseWallButton.isActive ? 1 : 0);
 					DefenseWall.text            = mDefenseWallNumber.ToString();
 				}
 			}

@@ -183,6 +183,19 @@ namespace Game.Tests
 			}
 		}
 
+		// The bought total counts the boost already on, and the stock shows only the one not on.
+		[Fact]
+		public void ABoostBoughtWhileAnotherIsOnLeavesOnlyTheNewOneInStock()
+		{
+			using (var player = new Player())
+			{
+				OpenQuest(player);
+				Tap(player, "AreaBanner0", "UsuallyButton", "QuestBanner1", "DopingButton0", "DopingText.yesName", "DopingButton0");
+				Tap(player, "DopingButton1", "DopingText.yesName");
+				Assert.Equal("1", Text("Doping"));
+			}
+		}
+
 		// No stones on the device's count: the purchase offers the store. None left on the server: the recovery's
 		// request answers the shortage, and the same dialog offers the store.
 		[Theory]
