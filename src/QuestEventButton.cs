@@ -168,6 +168,8 @@ public class QuestEventButton : MonoBehaviour
         int setNumber = 0;
         int setCategory = 0;
 
+        // Shared by every area_type key, so banners from all area types are kept.
+        mAreaBannerInfos = new QuestAreaBanner.Info[mInfos.Length][];
         var areaDic = new Dictionary<int, UnityEngine.Vector2>();
         var userAreaLists = Scene.context.userAreaListResponse.user_area_list;
         if (userAreaLists != null) {
@@ -184,9 +186,6 @@ public class QuestEventButton : MonoBehaviour
                     }
                 }
 
-                // Reallocated for every area_type key, so banners from an earlier area_type are
-                // dropped; only the last one survives.
-                mAreaBannerInfos = new QuestAreaBanner.Info[mInfos.Length][];
                 foreach (string areaManagerId in userAreaList.Keys) {
                     var userAreaNode = userAreaList[areaManagerId];
                     int tempAreaManagerId = 0;
@@ -272,10 +271,10 @@ public class QuestEventButton : MonoBehaviour
                             }
 
                             // Only non-story categories are time limited: shown between open and
-                            // close time. Open time is checked against the device clock, close
-                            // time against server time.
+                            // close time. Open and close time are both checked against server
+                            // time.
                             if (0 < tempAreaManagerId) {
-                                TimeSpan open = DateTime.Now - mAreaBannerInfos[tempAreaManagerId][areaCounter].openDateTime;
+                                TimeSpan open = WebAPI.Time.Now - mAreaBannerInfos[tempAreaManagerId][areaCounter].openDateTime;
                                 if (0 <= open.TotalMilliseconds) {
                                     TimeSpan closed = mAreaBannerInfos[tempAreaManagerId][areaCounter].closeDateTime - WebAPI.Time.Now;
                                     mAreaBannerInfos[tempAreaManagerId][areaCounter].isVisible = (0 <= closed.TotalMilliseconds);
@@ -460,10 +459,13 @@ public class QuestEventButton : MonoBehaviour
 	}
 
     /// <summary>
-    /// Throws if the category got no banners, since its array is null.
+    /// Does nothing if the category got no banners, since its array is null.
     /// </summary>
     private void SetInitTarget(Category category, int[] initNumbers)
     {
+        if (mAreaBannerInfos[(int)category] == null) {
+            return;
+        }
         int number = mAreaBannerInfos[(int)category].Length-1;
         if (0 <= initNumbers[(int)category]) {
             number = initNumbers[(int)category];
