@@ -98,6 +98,7 @@ public class QuestScrollWheel : MonoBehaviour
 	private int mTargetNumber = -1;
 	private int mAreaBannerLength;
 	private float mDialY;
+	private float mBaseLocalZ;
 
 	private bool mIsScroll = true;
 	private int mBackupTargetNumber = -1;
@@ -317,6 +318,7 @@ public class QuestScrollWheel : MonoBehaviour
 	void Awake()
 	{
 		mInitPositions = new Vector3[Banners.Length];
+		mBaseLocalZ = transform.localPosition.z;
 	}
 
 	void Update()
@@ -378,9 +380,11 @@ public class QuestScrollWheel : MonoBehaviour
 								}
 							}
 
-							// Nudges the wheel forward a little on every touch end, so its local z
-							// keeps growing with each release.
-							transform.localPosition += Vector3.forward * 0.01f;
+							// Nudges the wheel forward a little from its starting depth on every touch end,
+							// so its local z stays the same across releases.
+							var localPos = transform.localPosition;
+							localPos.z = mBaseLocalZ + 0.01f;
+							transform.localPosition = localPos;
 							break;
 						// 不明になったとき
 						case TouchPhase.Canceled:
