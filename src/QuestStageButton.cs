@@ -228,6 +228,10 @@ public class QuestStageButton : MonoBehaviour
             // goes to the shared scene error handler and no list is shown.
             if (request.error != null)
             {
+                foreach (QuestScrollWheel scrollWheel in mScrollWheels)
+                {
+                    scrollWheel.isScroll = true;
+                }
                 var exception = request.error;
                 if (exception is WebAPI.WebAPIException)
                 {
