@@ -233,7 +233,10 @@ public class SoundManager : MonoBehaviour
     {
         GetInstance().Subscribe(instance =>
         {
-            Stop(instance.mCurrentBGMID);
+            if (!string.IsNullOrEmpty(instance.mCurrentBGMID))
+            {
+                Stop(instance.mCurrentBGMID);
+            }
         });
     }
 
