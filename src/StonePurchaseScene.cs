@@ -129,9 +129,9 @@ public class StonePurchaseScene : MonoBehaviour
 
 			Debug.Log("商品数： " + productRequest.Result.Count);
 
-			// The array holds ScrollNumber entries, and the banner index writes into it, so the
-			// server list must not have more offers than ScrollNumber.
-			GameObject[] spawnedObjects = new GameObject[ScrollNumber];
+			// The array holds at least ScrollNumber entries, and enough for every offer in the
+			// server list, since the banner index writes into it.
+			GameObject[] spawnedObjects = new GameObject[Math.Max(ScrollNumber, req.result.disp_list.Count)];
 
 			var scrollView = this.ScrollView;
 			var uiGrid = scrollView.GetComponentInChildren<UIGrid>();
