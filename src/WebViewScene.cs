@@ -20,6 +20,7 @@ public class WebViewScene : MonoBehaviour
 		var lockToken = CommonUI.UILock();
 		if (mScene != null) {
 			mScene.Close ();
+			mScene.onClose.OnNext(Unit.Default);
 		}
 
 		IObservable<WebViewScene> mSceneAsync;
@@ -76,7 +77,9 @@ public class WebViewScene : MonoBehaviour
 
 	public void OpenWindow(string url, string title)
 	{
-		dialog = CommonUI.OpenDialog(window, () => onClose.OnNext(Unit.Default), isBlockInput: true);
+		// A dialog that a later Open replaced no longer closes the page shown now.
+		GameObject opened = null;
+		opened = dialog = CommonUI.OpenDialog(window, () => { if (dialog == opened) onClose.OnNext(Unit.Default); }, isBlockInput: true);
 
 		if(!string.IsNullOrEmpty(title)){
 			var titleLabel = dialog.transform.FindChild("GameObject/Caption").GetComponent<UILabel>();
