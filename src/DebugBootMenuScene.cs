@@ -165,11 +165,11 @@ public class DebugBootMenuScene : MonoBehaviour
 		public void Init() {
 			var dict = new Dictionary<object, string> { { true, "ON" }, { false, "OFF" } };
 
-			var list1 = dict.Keys.ToList();
-			var list2 = dict.Values.ToList();
+			var values = dict.Keys.ToList();
+			var labels = dict.Values.ToList();
 
-			this.LogViewerSelector.itemData = list1;
-			this.LogViewerSelector.items = list2;
+			this.LogViewerSelector.itemData = values;
+			this.LogViewerSelector.items = labels;
 			this.LogViewerSelector.value = dict[false];
 
 			this.UseAssetBundle.SetActive(false);

@@ -161,11 +161,11 @@ public class DebugMenuScene : MonoBehaviour
 				{ 6, "カード経験値" },
 			};
 
-			var list1 = this.selectionTable.Keys.ToList();
-			this.TypeSelection.itemData = list1;
+			var values = this.selectionTable.Keys.ToList();
+			this.TypeSelection.itemData = values;
 
-			var list2 = this.selectionTable.Values.ToList();
-			this.TypeSelection.items = list2;
+			var labels = this.selectionTable.Values.ToList();
+			this.TypeSelection.items = labels;
 
 			EventDelegate.Add(this.GiveButton.onClick, this.GivePoint);
 		}

@@ -113,10 +113,10 @@ namespace Battle.Main
 							// the move.
 							if (prevStatus != status)
 							{
-								Vector3 position2 = base.transform.position;
+								Vector3 position = base.transform.position;
 								// The destination is clamped so the marker never passes the end of
 								// the bar.
-								float value = position2.x + moveRange * main.DecreasedMoveDistance;
+								float value = position.x + moveRange * main.DecreasedMoveDistance;
 								if (mMaxPosition < value)
 								{
 									value = mMaxPosition;
@@ -130,12 +130,12 @@ namespace Battle.Main
 						}
 						else if (status == 1 || status == 2 || main.GameStatus == BattleMainScene.GameState.CONTINUE || status == 7 || main.GameStatus == BattleMainScene.GameState.ENEMY_SORTIE)
 						{
-							float num4 = mMinPosition + moveRange * main.CurrentPosition;
-							if (mMaxPosition < num4)
+							float value = mMinPosition + moveRange * main.CurrentPosition;
+							if (mMaxPosition < value)
 							{
-								num4 = mMaxPosition;
+								value = mMaxPosition;
 							}
-							base.transform.position = new Vector3(num4, base.transform.position.y);
+							base.transform.position = new Vector3(value, base.transform.position.y);
 						}
 						prevStatus = enemy.Status;
 					}

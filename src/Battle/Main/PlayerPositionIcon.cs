@@ -75,10 +75,10 @@ namespace Battle.Main
 						if (!prevMoveFlag)
 						{
 							prevMoveFlag = true;
-							Vector3 position2 = base.transform.position;
+							Vector3 position = base.transform.position;
 							// The forward move is clamped to the end of the bar like the enemy
 							// marker, but runs for 5.25 s instead of 6.
-							float value = position2.x + mMoveRange * main.DecreasedMoveDistance;
+							float value = position.x + mMoveRange * main.DecreasedMoveDistance;
 							if (mMaxPosition < value)
 							{
 								value = mMaxPosition;
@@ -88,12 +88,12 @@ namespace Battle.Main
 					}
 					else if (status == 1 || status == 2 || (status == 7 && main.GameStatus == BattleMainScene.GameState.CONTINUE))
 					{
-						float num3 = mMinPosition + main.CurrentPosition * mMoveRange + 0.035f;
-						if (mMaxPosition < num3)
+						float value = mMinPosition + main.CurrentPosition * mMoveRange + 0.035f;
+						if (mMaxPosition < value)
 						{
-							num3 = mMaxPosition;
+							value = mMaxPosition;
 						}
-						base.transform.position = new Vector3(num3, base.transform.position.y);
+						base.transform.position = new Vector3(value, base.transform.position.y);
 					}
 				}
 				if (mIsMoveReverse && !prevMoveFlag)

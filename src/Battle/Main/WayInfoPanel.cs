@@ -94,14 +94,14 @@ namespace Battle.Main
 					}
 					GetGoldLabel.Text = ((int)mCurrentDrawGoldNum).ToString();
 				}
-				int num2 = UniLinq.Enumerable.Sum(main.DropItem);
-				if (num2 != mCurrentDrawItemNum)
+				int dropItemNum = UniLinq.Enumerable.Sum(main.DropItem);
+				if (dropItemNum != mCurrentDrawItemNum)
 				{
 					// Items count up by one per frame until the sum is reached.
 					mCurrentDrawItemNum++;
-					if (num2 <= mCurrentDrawItemNum)
+					if (dropItemNum <= mCurrentDrawItemNum)
 					{
-						mCurrentDrawItemNum = num2;
+						mCurrentDrawItemNum = dropItemNum;
 					}
 					GetItemLabel.Text = ((int)mCurrentDrawItemNum).ToString();
 				}
