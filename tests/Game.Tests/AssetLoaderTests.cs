@@ -14,6 +14,11 @@ namespace Game.Tests
 		{
 			var loader = new AssetLoader();
 			loader.Add(keys);
+			return Load(loader);
+		}
+
+		static AssetLoader Load(AssetLoader loader)
+		{
 			loader.Load();
 			Assert.True(Engine.RunFrames(300, () => loader.isDone));
 			return loader;
@@ -70,10 +75,8 @@ namespace Game.Tests
 				var loader = new AssetLoader();
 				loader.Add(web);
 				loader.Add<Texture2D>(web);
-				loader.Load();
-				Assert.True(Engine.RunFrames(300, () => loader.isDone));
 
-				Assert.Null(loader.error);
+				Assert.Null(Load(loader).error);
 				Assert.NotNull(loader.Get<Texture2D>(web));
 			}
 		}
