@@ -34,14 +34,14 @@ public class CardSpecialForce
 	{
 		return Observable.Select(Observable.Do(Observable.Defer(() =>
 		{
-			GetSpecialCardList obj = new GetSpecialCardList();
-			obj.Call();
-			return ((IAsyncTask<GetSpecialCardList.GetSpecialCardListResponse>)obj).ToObservable();
+			GetSpecialCardList request = new GetSpecialCardList();
+			request.Call();
+			return request.ToObservable();
 		}), delegate(GetSpecialCardList.GetSpecialCardListResponse result)
 		{
 			// Each call replaces the whole cached list, and only the values of card_list are kept,
 			// with its keys dropped.
-			mDataList = Enumerable.ToList<CardSpecialForceData>(Enumerable.Select<KeyValuePair<string, GetSpecialCardList.GetSpecialCardListResponse.CardList>, CardSpecialForceData>((IEnumerable<KeyValuePair<string, GetSpecialCardList.GetSpecialCardListResponse.CardList>>)result.card_list, (Func<KeyValuePair<string, GetSpecialCardList.GetSpecialCardListResponse.CardList>, CardSpecialForceData>)delegate(KeyValuePair<string, GetSpecialCardList.GetSpecialCardListResponse.CardList> x)
+			mDataList = Enumerable.ToList<CardSpecialForceData>(Enumerable.Select<KeyValuePair<string, GetSpecialCardList.GetSpecialCardListResponse.CardList>, CardSpecialForceData>(result.card_list, delegate(KeyValuePair<string, GetSpecialCardList.GetSpecialCardListResponse.CardList> x)
 			{
 				CardSpecialForceData cardSpecialForceData = new CardSpecialForceData();
 				cardSpecialForceData.cardID = x.Value.mt_card_id.ToString();
@@ -61,6 +61,6 @@ public class CardSpecialForce
 	/// </summary>
 	public static IEnumerable<CardSpecialForceData> Get(string cardID)
 	{
-		return Enumerable.Where<CardSpecialForceData>((IEnumerable<CardSpecialForceData>)mDataList, (Func<CardSpecialForceData, bool>)((CardSpecialForceData x) => x.cardID == cardID));
+		return Enumerable.Where<CardSpecialForceData>(mDataList, (CardSpecialForceData x) => x.cardID == cardID);
 	}
 }

@@ -34,17 +34,17 @@ public class CharacterCardIcon : MonoBehaviour
 		Icon.mainTexture = iconTexture;
 		// Attribute ids 1 to 5 select an element prefix, and any other id gives an empty one, for
 		// example "thumbnail__bg".
-		string text = ((info.mci_attribute_id == 1) ? "hi" : ((info.mci_attribute_id == 2) ? "mizu" : ((info.mci_attribute_id == 3) ? "ki" : ((info.mci_attribute_id != 4) ? ((info.mci_attribute_id != 5) ? string.Empty : "yami") : "hikari"))));
-		Background.spriteName = $"thumbnail_{text}_bg";
-		Frame.spriteName = $"thumbnail_{text}_frame";
+		string attribute = ((info.mci_attribute_id == 1) ? "hi" : ((info.mci_attribute_id == 2) ? "mizu" : ((info.mci_attribute_id == 3) ? "ki" : ((info.mci_attribute_id != 4) ? ((info.mci_attribute_id != 5) ? string.Empty : "yami") : "hikari"))));
+		Background.spriteName = $"thumbnail_{attribute}_bg";
+		Frame.spriteName = $"thumbnail_{attribute}_frame";
 		// Rarity 1 to 4 maps to n, r, sr or ssr, so rarity 3 with attribute 2 gives
 		// "thumbnail_sr_mizu".
-		Rarity.spriteName = $"thumbnail_{(info.mci_rarity switch { 1u => "n", 2u => "r", 3u => "sr", 4u => "ssr", _ => string.Empty, })}_{text}";
-		((Component)TypeFront1).gameObject.SetActive(info.mci_best_place_flont1 == 1);
-		((Component)TypeFront2).gameObject.SetActive(info.mci_best_place_flont2 == 1);
-		((Component)TypeSide1).gameObject.SetActive(info.mci_best_place_side1 == 1);
-		((Component)TypeSide2).gameObject.SetActive(info.mci_best_place_side2 == 1);
-		((Component)TypeBehind1).gameObject.SetActive(info.mci_best_place_behind1 == 1);
-		((Component)TypeBehind2).gameObject.SetActive(info.mci_best_place_behind2 == 1);
+		Rarity.spriteName = $"thumbnail_{(info.mci_rarity switch { 1u => "n", 2u => "r", 3u => "sr", 4u => "ssr", _ => string.Empty, })}_{attribute}";
+		TypeFront1.gameObject.SetActive(info.mci_best_place_flont1 == 1);
+		TypeFront2.gameObject.SetActive(info.mci_best_place_flont2 == 1);
+		TypeSide1.gameObject.SetActive(info.mci_best_place_side1 == 1);
+		TypeSide2.gameObject.SetActive(info.mci_best_place_side2 == 1);
+		TypeBehind1.gameObject.SetActive(info.mci_best_place_behind1 == 1);
+		TypeBehind2.gameObject.SetActive(info.mci_best_place_behind2 == 1);
 	}
 }

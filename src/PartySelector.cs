@@ -23,8 +23,8 @@ public class PartySelector : MonoBehaviour
 
 	private void Awake()
 	{
-		mCentering = ((Component)this).GetComponent<UICenterOnChild>();
-		mCentering.onCenter = (UICenterOnChild.OnCenterCallback)Delegate.Combine(mCentering.onCenter, new UICenterOnChild.OnCenterCallback(OnCenter));
+		mCentering = GetComponent<UICenterOnChild>();
+		mCentering.onCenter += OnCenter;
 	}
 
 	private void OnCenter(GameObject centered)
@@ -59,27 +59,27 @@ public class PartySelector : MonoBehaviour
 		PartyPrefab.SetActive(false);
 		foreach (var item in Enumerable.Select<Party, Indexable<Party, int>>(parties, (Party value, int index) => new Indexable<Party, int>(value, index)))
 		{
-			GameObject val = NGUITools.AddChild(((Component)this).gameObject, PartyPrefab);
-			val.SetActive(true);
-			((UnityEngine.Object)val).name = $"Party_{item.index}";
-			mPartyDict.Add(val, item.value);
-			foreach (var item2 in Enumerable.Select<Card, Indexable<Card, int>>(item.value.GetMembers(), (Card value, int index) => new Indexable<Card, int>(value, index)))
+			GameObject partyObject = NGUITools.AddChild(gameObject, PartyPrefab);
+			partyObject.SetActive(true);
+			partyObject.name = $"Party_{item.index}";
+			mPartyDict.Add(partyObject, item.value);
+			foreach (var member in Enumerable.Select<Card, Indexable<Card, int>>(item.value.GetMembers(), (Card value, int index) => new Indexable<Card, int>(value, index)))
 			{
-				GameObject val2 = NGUITools.AddChild(val, columnPrefab);
-				((UnityEngine.Object)val2).name = $"Column_{item2.index}";
-				applier(val2, item.value, item2.value, item2.index);
+				GameObject column = NGUITools.AddChild(partyObject, columnPrefab);
+				column.name = $"Column_{member.index}";
+				applier(column, item.value, member.value, member.index);
 			}
 			// Each party's grid must be repositioned after its columns are added, before the outer
 			// grid lays out the parties.
-			val.GetComponent<UIGrid>().Reposition();
+			partyObject.GetComponent<UIGrid>().Reposition();
 		}
-		((Component)this).GetComponent<UIGrid>().Reposition();
+		GetComponent<UIGrid>().Reposition();
 	}
 
 	public void CenterOn(Party party)
 	{
-		GameObject key = Enumerable.SingleOrDefault<KeyValuePair<GameObject, Party>>((IEnumerable<KeyValuePair<GameObject, Party>>)mPartyDict, (Func<KeyValuePair<GameObject, Party>, bool>)((KeyValuePair<GameObject, Party> x) => x.Value == party)).Key;
-		if (!((UnityEngine.Object)key == (UnityEngine.Object)null))
+		GameObject key = Enumerable.SingleOrDefault<KeyValuePair<GameObject, Party>>(mPartyDict, (KeyValuePair<GameObject, Party> x) => x.Value == party).Key;
+		if (key != null)
 		{
 			// Clearing the current party makes the next centre callback report the party again,
 			// even if it was already selected.
@@ -97,11 +97,11 @@ public class PartySelector : MonoBehaviour
 	{
 		// When no party is selected, IndexOf returns -1, so the index becomes -2 and nothing
 		// moves.
-		int num = mParties.IndexOf(currentParty) - 1;
-		if (num >= 0)
+		int index = mParties.IndexOf(currentParty) - 1;
+		if (index >= 0)
 		{
-			GameObject key = Enumerable.SingleOrDefault<KeyValuePair<GameObject, Party>>((IEnumerable<KeyValuePair<GameObject, Party>>)mPartyDict, (Func<KeyValuePair<GameObject, Party>, bool>)((KeyValuePair<GameObject, Party> x) => x.Value == mParties[num])).Key;
-			if (!((UnityEngine.Object)key == (UnityEngine.Object)null))
+			GameObject key = Enumerable.SingleOrDefault<KeyValuePair<GameObject, Party>>(mPartyDict, (KeyValuePair<GameObject, Party> x) => x.Value == mParties[index]).Key;
+			if (key != null)
 			{
 				SoundManager.Play(SoundID.SE_0002);
 				mCentering.CenterOn(key.transform);
@@ -113,11 +113,11 @@ public class PartySelector : MonoBehaviour
 	{
 		// When no party is selected, IndexOf returns -1 and this gives 0, so MoveRight goes to the
 		// first party.
-		int num = mParties.IndexOf(currentParty) + 1;
-		if (num < mParties.Count)
+		int index = mParties.IndexOf(currentParty) + 1;
+		if (index < mParties.Count)
 		{
-			GameObject key = Enumerable.SingleOrDefault<KeyValuePair<GameObject, Party>>((IEnumerable<KeyValuePair<GameObject, Party>>)mPartyDict, (Func<KeyValuePair<GameObject, Party>, bool>)((KeyValuePair<GameObject, Party> x) => x.Value == mParties[num])).Key;
-			if (!((UnityEngine.Object)key == (UnityEngine.Object)null))
+			GameObject key = Enumerable.SingleOrDefault<KeyValuePair<GameObject, Party>>(mPartyDict, (KeyValuePair<GameObject, Party> x) => x.Value == mParties[index]).Key;
+			if (key != null)
 			{
 				SoundManager.Play(SoundID.SE_0002);
 				mCentering.CenterOn(key.transform);
