@@ -36,7 +36,7 @@ namespace Battle.Main
 
 		public void OnDrag(Vector2 vec)
 		{
-			int num = 20;
+			int minDistance = 20;
 			Vector2 centerPoint = default(Vector2);
 			centerPoint.x = 0f;
 			centerPoint.y = 0.28f;
@@ -50,13 +50,13 @@ namespace Battle.Main
 			{
 				vec.x = 0f;
 			}
-			bool flag = false;
-			if (vec.y >= (float)num || vec.y <= (float)(-num) || vec.x >= (float)num || vec.x <= (float)(-num))
+			bool isMoved = false;
+			if (vec.y >= minDistance || vec.y <= -minDistance || vec.x >= minDistance || vec.x <= -minDistance)
 			{
-				flag = true;
+				isMoved = true;
 			}
 			// Only one rotation is sent per press, and releasing the press re-arms it.
-			if (flag && mIsMouseUp)
+			if (isMoved && mIsMouseUp)
 			{
 				mIsMouseUp = false;
 				mNowMouseVec = mCamera.ScreenToWorldPoint(Input.mousePosition);
@@ -70,10 +70,7 @@ namespace Battle.Main
 		/// </summary>
 		protected int CheckPointSide(Vector2 centerPoint, Vector2 startPoint, Vector2 endPoint)
 		{
-			Vector2 vector = centerPoint;
-			Vector2 vector2 = startPoint;
-			Vector2 vector3 = endPoint;
-			return Math.Sign(vector.x * (vector2.y - vector3.y) + vector2.x * (vector3.y - vector.y) + vector3.x * (vector.y - vector2.y));
+			return Math.Sign(centerPoint.x * (startPoint.y - endPoint.y) + startPoint.x * (endPoint.y - centerPoint.y) + endPoint.x * (centerPoint.y - startPoint.y));
 		}
 	}
 }
