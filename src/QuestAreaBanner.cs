@@ -370,9 +370,9 @@ public class QuestAreaBanner : MonoBehaviour
 		Raid.SetActive(false);
 		// Cleared means every quest is cleared, e.g. 5 of 5. An area with questNumber 0 and 0
 		// cleared also counts as cleared.
-		bool flag = info.clearedQuestCount == info.questNumber;
-		Clear.SetActive(flag);
-		if (flag)
+		bool isCleared = info.clearedQuestCount == info.questNumber;
+		Clear.SetActive(isCleared);
+		if (isCleared)
 		{
 			New.SetActive(false);
 			mAnimator.enabled = false;

@@ -160,8 +160,8 @@ namespace Battle.Main
 		/// </summary>
 		public void SetCenterPosition()
 		{
-			float num = (mMinPosition + mMaxPosition) / 2f;
-			iTween.MoveTo(base.gameObject, iTween.Hash("x", num, "y", base.transform.position.y, "time", 0f, "oncomplete", "MoveReset", "oncompletetarget", base.gameObject));
+			float center = (mMinPosition + mMaxPosition) / 2f;
+			iTween.MoveTo(base.gameObject, iTween.Hash("x", center, "y", base.transform.position.y, "time", 0f, "oncomplete", "MoveReset", "oncompletetarget", base.gameObject));
 		}
 
 		/// <summary>

@@ -58,7 +58,7 @@ namespace Battle.Main
 			}
 			// HP and vitality both take the damage truncated to int, the same value that is
 			// returned.
-			this.Hp -= (float)((int)damage);
+			this.Hp -= (int)damage;
 			this.Vitality += (int)damage;
 			if (this.Hp <= 0f)
 			{

@@ -115,10 +115,10 @@ namespace Battle.Main
 		public void SetCenterPosition()
 		{
 			BattleMainScene main = BattleMainScene.Instance;
-			float num = (mMinPosition + mMaxPosition) / 2f;
+			float center = (mMinPosition + mMaxPosition) / 2f;
 			// The offset is CharacterLowestDistance converted to screen units with the same
 			// per-unit step as the route.
-			iTween.MoveTo(base.gameObject, iTween.Hash("x", num + main.CharacterLowestDistance * mMoveRange, "y", base.transform.position.y, "time", 0f, "oncomplete", "MoveReset", "oncompletetarget", base.gameObject));
+			iTween.MoveTo(base.gameObject, iTween.Hash("x", center + main.CharacterLowestDistance * mMoveRange, "y", base.transform.position.y, "time", 0f, "oncomplete", "MoveReset", "oncompletetarget", base.gameObject));
 		}
 
 		public override void OnDestroy()

@@ -66,8 +66,8 @@ namespace Battle.Main
 				{
 					continue;
 				}
-				int num = list.Where((PlayerStatus p) => p.IsAffectedLeaderSkill[i]).Count();
-				if (num > 0)
+				int affectedCount = list.Where((PlayerStatus p) => p.IsAffectedLeaderSkill[i]).Count();
+				if (affectedCount > 0)
 				{
 					GoldUpValue.gameObject.SetActive(true);
 					GoldUpValue.Prefix = "coin_up_number_";
