@@ -94,15 +94,15 @@ public class MasterDataManager
 		LazyTask<Dictionary<MasterKey, long>> local = new LazyTask<Dictionary<MasterKey, long>>( GetLocalMasterVersion() );
 		System.Exception error = null;
 
-		// The local versions are read before the server call. Each failure is only logged, and the
-		// code after this continues using Result either way.
+		// The local versions are read before the server call. A local failure is only logged; a server
+		// failure ends the initialization with its error, as the download below does.
 		yield return local.Start();
 		error = local.Exception;
 		if( error != null ) Debug.LogError( "error => " + error );
 
 		yield return remote.Start();
 		error = remote.Exception;
-		if( error != null ) Debug.LogError( "error => " + error );
+		if( error != null ) throw error;
 
 		// サーバから取得したマスターデータを取得します. キャッシュされたマスターデータが無い場合は、サーバから取得します.
 		MasterKey[] update_ary = MasterKeyValues

@@ -1,6 +1,7 @@
 using System.Linq;
 using Data.Gen;
 using MsgPack;
+using UniRx;
 using Xunit;
 
 namespace Game.Tests
@@ -32,6 +33,22 @@ namespace Game.Tests
 				Assert.Equal(fromCache ? new[] { "cached" } : new[] { "Tip 1", "Tip 2" }, MasterData.All<MstTips>().Select(x => x.mti_text).OrderBy(x => x));
 				Assert.NotNull(DataStorage.Temp.Load("MasterCache_MstTips"));
 			});
+		}
+
+		// A failed version request ends the start with its own error, which the error handler shows (here maintenance).
+		[Fact]
+		public void AFailedVersionRequestEndsTheInitWithItsError()
+		{
+			using (var player = new Host.Player())
+			{
+				TitleTests.Start(player);
+				player.Server.GameStatus = 1;
+				System.Exception error = null;
+				MasterDataManager.Init().Subscribe(_ => { }, e => error = e);
+
+				Assert.True(UnityEngine.Engine.RunFrames(100, () => error != null));
+				Assert.Equal(1, Assert.IsType<WebAPI.WebAPIException>(error).GameStatus);
+			}
 		}
 	}
 }
